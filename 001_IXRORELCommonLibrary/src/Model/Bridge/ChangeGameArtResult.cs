@@ -1,0 +1,14 @@
+namespace IXROREL.CommonLibrary.Model.Bridge
+{
+    /// <summary>
+    /// The bridge result class
+    /// </summary>
+    [System.Serializable]
+    public class ChangeGameArtResult : BaseBridgeModel
+    {
+        /// <summary>
+        /// Gets or sets a value indicating whether is success
+        /// </summary>
+        public bool IsSuccess { get; set; }
+    }
+}

@@ -1,0 +1,3 @@
+namespace IXROREL.CommonLibrary.Model.Bridge
+{
+}

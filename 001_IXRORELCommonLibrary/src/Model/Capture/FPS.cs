@@ -1,0 +1,12 @@
+namespace IXROREL.CommonLibrary.Model.Capture
+{
+  
+    public enum FPS
+    {
+        /// <summary>
+        /// Each value equals the frame rate itself, so a cast to int gives frames per second.
+        /// </summary>
+        e30 = 30,
+        e60 = 60,
+    }
+}
