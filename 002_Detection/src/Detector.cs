@@ -38,7 +38,7 @@ namespace Detection
       /// </summary>
       public bool HandshakeSuccessful { get; set; }
 
-      private AgsConfiguration AgsConfiguration { get; }
+      private AgsConfiguration AgsConfiguration { get; set; }
       private CredentialManager CredentialManager => AgsConfiguration.CredentialManager;
       readonly string logFileName = "AGS.log";
 
@@ -60,6 +60,30 @@ namespace Detection
          using (var db = new AGSDatabase(CredentialManager))
             if (db.ConnectionStatus.IsError())
                throw new Exception("Can't connect to DB using provided credentials");
+      }
+
+      /// <summary>
+      /// Constructor for a host that loads this library: it calls Handshake, then
+      /// SetConfigurationParameters, then the operation.
+      /// </summary>
+      public Detector()
+      {
+      }
+
+      /// <summary>
+      /// Takes "AGS_DB_Loc=folder;AGS_DB_Key=key[;SIMULATION=True]" (only the folder is used) and
+      /// returns the database's connection status.
+      /// </summary>
+      public IntPtr SetConfigurationParameters(string parameters)
+      {
+         var dbLocation = parameters?.Split(';').Select(p => p.Split(new[] { '=' }, 2))
+            .FirstOrDefault(p => p.Length == 2 && p[0].Trim() == "AGS_DB_Loc")?[1].Trim();
+         if (string.IsNullOrEmpty(dbLocation))
+            return Exit(ReturnCode.MissingDirSetting);
+
+         AgsConfiguration = new AgsConfiguration(AGSEnvironment.Production, dbLocation);
+         using (var db = new AGSDatabase(CredentialManager))
+            return db.ConnectionStatus;
       }
 
       /// <summary>
@@ -308,13 +332,13 @@ namespace Detection
          if (detector == null)
             return rc;
 
-         if (detector.ConfirmDetection())
+         if (!detector.ConfirmDetection())
             return Exit(ReturnCode.NotDetected);
 
 
          using (var db = new AGSDatabase(CredentialManager))
          {
-            // State 0 is written on the stored status for this outcome.
+            // State 0 is written on the stored status once the detection is confirmed.
             game.AgsGameDetectionStatus.State = 0;
             return db.Games.Update(game);
          }
@@ -340,7 +364,7 @@ namespace Detection
             return Exit(ReturnCode.MissingDirSetting);
 
 
-         location = location + "\\" + titleId;
+         location = Path.Combine(location, titleId.ToString());
          // The existence check after the create call decides success, not the call itself.
          Storage.CreateDirIfNotExists(location);
 
@@ -354,6 +378,9 @@ namespace Detection
          foreach (var entry in zip.Entries)
          {
             var path = location;
+            // Directory entries ("3/") hold no file; the files under them make the profile.
+            if (string.IsNullOrEmpty(entry.Name))
+               continue;
 
             if (entry.FullName.Contains("\\") || entry.FullName.Contains("/"))
             {
@@ -364,7 +391,7 @@ namespace Detection
                   out var profileId))
                   return Exit(ReturnCode.InvalidProfileNumber);
 
-               path = path + "\\" + $"Profile{profileId}";
+               path = Path.Combine(path, $"Profile{profileId}");
                using (var db = new AGSDatabase(CredentialManager))
                {
                   var rc = db.Games.UpdateAgsGameAvailableProfile(new AgsGameAvailableProfile
@@ -379,11 +406,11 @@ namespace Detection
             }
             else if (entry.FullName.ToLower().EndsWith(".dll"))
             {
-               path = path + "\\Wrapper";
+               path = Path.Combine(path, "Wrapper");
             }
             else if (entry.FullName.ToLower().Equals("settings.zip"))
             {
-               path = path + "\\Profile1";
+               path = Path.Combine(path, "Profile1");
                using (var db = new AGSDatabase(CredentialManager))
                {
                   var rc = db.Games.UpdateAgsGameAvailableProfile(new AgsGameAvailableProfile
@@ -404,7 +431,7 @@ namespace Detection
                return Exit(ReturnCode.CannotCreateTitleCacheDir);
 
             // Existing files are overwritten.
-            entry.ExtractToFile(path + "\\" + entry.Name, true);
+            entry.ExtractToFile(Path.Combine(path, entry.Name), true);
          }
 
          return Exit(ReturnCode.Ok);
@@ -414,7 +441,7 @@ namespace Detection
       /// Returns false with InvalidInput when the JSON cannot be parsed or when the name, the
       /// startup arguments or the detection actions are missing or empty.
       /// </summary>
-      private static bool DeserializeTitle(string json, out GameJson gameJson, out ReturnCode returnCode)
+      internal static bool DeserializeTitle(string json, out GameJson gameJson, out ReturnCode returnCode)
       {
          Logger.Info("Deserializing informations from DB");
          Logger.Verbose($"Received json:\n{json}");

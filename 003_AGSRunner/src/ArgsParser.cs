@@ -21,7 +21,9 @@ namespace AGSRunner
             var parsedArgs = new List<string>();
             foreach (var arg in args)
             {
-                // An empty token throws here, since it has no first character.
+                // An empty token has no first character and is ignored like any unknown token.
+                if (string.IsNullOrEmpty(arg))
+                    continue;
                 switch (arg.ToLower()[0])
                 {
                     case 'm':

@@ -137,6 +137,8 @@ namespace IXROREL.CommonLibrary.Constants
 		public const string UXSurvey_Mainline_Link = "https://survey.example/jfe/form/SV_MAINLINE_SURVEY_ID";
 		public const string UXSurvey_Beta_Link = "https://survey.example/jfe/form/SV_BETA_SURVEY_ID";
 		public const string AppSuspendedKey = "AppSuspendedKey";
+		// Captures the subsystem id from an upper-cased adapter path such as PCI\VEN_8086&DEV_9A49&SUBSYS_22D817AA.
+		public const string SubsystemIdPattern = @"SUBSYS_([0-9A-F]+)";
 		/// <summary>
 		/// Delay in milliseconds before reacting to a display change.
 		/// </summary>

@@ -42,6 +42,9 @@ namespace IXROREL.CommonLibrary.Logging
         License = 0x00010000, ////License agreement
         Preferences = 0x00020000, ////Preferences
         GlobalPreferences = 0x00040000, ////GlobalPreferences
+        Console = 0x00080000, ////File operations
+        ServiceBridge = 0x00100000, ////Calls through the service bridge
+        Minimal = ErrorsAndStartup,
 
         //// Groups of filters
 

@@ -34,5 +34,21 @@ namespace IXROREL.CommonLibrary.Logging
         /// Uncaught exception, unrecoverable.
         /// </summary>
         Fatal = 5,
+
+        // Other spellings of the levels above.
+        Trace = Verbose,
+        verbose = Verbose,
+        DEBUG = Debug,
+        debug = Debug,
+        LEVEL_DEBUG = Debug,
+        DebugInfo = Debug,
+        INFO = Info,
+        Information = Info,
+        LEVEL_INFO = Info,
+        ERROR = Error,
+        error = Error,
+        LEVEL_ERROR = Error,
+        Exception = Error,
+        Critical = Fatal,
     }
 }

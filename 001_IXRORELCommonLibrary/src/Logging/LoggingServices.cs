@@ -37,24 +37,24 @@ namespace IXROREL.CommonLibrary.Logging
                 logFileNameError = Path.Combine(folderPath, "Intel", "GCC", "gcc_log_error_.txt");
                 logFileNameInfo = Path.Combine(folderPath, "Intel", "GCC", "gcc_log_information_.txt");
                 // Log.Logger is replaced only here. Each file sink is its own sub-logger with its
-                // own level filter, so error and fatal events go to one daily file and information
-                // events to another.
+                // own level filter, so warning, error and fatal events go to one daily file and
+                // debug and information events to another.
                 if (Instance != null && Log.Logger != null)
                 {
                     var loggerConfiguration = new LoggerConfiguration()
-                        .MinimumLevel.Information()
+                        .MinimumLevel.Debug()
 
                         .WriteTo.Logger((x) => x
-                            .Filter.ByIncludingOnly((y) => y.Level == LogEventLevel.Error || y.Level == LogEventLevel.Fatal)
+                            .Filter.ByIncludingOnly((y) => y.Level >= LogEventLevel.Warning)
                             .WriteTo.File(logFileNameError, LogEventLevel.Verbose, "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}", null, 1073741824L, null, false, false, null, RollingInterval.Day, true, ReleaseRetainDays, null, null))
                         .WriteTo.Logger((x) => x
-                            .Filter.ByIncludingOnly((y) => y.Level == LogEventLevel.Information)
+                            .Filter.ByIncludingOnly((y) => y.Level == LogEventLevel.Information || y.Level == LogEventLevel.Debug)
                             .WriteTo.File(logFileNameInfo, LogEventLevel.Verbose, "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}", null, 1073741824L, null, false, false, null, RollingInterval.Day, true, ReleaseRetainDays, null, null))
 
                         .CreateLogger();
 
-                    // Verbose, Debug and Warning events are below the minimum or excluded by both
-                    // sub-filters, so they reach no file.
+                    // Verbose events are below the minimum, so they reach no file; Warning goes
+                    // with the errors and Debug with the information.
                     Log.Logger = loggerConfiguration;
                 }
                 // Runs after the logger is built, so a failure to read the config leaves logging
@@ -101,28 +101,36 @@ namespace IXROREL.CommonLibrary.Logging
             // level or are dropped.
             if (logLevel.GetHashCode() == LogEventLevel.Verbose.GetHashCode() && Log.Logger.IsEnabled(LogEventLevel.Verbose))
             {
-                Log.Logger.Verbose(message);
+                Log.Logger.Verbose(exception, message);
             }
             if (logLevel.GetHashCode() == LogEventLevel.Debug.GetHashCode() && Log.Logger.IsEnabled(LogEventLevel.Debug))
             {
-                Log.Logger.Debug(message);
+                Log.Logger.Debug(exception, message);
             }
             if (logLevel.GetHashCode() == LogEventLevel.Error.GetHashCode() && Log.Logger.IsEnabled(LogEventLevel.Error))
             {
-                Log.Logger.Error(message);
+                Log.Logger.Error(exception, message);
             }
             if (logLevel.GetHashCode() == LogEventLevel.Fatal.GetHashCode() && Log.Logger.IsEnabled(LogEventLevel.Fatal))
             {
-                Log.Logger.Fatal(message);
+                Log.Logger.Fatal(exception, message);
             }
             if (logLevel.GetHashCode() == LogEventLevel.Information.GetHashCode() && Log.Logger.IsEnabled(LogEventLevel.Information))
             {
-                Log.Logger.Information(message);
+                Log.Logger.Information(exception, message);
             }
             if (logLevel.GetHashCode() == LogEventLevel.Warning.GetHashCode() && Log.Logger.IsEnabled(LogEventLevel.Warning))
             {
-                Log.Logger.Warning(message);
+                Log.Logger.Warning(exception, message);
             }
+        }
+
+        /// <summary>
+        /// For callers that name no type: the line is prefixed with this class's name.
+        /// </summary>
+        public void WriteLine(string message, LogLevel logLevel = LogLevel.Verbose, Exception exception = null, LogFilters filters = LogFilters.None)
+        {
+            WriteLine<LoggingServices>(message, logLevel, exception, filters);
         }
 
         /// <summary>

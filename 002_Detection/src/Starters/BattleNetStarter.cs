@@ -38,7 +38,7 @@ namespace Detection.Starters
             Logger.Verbose($"Starting game {titleId} using: {psi.FileName} {psi.Arguments}");
             var proc = Process.Start(psi);
 
-            return proc == null ? Exit(proc.ExitCode) : Exit(ReturnCode.Ok);
+            return proc == null ? Exit(ReturnCode.ProcessExecutionError) : Exit(ReturnCode.Ok);
          }
          catch (Exception e)
          {

@@ -23,7 +23,7 @@ namespace Detection.Starters
 
             var proc = Process.Start(psi);
 
-            return proc == null ? Exit(proc.ExitCode) : Exit(ReturnCode.Ok);
+            return proc == null ? Exit(ReturnCode.ProcessExecutionError) : Exit(ReturnCode.Ok);
          }
          catch (Exception)
          {

@@ -9,5 +9,8 @@ namespace IXROREL.CommonLibrary.Model.Bridge
         version,
         dll,
         zip,
+        Text = json,
+        Dll = dll,
+        Binary = zip,
     }
 }

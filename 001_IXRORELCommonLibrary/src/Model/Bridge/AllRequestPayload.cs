@@ -14,22 +14,23 @@ namespace IXROREL.CommonLibrary.Model.Bridge
 
     public DisplayEDIDPayload.DisplayEDIDPayloadCollection _displayEDIDPayloadCollection { get; set; }
 
-    public System.Collections.Generic.List<PowerFeatureSettings> _powerFeatureSettings { get; set; }
+    public global::System.Collections.Generic.List<PowerFeatureSettings> _powerFeatureSettings { get; set; }
 
     public MediaFeaturesPayload _videoSettings { get; set; }
 
     public PlatformInfo _platformInfo { get; set; }
 
-    public System.Collections.Generic.List<GlobalSettingsPayload> _globalSettingsPayload { get; set; }
+    public global::System.Collections.Generic.List<GlobalSettingsPayload> _globalSettingsPayload { get; set; }
 
-    public System.Collections.Generic.List<GraphicsAdapterInfoPayload> _allGraphicsAdapterInfo { get; set; }
+    public global::System.Collections.Generic.List<GraphicsAdapterInfoPayload> _allGraphicsAdapterInfo { get; set; }
 
     public DisplayResultPayload _bezelEnable { get; set; }
 
-    /// <summary>
-    /// Kept as int rather than bool, so more than two states can be sent.
-    /// </summary>
-    public int _alsSensorAvailable { get; set; }
+    public bool _alsSensorAvailable { get; set; }
+
+    public DisplayBezelPayload _bezelValues { get; set; }
+
+    public global::System.Collections.Generic.List<DisplayColorRegistryValues> _allDisplayColorData { get; set; }
   }
 
   [Serializable]

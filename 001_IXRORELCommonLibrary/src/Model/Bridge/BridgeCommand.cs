@@ -111,5 +111,22 @@ namespace IXROREL.CommonLibrary.Model.Bridge
         /// Takes a FileOperations value as its sub-command.
         /// </summary>
         File_Operations,
+        InitializeHotKeys,
+        CacheDisplayReq,
+        GetDisplayListRequest,
+        PanelControlResultReceived,
+        VideoResultReceived,
+        SendAckInternal,
+        HeartBeat,
+        PersistHotkeys,
+        // Names the tray uses for commands listed above.
+        LocalizationStrings = Set_Localization,
+        SetHotKeys = HotKey_SetKeys,
+        GetHotKeysCollection = HotKey_GetKeys,
+        ToggleHotKeys = HotKey_Toggle,
+        RestoreHotKeysToDefault = HotKey_Restore,
+        ExitApp = Terminate_App,
+        DisplayTrayIcon = TRAY_ICON_TOGGLE,
+        AppInfo = Log_IGCC_Version,
     }
 }

@@ -6,6 +6,8 @@ namespace IXROREL.CommonLibrary.Model.Bridge
         /// This enum and CaptureSDKStreamingCommand use the same numbers for start and stop.
         /// </summary>
         START_STREAMING = 0,
-        STOP_STREAMING = 1
+        STOP_STREAMING = 1,
+        START = START_STREAMING,
+        StartDVR = START_STREAMING
     }
 }

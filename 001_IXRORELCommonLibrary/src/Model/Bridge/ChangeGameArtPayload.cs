@@ -3,7 +3,7 @@ namespace IXROREL.CommonLibrary.Model.Bridge
     /// <summary>
     /// The change game art payload class
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class ChangeGameArtPayload
     {
         /// <summary>

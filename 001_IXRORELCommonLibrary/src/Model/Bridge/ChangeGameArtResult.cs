@@ -3,7 +3,7 @@ namespace IXROREL.CommonLibrary.Model.Bridge
     /// <summary>
     /// The bridge result class
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class ChangeGameArtResult : BaseBridgeModel
     {
         /// <summary>

@@ -7,14 +7,14 @@ namespace IXROREL.CommonLibrary.Model.Bridge
     /// The Hotkey Payload class
     /// </summary>
     [Serializable]
-    public class HotkeyPayload
+    public partial class HotKeyPayload
     {
         /// <summary>
-        /// Initializes a new instance of the <see cref="HotkeyPayload"/> class
+        /// Initializes a new instance of the <see cref="HotKeyPayload"/> class
         /// </summary>
-        public HotkeyPayload() {}
+        public HotKeyPayload() {}
 
-        public HotkeyPayload(HotKeyActionID hotKeyAction, HotKeyDownEnum hotKeyEnum, HotKeyDownEnum hotKeyEnum1, HotKeyDownEnum hotKeyEnum2, int hotkeyIntValue)
+        public HotKeyPayload(HotKeyActionID hotKeyAction, HotKeyDownEnum hotKeyEnum, HotKeyDownEnum hotKeyEnum1, HotKeyDownEnum hotKeyEnum2, int hotkeyIntValue)
         {
             this.HotKeyAction = hotKeyAction;
             this.HotKeyEnum = hotKeyEnum;

@@ -8,5 +8,6 @@ namespace IXROREL.CommonLibrary.Model.Bridge
         Show_Gaming_Info = 0, //// Gaming Info
         Get_Lock_Display = 1,
         Set_Lock_Display = 2,
+        Get_CorporateUserSettings = Show_Gaming_Info,
     }
 }

@@ -8,5 +8,8 @@ namespace IXROREL.CommonLibrary.Model.Bridge
         Gaming, ////0
         Corporate, ////1
         Unknown,////2
+        Enable = Gaming,
+        Disable = Corporate,
+        Invalid = Unknown,
     }
 }

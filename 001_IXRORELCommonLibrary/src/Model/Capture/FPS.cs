@@ -8,5 +8,7 @@ namespace IXROREL.CommonLibrary.Model.Capture
         /// </summary>
         e30 = 30,
         e60 = 60,
+        _30FPS = e30,
+        _60FPS = e60,
     }
 }

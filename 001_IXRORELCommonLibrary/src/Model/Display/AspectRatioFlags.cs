@@ -7,5 +7,7 @@ namespace IXROREL.CommonLibrary.Model.Display
         /// </summary>
         FourByThree = 1,
         SixteenByNine = 2,
+        HDMI_43 = FourByThree,
+        HDMI_169 = SixteenByNine,
     }
 }

@@ -12,5 +12,8 @@ namespace IXROREL.CommonLibrary.Model.Display
         /// NumColors equals 3, the length of an RGB array indexed by the members above.
         /// </summary>
         NumColors,
+        RED = Red,
+        GREEN = Green,
+        BLUE = Blue,
     };
 }

@@ -34,6 +34,12 @@ namespace IXROREL.CommonLibrary.Model.Display
         /// Only the top bit is set, so this value is kept apart from the connector codes above.
         /// </summary>
         Internal = 0x80000000, ////!< Internal display interface type. This flag is auxilary and should be used alone without any other interface type enum value and has bit representation exclusive of any other interface type enum value (not enforceable).
-        ForceUint32 = 0xFFFFFFFF
+        ForceUint32 = 0xFFFFFFFF,
+        HD15 = Hd15,
+        DVI = Dvi,
+        HDMI = Hdmi,
+        Displayport_External = DisplayportExternal,
+        Displayport_Embedded = DisplayportEmbedded,
+        Udi_Embedded = UdiEmbedded
     }
 }

@@ -16,6 +16,8 @@ namespace IXROREL.CommonLibrary.Model.Game
         ReScan,
         AutoUpdateAssets, // To check for new assets
         GenericIGTEnable,
-        GenericIGTDisable
+        GenericIGTDisable,
+        IGLOO_SRS,
+        IGLOO_SRS_STATUS
     }
 }

@@ -5,31 +5,35 @@ namespace IXROREL.CommonLibrary.Model.Game
         /// <summary>
         /// The anti-aliasing mode enum
         /// </summary>
-        [System.Flags]
+        [global::System.Flags]
         public enum AntiAliasing
         {
             AlwaysOff,
             AlwaysOn,
             ApplicationControlled,
-            Default = ApplicationControlled
+            Default = ApplicationControlled,
+            ForcedOff = AlwaysOff,
+            ForcedOn = AlwaysOn
         }
 
         /// <summary>
         /// The anisotropic filtering mode enum
         /// </summary>
-        [System.Flags]
+        [global::System.Flags]
         public enum AnisotropicFiltering
         {
             AlwaysOff,
             AlwaysOn,
             ApplicationControlled,
-            Default = ApplicationControlled
+            Default = ApplicationControlled,
+            ForcedOff = AlwaysOff,
+            ForcedOn = AlwaysOn
         }
 
         /// <summary>
         /// The vertical sync mode enum
         /// </summary>
-        [System.Flags]
+        [global::System.Flags]
         public enum VerticalSync
         {
             AlwaysOff,

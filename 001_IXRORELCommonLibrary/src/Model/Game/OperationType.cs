@@ -10,6 +10,11 @@ namespace IXROREL.CommonLibrary.Model.Game
         // These next one are not being utilized, this is for future use
         Wrapper = 1,
         LaunchGame = 2,
-        LaunchExe = 3
+        LaunchExe = 3,
+
+        // Names of the AGS loader: Invoke runs the loaded library (DetectGame and the rest),
+        // OptDownload only checks an optimization download in the cache.
+        Invoke = Detect,
+        OptDownload = 4
     }
 }

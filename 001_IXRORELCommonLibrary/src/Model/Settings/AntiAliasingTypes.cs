@@ -3,8 +3,8 @@ namespace IXROREL.CommonLibrary.Model.Settings
     /// <summary>
     /// The anti-aliasing types enum
     /// </summary>
-    [System.Serializable]
-    [System.Flags]
+    [global::System.Serializable]
+    [global::System.Flags]
     public enum AntiAliasingTypes
     {
         CMAA,
@@ -12,6 +12,11 @@ namespace IXROREL.CommonLibrary.Model.Settings
         MSAA_x4,
         MSAA_x8,
         MSAA_x16,
-        Default = CMAA
+        Default = CMAA,
+        Custom = CMAA,
+        SamplingX2 = MSAA_x2,
+        SamplingX4 = MSAA_x4,
+        SamplingX8 = MSAA_x8,
+        SamplingX16 = MSAA_x16
     }
 }

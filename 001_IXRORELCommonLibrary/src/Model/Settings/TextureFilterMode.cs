@@ -3,8 +3,8 @@ namespace IXROREL.CommonLibrary.Model.Settings
     /// <summary>
     /// The texture filter mode enum
     /// </summary>
-    [System.Serializable]
-    [System.Flags]
+    [global::System.Serializable]
+    [global::System.Flags]
     public enum TextureFilterMode
     {
         Performance,

@@ -7,6 +7,9 @@ namespace IXROREL.CommonLibrary.Model.Settings
     {
         Disable,
         Limited,
-        Full
+        Full,
+        Enum_VID_AUTO = Disable,
+        Enum_VID_LIMITEDRANGERGB = Limited,
+        Enum_VID_FULLRANGERGB = Full
     }
 }

@@ -5,7 +5,7 @@ namespace IXROREL.CommonLibrary.Model.Bridge.Display
     [Serializable]
     public sealed class DeletePayLoad : BaseDisplaySetMode
     {
-        public DeletePayLoad(DiplayPayloadType type, string deviceName, int width, int height) : base(type, deviceName)
+        public DeletePayLoad(DisplayPayloadType type, string deviceName, int width, int height) : base(type, deviceName)
         {
             this.Width = width;
             this.Height = height;

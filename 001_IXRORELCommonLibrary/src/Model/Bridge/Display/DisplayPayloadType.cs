@@ -28,6 +28,12 @@ namespace IXROREL.CommonLibrary.Model.Bridge.Display
         HueSaturationColorGamut,
         ColorFormat,
         ColorDepth,
+        Mode = Resolution,
+        Hue = HueSaturation,
+        ColorGamut = HueSaturationColorGamut,
+        AdaptiveSync = AdpativeSync,
+        AdaptiveSyncHighFps = AdpativeSyncHighFPS,
+        AdaptiveSyncLowFps = AdpativeSyncLowFPS,
     }
 
     /// <summary>

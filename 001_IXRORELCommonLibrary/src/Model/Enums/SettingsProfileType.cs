@@ -1,0 +1,9 @@
+namespace IXROREL.CommonLibrary.Model.Enums
+{
+    /// <summary>
+    /// Kind of a settings profile (see SettingsProfileMetadata).
+    /// </summary>
+    public enum SettingsProfileType
+    {
+    }
+}

@@ -1,0 +1,19 @@
+namespace IXROREL.CommonLibrary.Model.Settings
+{
+    /// <summary>
+    /// Bits of the driver's supported media feature word (system information escape).
+    /// </summary>
+    public static class VideoSettings
+    {
+        public const uint cSupportedFeatures_HVS = 0x1;
+        public const uint cSupportedFeatures_FMD = 0x2;
+        public const uint cSupportedFeatures_NRFMD = 0x4;
+        public const uint cSupportedFeatures_ProcAmp = 0x8;
+        public const uint cSupportedFeatures_Sharpness = 0x10;
+        public const uint cSupportedFeatures_STE = 0x20;
+        public const uint cSupportedFeatures_ACE = 0x40;
+        public const uint cSupportedFeatures_IS = 0x80;
+        public const uint cSupportedFeatures_GCom = 0x100;
+        public const uint cSupportedFeatures_GExp = 0x200;
+    }
+}

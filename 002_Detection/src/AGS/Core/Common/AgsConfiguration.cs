@@ -1,0 +1,47 @@
+using System;
+using System.Globalization;
+using System.IO;
+using AGS.CommonLib;
+using AGS.Core.Protection;
+
+namespace AGS.Core.Common
+{
+   /// <summary>
+   /// Settings of one detection session: the environment and where the database and the game
+   /// caches are.
+   /// </summary>
+   public class AgsConfiguration
+   {
+      public CredentialManager CredentialManager { get; }
+
+      /// <param name="dbLocation">Folder of the database and the game caches; without it, the
+      /// app's local folder (IGCC_LOCAL_FOLDER, else LocalApplicationData\IGCC\LocalState).</param>
+      public AgsConfiguration(AGSEnvironment environment, string dbLocation = null)
+      {
+         if (string.IsNullOrEmpty(dbLocation))
+            dbLocation = Environment.GetEnvironmentVariable("IGCC_LOCAL_FOLDER");
+         if (string.IsNullOrEmpty(dbLocation))
+            dbLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "IGCC", "LocalState");
+         CredentialManager = new CredentialManager(dbLocation);
+      }
+   }
+
+   public class CredentialManager
+   {
+      /// <summary>
+      /// Folder holding the database file (DBConstants.SQLLiteDBName) and the per-title caches.
+      /// </summary>
+      public string DbLocation { get; }
+
+      /// <summary>
+      /// A fresh encrypted handshake message, as the client app sends it.
+      /// </summary>
+      public string HandshakeToken =>
+         Encryption.Encrypt("AGSVALUE_" + DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss", CultureInfo.InvariantCulture));
+
+      public CredentialManager(string dbLocation)
+      {
+         DbLocation = dbLocation;
+      }
+   }
+}
