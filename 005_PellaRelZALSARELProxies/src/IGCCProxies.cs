@@ -108,6 +108,8 @@ namespace PellaRel.ZALSAREL.Proxies
         System.Threading.Tasks.Task<string> SetVideoSettingsAsync(string strGUID, string inputData);
     }
     
+    // Each ...Async form runs its sync operation on the thread pool: both share one Action, and
+    // Mono's WCF would send and read the Task form as a message of its own.
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public class IGCCClient : System.ServiceModel.ClientBase<IIGCC>, IIGCC
@@ -144,7 +146,7 @@ namespace PellaRel.ZALSAREL.Proxies
         
         public System.Threading.Tasks.Task<int> PingIntAsync(int n1)
         {
-            return base.Channel.PingIntAsync(n1);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.PingInt(n1));
         }
         
         public double PingDouble(double n1)
@@ -154,7 +156,7 @@ namespace PellaRel.ZALSAREL.Proxies
         
         public System.Threading.Tasks.Task<double> PingDoubleAsync(double n1)
         {
-            return base.Channel.PingDoubleAsync(n1);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.PingDouble(n1));
         }
         
         public string PingStr(string str)
@@ -164,7 +166,7 @@ namespace PellaRel.ZALSAREL.Proxies
         
         public System.Threading.Tasks.Task<string> PingStrAsync(string str)
         {
-            return base.Channel.PingStrAsync(str);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.PingStr(str));
         }
         
         public string DeleteD3DDriverProfile(string strProfileName)
@@ -174,7 +176,7 @@ namespace PellaRel.ZALSAREL.Proxies
         
         public System.Threading.Tasks.Task<string> DeleteD3DDriverProfileAsync(string strProfileName)
         {
-            return base.Channel.DeleteD3DDriverProfileAsync(strProfileName);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.DeleteD3DDriverProfile(strProfileName));
         }
         
         public string GetD3DSettings(string strGUID, string inputData)
@@ -184,7 +186,7 @@ namespace PellaRel.ZALSAREL.Proxies
         
         public System.Threading.Tasks.Task<string> GetD3DSettingsAsync(string strGUID, string inputData)
         {
-            return base.Channel.GetD3DSettingsAsync(strGUID, inputData);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.GetD3DSettings(strGUID, inputData));
         }
         
         public string SetD3DSettings(string strGUID, string inputData)
@@ -194,7 +196,7 @@ namespace PellaRel.ZALSAREL.Proxies
         
         public System.Threading.Tasks.Task<string> SetD3DSettingsAsync(string strGUID, string inputData)
         {
-            return base.Channel.SetD3DSettingsAsync(strGUID, inputData);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.SetD3DSettings(strGUID, inputData));
         }
         
         public string GetDriverUpdateData(string inputPayload)
@@ -204,7 +206,7 @@ namespace PellaRel.ZALSAREL.Proxies
         
         public System.Threading.Tasks.Task<string> GetDriverUpdateDataAsync(string inputPayload)
         {
-            return base.Channel.GetDriverUpdateDataAsync(inputPayload);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.GetDriverUpdateData(inputPayload));
         }
         
         public int GetRegDriverInfo(string strKeyValue, Microsoft.Win32.RegistryValueKind valueKind)
@@ -214,7 +216,7 @@ namespace PellaRel.ZALSAREL.Proxies
         
         public System.Threading.Tasks.Task<int> GetRegDriverInfoAsync(string strKeyValue, Microsoft.Win32.RegistryValueKind valueKind)
         {
-            return base.Channel.GetRegDriverInfoAsync(strKeyValue, valueKind);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.GetRegDriverInfo(strKeyValue, valueKind));
         }
         
         public string GetDisplaySettings(string strGUID, string inputData)
@@ -224,7 +226,7 @@ namespace PellaRel.ZALSAREL.Proxies
         
         public System.Threading.Tasks.Task<string> GetDisplaySettingsAsync(string strGUID, string inputData)
         {
-            return base.Channel.GetDisplaySettingsAsync(strGUID, inputData);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.GetDisplaySettings(strGUID, inputData));
         }
         
         public string SetDisplaySettings(string strGUID, string inputData)
@@ -234,7 +236,7 @@ namespace PellaRel.ZALSAREL.Proxies
         
         public System.Threading.Tasks.Task<string> SetDisplaySettingsAsync(string strGUID, string inputData)
         {
-            return base.Channel.SetDisplaySettingsAsync(strGUID, inputData);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.SetDisplaySettings(strGUID, inputData));
         }
         
         public string GetSystemSettings(string strGUID, string inputData)
@@ -244,7 +246,7 @@ namespace PellaRel.ZALSAREL.Proxies
         
         public System.Threading.Tasks.Task<string> GetSystemSettingsAsync(string strGUID, string inputData)
         {
-            return base.Channel.GetSystemSettingsAsync(strGUID, inputData);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.GetSystemSettings(strGUID, inputData));
         }
         
         public string SetSystemSettings(string strGUID, string inputData)
@@ -254,7 +256,7 @@ namespace PellaRel.ZALSAREL.Proxies
         
         public System.Threading.Tasks.Task<string> SetSystemSettingsAsync(string strGUID, string inputData)
         {
-            return base.Channel.SetSystemSettingsAsync(strGUID, inputData);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.SetSystemSettings(strGUID, inputData));
         }
         
         public string GetPowerSettings(string strGUID, string inputData)
@@ -264,7 +266,7 @@ namespace PellaRel.ZALSAREL.Proxies
         
         public System.Threading.Tasks.Task<string> GetPowerSettingsAsync(string strGUID, string inputData)
         {
-            return base.Channel.GetPowerSettingsAsync(strGUID, inputData);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.GetPowerSettings(strGUID, inputData));
         }
         
         public string SetPowerSettings(string strGUID, string inputData)
@@ -274,7 +276,7 @@ namespace PellaRel.ZALSAREL.Proxies
         
         public System.Threading.Tasks.Task<string> SetPowerSettingsAsync(string strGUID, string inputData)
         {
-            return base.Channel.SetPowerSettingsAsync(strGUID, inputData);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.SetPowerSettings(strGUID, inputData));
         }
         
         public string GetVideoSettings(string strGUID, string inputData)
@@ -284,7 +286,7 @@ namespace PellaRel.ZALSAREL.Proxies
         
         public System.Threading.Tasks.Task<string> GetVideoSettingsAsync(string strGUID, string inputData)
         {
-            return base.Channel.GetVideoSettingsAsync(strGUID, inputData);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.GetVideoSettings(strGUID, inputData));
         }
         
         public string SetVideoSettings(string strGUID, string inputData)
@@ -294,7 +296,7 @@ namespace PellaRel.ZALSAREL.Proxies
         
         public System.Threading.Tasks.Task<string> SetVideoSettingsAsync(string strGUID, string inputData)
         {
-            return base.Channel.SetVideoSettingsAsync(strGUID, inputData);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.SetVideoSettings(strGUID, inputData));
         }
     }
 }
