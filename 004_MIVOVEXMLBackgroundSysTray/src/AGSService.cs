@@ -186,7 +186,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                             dbGame.Status = game.AGSStatus;
                             var jsongame = JsonConvert.SerializeObject(game);
                             dbGame.GameJson = DataAccessLibrary.DBProtection.DataProtection.Encrypt(jsongame);
-                            var retValue = 0;
+                            var retValue = await SystrayAppContext.Database.SaveAGSGameInfoAsync(dbGame);
                             if (retValue > 0)
                             {
                                 agsLoader.MethodArguments = new System.Collections.Generic.List<string>()

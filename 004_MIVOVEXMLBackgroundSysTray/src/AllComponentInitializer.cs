@@ -9,7 +9,6 @@ using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.Bridge.Display;
 using PellaRel.ZALSAREL.CoreLibrary.Display.Svc;
-using PellaRel.ZALSAREL.CoreLibrary.Driver.DriverInterface;
 using PellaRel.ZALSAREL.CoreLibrary.SystemInformation;
 
 using Windows.Foundation.Collections;

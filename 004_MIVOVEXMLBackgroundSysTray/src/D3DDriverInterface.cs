@@ -14,13 +14,11 @@ using MIVOVEX.DataAccessLibrary;
 using MIVOVEX.DataAccessLibrary.Model;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge;
-using IXROREL.CommonLibrary.Model.Game.D3DModel;
+using static IXROREL.CommonLibrary.Model.Game.D3DModel;
 using IXROREL.CommonLibrary.Model.Settings;
 using Microsoft.Win32;
 using System.IO;
 using IXROREL.CommonLibrary.Model.System;
-using static MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler;
-using IXROREL.CommonLibrary.Model.Settings.Advanced;
 
 namespace MIVOVEX.ML.BackgroundSysTray
 {
@@ -501,6 +499,15 @@ namespace MIVOVEX.ML.BackgroundSysTray
             // Sends the whole cached struct, not a single field; any status the escape call
             // returns is ignored here.
             escInterface.SetD3DGlobalSettings(_globalSettings);
+        }
+
+        /// <summary>
+        /// Startup pass for one adapter: sends the global settings read (or defaulted) by the
+        /// constructor, so the driver holds a global record from the start.
+        /// </summary>
+        public void ProcessD3DStartupGlobal(LUID adapterId)
+        {
+            SetD3DGlobalSettings();
         }
 
         /// <summary>

@@ -637,14 +637,9 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 setSCC.bEnabled = false;
             }
 
-            // These writes run in both branches, after any Set calls above. They write the
-            // payload's values to the same registry names as passed, without Set's range check or
-            // Float2Hex encoding.
+            // Runs in both branches; the four values were already written, range-checked and
+            // encoded, by the Set calls above.
             RegistryService.WriteHKLM("MediaKeys", "ProcAmpApplyAlways", StandardColorCorrectionSupported, RegistryValueKind.DWord);
-            RegistryService.WriteHKLM("MediaKeys", "ProcAmpBrightness", setSCC.Brightness, RegistryValueKind.DWord);
-            RegistryService.WriteHKLM("MediaKeys", "ProcAmpContrast", setSCC.Contrast, RegistryValueKind.DWord);
-            RegistryService.WriteHKLM("MediaKeys", "ProcAmpHue", setSCC.Hue, RegistryValueKind.DWord);
-            RegistryService.WriteHKLM("MediaKeys", "ProcAmpSaturation", setSCC.Saturation, RegistryValueKind.DWord);
         }
 
         /// <summary>

@@ -11,7 +11,6 @@ using System;
 using System.Linq;
 using MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler;
 using IXROREL.CommonLibrary.Constants;
-using IXROREL.CommonLibrary.ExceptionHandling;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Display;
 

@@ -10,19 +10,15 @@
  */
 using System;
 using System.Linq;
-using IXROREL.CommonLibrary.Escape;
 using IXROREL.CommonLibrary.Model.Display;    //// For Enum:DispModeError
 using System.Windows;
-using IXROREL.CommonLibrary.Display;
-using IXROREL.CommonLibrary.Registry;
 using Microsoft.Win32;
 using System.Management;
 using System.Runtime.CompilerServices;
-using IXROREL.CommonLibrary.Processes;
 using System.Runtime.InteropServices;
-using IXROREL.CommonLibrary.DeviceDetection;
 using IXROREL.CommonLibrary.Logging;
 using MIVOVEX.ML.BackgroundSysTray.Display;
+using CustomModeType = MIVOVEX.ML.BackgroundSysTray.Display.CustomModeType;
 
 namespace MIVOVEX.ML.BackgroundSysTray
 {

@@ -142,7 +142,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
             return nTStatus;
         }
 
-        private NativeMethods.NTStatus GetPowerConservationData(ref COM_ESC_POWER_CONSERVATION_ARGS powerConsData)
+        internal NativeMethods.NTStatus GetPowerConservationData(ref COM_ESC_POWER_CONSERVATION_ARGS powerConsData)
         {
             // This initial value is always overwritten by the escape result and is never returned
             // as is.
@@ -162,7 +162,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
             return returnCode;
         }
 
-        private NativeMethods.NTStatus SetPowerConservationData(ref COM_ESC_POWER_CONSERVATION_ARGS powerConsData)
+        internal NativeMethods.NTStatus SetPowerConservationData(ref COM_ESC_POWER_CONSERVATION_ARGS powerConsData)
         {
             var returnCode = NativeMethods.NTStatus.InvalidDisplayAdapter;
             var header = GetDisplayHeader(CUI_COM_FUNCTIONS.COM_ESC_POWER_CONSERVATION);

@@ -11,8 +11,6 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
-using IXROREL.CommonLibrary.DebugTrace;
-using PellaRelCoreServices;
 using MIVOVEX.DataAccessLibrary;
 
 namespace MIVOVEX.ML.BackgroundSysTray

@@ -20,10 +20,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
     using System.Runtime.InteropServices;
     using System.Security.Permissions;
     using global::IXROREL.CommonLibrary.Logging;
-    using global::IXROREL.CommonLibrary.OSServices;
-    using global::IXROREL.CommonLibrary.Model.GraphicsDevicesEngine;
     using global::IXROREL.CommonLibrary.Model.Display;
-    using global::IXROREL.CommonLibrary.Model.Video;  
 
     public partial class EscapeCallGen9 : EscapeCall
     {

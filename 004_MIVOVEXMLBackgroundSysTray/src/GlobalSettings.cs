@@ -7,7 +7,6 @@ using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.Bridge.Display;
 using PellaRel.ZALSAREL.CoreLibrary.D3D;
-using PellaRel.ZALSAREL.CoreLibrary.Driver.DriverInterface;
 using Windows.Foundation.Collections;
 
 using Newtonsoft.Json;

@@ -1,6 +1,5 @@
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge.Display;
-using PellaRel.ZALSAREL.CoreLibrary.Display.Manager;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -116,11 +115,11 @@ namespace MIVOVEX.ML.BackgroundSysTray
                     {
                         // A result of -1 means the target ID does not map to a known display
                         // adapter, and that item is skipped.
-                        int displayAdapterIndex = DisplayManager.Instance.IsDisplayIDValid(data.TargetID);
+                        int displayAdapterIndex = Display.DisplayManager.IsDisplayIDValid(Convert.ToString(data.TargetID, CultureInfo.InvariantCulture));
 
                         if (displayAdapterIndex != -1)
                         {
-                            PellaRel.ZALSAREL.CoreLibrary.Display.Model.DisplayAdapter displayAdapter = DisplayManager.Instance.GetDisplayAdapter(displayAdapterIndex);
+                            Display.DisplayAdapter displayAdapter = Display.DisplayManager.GetDisplayAdapter(displayAdapterIndex);
                             if (displayAdapter.Active)
                             {
                                 bool isMatch = false;

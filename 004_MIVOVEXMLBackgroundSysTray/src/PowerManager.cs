@@ -4,7 +4,6 @@ using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.Power;
 using Newtonsoft.Json;
 using PellaRel.ZALSAREL.CoreLibrary.Power;
-using PellaRel.ZALSAREL.CoreLibrary.Registry;
 using System;
 using Windows.Storage;
 

@@ -1,4 +1,3 @@
-using IXROREL.CommonLibrary.EventArg;
 using System;
 using System.Windows.Forms;
 using MIVOVEX.ML.BackgroundSysTray.Startup;
@@ -23,12 +22,11 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 {
                     Application.EnableVisualStyles();
                     Application.SetCompatibleTextRenderingDefault(false);
-                    // The service connection is started without being awaited, so localization and
-                    // the message loop start while it is still connecting.
+                    // The message loop starts while the service connection is still connecting;
+                    // localization is requested once it is open.
                     Application.DoEvents();
                     SystrayAppContext.Instance.CreateTrayIcon();
-                    SystrayAppContext.Instance.InitializeAppServiceConnection().ConfigureAwait(true);
-                    SystrayAppContext.Instance.UpdateLocalization();
+                    SystrayAppContext.Instance.InitializeAppServiceConnection().ContinueWith(t => SystrayAppContext.Instance.UpdateLocalization());
                     Application.Run(SystrayAppContext.Instance);
                 }
             }

@@ -18,8 +18,6 @@ using System.IO;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.System;
 using Microsoft.Win32;
-using MIVOVEX.DataAccess;
-using MIVOVEX.DataAccess.Escape;
 
 namespace MIVOVEX.ML.BackgroundSysTray
 {
@@ -546,6 +544,42 @@ namespace MIVOVEX.ML.BackgroundSysTray
             return retValue;
         }
         /// <summary>
+        /// Reads a DWORD (or string) value from the display driver's key found by GetHKRHandle;
+        /// -1 converted to T when the key or value is missing or the read fails.
+        /// </summary>
+        public static T GetRegDriverInfo<T>(string keyName, RegistryValueKind kind)
+        {
+            object value = -1;
+            IntPtr hRegKey = GetHKRHandle(false);
+            if (hRegKey.ToInt64() != NativeMethods.INVALID_HANDLE_VALUE && hRegKey != IntPtr.Zero)
+            {
+                try
+                {
+                    int type = 0;
+                    int size = 2048;
+                    StringBuilder data = new StringBuilder(2048);
+                    IntPtr buffer = Marshal.AllocHGlobal(size);
+                    NativeMethods.WinError winError = kind == RegistryValueKind.DWord
+                        ? (NativeMethods.WinError)NativeMethods.RegQueryValueEx(hRegKey, keyName, 0, ref type, buffer, ref size)
+                        : (NativeMethods.WinError)NativeMethods.RegQueryValueEx(hRegKey, keyName, 0, ref type, data, ref size);
+                    if (winError == NativeMethods.WinError.ERROR_SUCCESS)
+                    {
+                        value = kind == RegistryValueKind.DWord ? (object)Marshal.ReadInt32(buffer) : data.ToString();
+                    }
+                    Marshal.FreeHGlobal(buffer);
+                }
+                catch (Exception ex)
+                {
+                    LoggingServices.Instance.WriteLine<SystrayAppContext>("GetRegDriverInfo. Exception:" + ex.Message + ex.InnerException?.ToString(), LogLevel.LEVEL_ERROR, null);
+                }
+                finally
+                {
+                    NativeMethods.RegCloseKey(hRegKey);
+                }
+            }
+            return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+        }
+        /// <summary>
         /// Returns the DriverStorePathForMDF text from the first matching display driver key,
         /// normalised by Path.GetFullPath. It returns an empty string when no key matches or any
         /// step throws. It takes ownership of the handle from GetHKRHandle and closes it in
@@ -825,13 +859,13 @@ namespace MIVOVEX.ML.BackgroundSysTray
         /// current user hive. The path is always composed because bFullPath is passed as false. A
         /// null result means the key or value is absent or the read failed.
         /// </summary>
-        public static object ReadHKCU(string subFolder, string keyName, bool cuiRoot = false)
+        public static object ReadHKCU(string subFolder, string keyName, bool cuiRoot = false, bool bFullPath = false)
         {
             object retValue = null;
 
             try
             {
-                retValue = ReadRegistry(RegistryHive.CurrentUser, subFolder, keyName, cuiRoot, bFullPath: false);
+                retValue = ReadRegistry(RegistryHive.CurrentUser, subFolder, keyName, cuiRoot, bFullPath);
             }
             catch (Exception ex)
             {
@@ -963,7 +997,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
             data = default(T);
             // An empty machine name to OpenRemoteBaseKey opens the local registry, here in the
             // default view rather than the forced 64-bit view used by OpenBaseRegistryKey.
-            using (RegistryKey lmKey = RegistryKey.OpenRemoteBaseKey(hive, string.Empty))
+            using (RegistryKey lmKey = RegistryKey.OpenBaseKey(hive, RegistryView.Default))
             {
                 if (lmKey != null)
                 {

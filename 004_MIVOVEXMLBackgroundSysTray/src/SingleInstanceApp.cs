@@ -24,6 +24,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
         private bool _isDisposed;
         private NamedPipeServerStream _namedPipeServerStream;
         private readonly object _namedPiperServerThreadLock = new object();
+        // Mono has no pipe security and shares no named mutex between processes.
+        private static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
 
         public SingleInstanceApp()
         {
@@ -113,6 +115,15 @@ namespace MIVOVEX.ML.BackgroundSysTray
             // initiallyOwned is true, so the creating copy holds the mutex until Dispose. The
             // coalesce keeps the first handle and result if this runs again.
             _mutexApplication = _mutexApplication ?? new Mutex(true, _mutexName, out _firstApplicationInstance, mutexSecurity);
+            // Under Mono the mutex is always new, so a pipe server that answers marks a running
+            // first copy.
+            if (_firstApplicationInstance && IsMono)
+            {
+                using (var probe = new NamedPipeClientStream(".", _pipeName, PipeDirection.Out))
+                {
+                    try { probe.Connect(300); _firstApplicationInstance = false; } catch (Exception) { }
+                }
+            }
 
             return _firstApplicationInstance;
         }
@@ -185,7 +196,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
             var pipeAccessRule = new PipeAccessRule(securityIdentifier, PipeAccessRights.ReadWrite, AccessControlType.Allow);
             securityPipe.AddAccessRule(pipeAccessRule);
 
-            var user = WindowsIdentity.GetCurrent().Owner;
+            var user = IsMono ? null : WindowsIdentity.GetCurrent().Owner;
             // If Owner is null, only the interactive rule applies.
             if (!(user is null))
             {
@@ -195,7 +206,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
             // Only one server instance is allowed, so the previous stream must be disposed first.
             // Buffer sizes of 0 use system defaults.
-            _namedPipeServerStream = new NamedPipeServerStream(_pipeName, PipeDirection.In, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, 0, 0, securityPipe);
+            _namedPipeServerStream = new NamedPipeServerStream(_pipeName, PipeDirection.In, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, 0, 0, IsMono ? null : securityPipe);
             // The connection itself is the signal; the payload written by the client is not read.
             _namedPipeServerStream.BeginWaitForConnection(NamedPipeServerConnectionCallback, _namedPipeServerStream);
         }

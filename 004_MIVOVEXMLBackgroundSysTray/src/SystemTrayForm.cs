@@ -4,21 +4,15 @@ using System.Threading.Tasks;
 using System.Threading;
 using System.Windows.Forms;
 using MIVOVEX.ML.BackgroundSysTray.Startup;
-using IXROREL.CommonLibrary.Extensions;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.HotKey;
-using IXROREL.CommonLibrary.Model.Power;
-using PellaRel.ZALSAREL.CoreLibrary.AOT.Constants;
 using PellaRel.ZALSAREL.CoreLibrary.Driver.Native;
 using PellaRel.ZALSAREL.CoreLibrary.Driver.Native.Model;
-using PellaRel.ZALSAREL.CoreLibrary.Framework.PellaRelBridge.HelperConstants;
 using Microsoft.Win32;
 using System.Runtime.InteropServices;
 using MIVOVEX.ML.BackgroundSysTray.HotKey;
 using static PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods;
-using IXROREL.CommonLibrary.Helpers;
-using PellaRel.ZALSAREL.CoreLibrary.Framework.Configuration;
 
 namespace MIVOVEX.ML.BackgroundSysTray
 {

@@ -5,20 +5,17 @@ using System.Windows.Forms;
 using Windows.ApplicationModel;
 using Windows.ApplicationModel.AppService;
 using Windows.ApplicationModel.Core;
-using IXROREL.CommonLibrary.Extensions;
 using Newtonsoft.Json;
 using MIVOVEX.ML.BackgroundSysTray.RequestHandlers;
 using MIVOVEX.ML.BackgroundSysTray.Properties;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge;
-using Windows.ApplicationModel.DataTransfer;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
 using Windows.Storage;
 using MIVOVEX.DataAccessLibrary;
 using MIVOVEX.DataAccessLibrary.Interface;
 using MIVOVEX.DataAccessLibrary.Model;
-using static IXROREL.CommonLibrary.Model.Bridge.HotKeyAction;
 using System.Runtime.InteropServices.WindowsRuntime;
 using MIVOVEX.ML.BackgroundSysTray.HotKey;
 
@@ -204,9 +201,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
         }
 
         /// <summary>
-        /// Creates the connection lazily, once. An existing connection is reused without checking
-        /// whether it is still open. A failed OpenAsync leaves _connection set, so later calls skip
-        /// opening and report true.
+        /// Creates the connection lazily. An existing connection is reused; a failed OpenAsync or a
+        /// closed connection drops it, so a later call opens a new one.
         /// </summary>
         public async Task<bool> InitializeAppServiceConnection()
         {
@@ -224,6 +220,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                     if (status != AppServiceConnectionStatus.Success)
                     {
                         LoggingServices.Instance.WriteLine<SystrayAppContext>($"{nameof(InitializeAppServiceConnection)}: ConnectionStatus {status.ToString()}", LogLevel.Critical);
+                        _connection = null;
                         return await Task.FromResult(false);
                     }                    
                 }
@@ -239,6 +236,19 @@ namespace MIVOVEX.ML.BackgroundSysTray
             // Reached on success and also after an exception, so a thrown error still returns true
             // to the caller.
             return await Task.FromResult(true);
+        }
+
+        /// <summary>
+        /// The UI app closed the connection: drop it so that the next ping or send opens a new one.
+        /// </summary>
+        private void Connection_ServiceClosed(AppServiceConnection sender, AppServiceClosedEventArgs args)
+        {
+            LoggingServices.Instance.WriteLine<SystrayAppContext>($"{nameof(Connection_ServiceClosed)}: {args.Status}");
+            if (_connection == sender)
+            {
+                _connection = null;
+            }
+            sender.Dispose();
         }
 
         /// <summary>
@@ -458,10 +468,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
                     // carries Status "Failed" and no response value.
                     if (Enum.TryParse(bridgeCommand, out command))
                     {
-                        // "Status" is set to "OK" before the command runs. If the handler then
-                        // throws, the catch adds a second "Status" key, and ValueSet throws on a
-                        // duplicate key. That exception escapes to the outer catch, which only
-                        // logs it, so no response is sent.
+                        // "Status" is set to "OK" before the command runs; if the handler then
+                        // throws, the catch replaces it with "Failed".
                         valueSet.Add("Status", "OK");                      
 
                         switch (command)
@@ -567,8 +575,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 {
                     // in case of exception in SerializationTable
                     valueSet.Add("response", e.Message);
-                    valueSet.Add("exception", e);
-                    valueSet.Add("Status", "Failed");
+                    valueSet.Add("exception", e.ToString());
+                    valueSet["Status"] = "Failed";
                 }
 
                 // send a response when needed
@@ -698,9 +706,9 @@ namespace MIVOVEX.ML.BackgroundSysTray
             catch (Exception e)
             {
                 // in case of exception in SerializationTable
-                valueSet.Add("response", e.Message);
-                valueSet.Add("exception", e);
-                valueSet.Add("Status", "Failed");
+                valueSet["response"] = e.Message;
+                valueSet.Add("exception", e.ToString());
+                valueSet["Status"] = "Failed";
             }
         }
 

@@ -73,7 +73,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.ContextualMenu
                                 Bitrate = (uint)setting.Bitrate,
                                 CaptureType = (uint)setting.EnableScreenCapture,
                                 EnableAudio = CheckIfAudioRendererPresent() ? (uint)setting.EnableAudioCapture : (uint)ActiveState.Inactive,
-                                AudioBitrate = (uint)(setting.AudioBitrate * 1000),
+                                AudioBitrate = (uint)setting.AudioBitrate,
                                 PresetId = (ushort)1,
                                 Command = CaptureSDKCommand.START
                             };

@@ -554,6 +554,16 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
         }
 
         /// <summary>
+        /// Sets hue and saturation together with the gamut expansion level. The escape interface
+        /// offers no gamut expansion call, so only hue and saturation reach the driver.
+        /// </summary>
+        public static void SetHueSaturationColorGamut(string displayUID, float hue, float saturation, int gamutExpansionLevel)
+        {
+            LoggingServices.Instance.WriteLine<SystrayAppContext>("SetHueSaturationColorGamut. Gamut expansion level: " + gamutExpansionLevel.ToString());
+            SetHueSaturation(displayUID, hue, saturation);
+        }
+
+        /// <summary>
         /// Gets YCbCr Value
         /// </summary>
         /// <param name="displayUID"></param>

@@ -2,7 +2,7 @@ using MIVOVEX.ML.BackgroundSysTray.ServiceModel;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge.Display;
 using Newtonsoft.Json;
-using PellaRel.ZALSAREL.CoreLibrary.Registry;
+using PellaRel.ZALSAREL.Proxies;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

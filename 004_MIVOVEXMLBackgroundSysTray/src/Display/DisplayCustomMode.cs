@@ -11,7 +11,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
     /// Async wrappers that add or remove custom resolutions on one display, identified by its
     /// display UID, through the core custom-mode library.
     /// </summary>
-    public static class DisplayCustomMode
+    public static partial class DisplayCustomMode
     {
         /// <summary>
         /// Width and height are ushort, so each dimension is limited to 0 through 65535 before it

@@ -1,6 +1,5 @@
 using MIVOVEX.ML.BackgroundSysTray;
 using PellaRel.ZALSAREL.CoreLibrary.Driver;
-using PellaRel.ZALSAREL.CoreLibrary.Driver.DriverInterface;
 using IXROREL.CommonLibrary.Logging;
 using Microsoft.Win32;
 using System;

@@ -10,7 +10,6 @@
  * scaling only for adapters whose intelAdapter flag is set. Failures are logged and reported as
  * DispModeError or NTStatus values.
  */
-using MIVOVEX.ML.BackgroundSysTray.Logging;
 using MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge.Display;

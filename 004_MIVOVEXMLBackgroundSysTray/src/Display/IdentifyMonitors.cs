@@ -121,7 +121,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                                 if (!isDesktopMode)
                                 {
                                     newRec.X = displayAdapter.xPos;
-                                    newRec.Y = displayAdapter.xPos;
+                                    newRec.Y = displayAdapter.yPos;
                                     newRec.Width = displayAdapter.CurrentMode.Width;
                                     newRec.Height = displayAdapter.CurrentMode.Height;
                                 }

@@ -4,6 +4,7 @@ using IXROREL.CommonLibrary.Model.Bridge.Game;
 using IXROREL.CommonLibrary.Model.Game;
 using Newtonsoft.Json;
 using PellaRel.ZALSAREL.CoreLibrary.Game;
+using PellaRel.ZALSAREL.Proxies;
 using System;
 using System.Threading.Tasks;
 

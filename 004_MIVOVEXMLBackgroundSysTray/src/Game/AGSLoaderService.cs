@@ -1,5 +1,4 @@
 using MIVOVEX.ML.AGSLoader.Service;
-using MIVOVEX.ML.AGSLoader.ServiceModel.Worker;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.Game;

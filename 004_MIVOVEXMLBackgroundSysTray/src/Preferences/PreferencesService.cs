@@ -7,7 +7,6 @@ using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.ControlCenter;
 using Newtonsoft.Json;
 using PellaRel.ZALSAREL.CoreLibrary.Driver;
-using PellaRel.ZALSAREL.CoreLibrary.Driver.DriverInterface;
 
 namespace MIVOVEX.ML.BackgroundSysTray.Preferences
 {
@@ -44,8 +43,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Preferences
                     LockDisplayResultPayload lockDisplayGetResultPayload = new LockDisplayResultPayload();
                     try
                     {
-                        EscapeCall driverInterface = new EscapeCall();
-                        IEscapeInterface getEscapeInterface = driverInterface.GetEscapeInterface();
+                        IEscapeInterface getEscapeInterface = EscapeCall.GetEscapeInterface();
                         string getLockDisplayConfigData = getEscapeInterface.GetLockDisplayConfigData();
                         if (getLockDisplayConfigData != null)
                         {
@@ -82,8 +80,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Preferences
                         // The lock-display input is serialized to JSON before the driver call, so
                         // a serialization error is also logged by the catch below.
                         string data = JsonConvert.SerializeObject(inputPayload.LockDisplayInputPayloadValue);
-                        EscapeCall driverInterface = new EscapeCall();
-                        IEscapeInterface getEscapeInterface = driverInterface.GetEscapeInterface();
+                        IEscapeInterface getEscapeInterface = EscapeCall.GetEscapeInterface();
                         string setLockDisplayConfigData = getEscapeInterface.SetLockDisplayConfigData(data);
                         if (setLockDisplayConfigData != null)
                         {

@@ -1,13 +1,12 @@
 using MIVOVEX.ML.BackgroundSysTray.Display;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge.Display;
-using IXROREL.CommonLibrary.Model.Bridge.Display.DisplayEDIDPayload;
+using static IXROREL.CommonLibrary.Model.Bridge.Display.DisplayEDIDPayload;
 using IXROREL.CommonLibrary.Model.Display;
 using IXROREL.CommonLibrary.Model.Settings.Display;
 using Newtonsoft.Json;
 using PellaRel.ZALSAREL.CoreLibrary.Display;
 using PellaRel.ZALSAREL.CoreLibrary.Display.Color;
-using PellaRel.ZALSAREL.CoreLibrary.Display.Manager;
 using PellaRel.ZALSAREL.CoreLibrary.Util;
 using System;
 using System.Threading.Tasks;
@@ -47,8 +46,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
             try
             {
                 json = JsonConvert.SerializeObject(payload);
-                jsonResult = DisplayManager.Instance.ApplyNewPositions(json);
-                result = JsonConvert.DeserializeObject<DisplayResultPayload>(jsonResult);
+                result = DisplayManager.ApplyNewPositions(payload.NewPositions);
             }
             catch (Exception msg)
             {
@@ -113,7 +111,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                         try
                         {
                             LoggingServices.Instance.WriteLine<DisplayHandler>("SetDisplayModeResolution. Setting Resolution: Device: " + payload.DeviceId + " " + payload.Width.ToString() + "X" + payload.Height.ToString() + " Refresh rate: " + payload.RefreshRate.ToString(), LogLevel.Debug);
-                            result.Result = (int)DisplayManager.Instance.SetMode(payload.DeviceId,
+                            result.Result = (int)DisplayManager.SetMode(payload.DeviceId,
                                                                                     payload.Width,
                                                                                     payload.Height);
                             // Zero is treated as the success code here. A non-zero driver status
@@ -141,7 +139,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                             foreach (var item in payload.DeviceIds)
                             {
                                 LoggingServices.Instance.WriteLine<DisplayHandler>("SetDisplayModeRefreshRate. Setting refresh rate: Device: " + item + " Refresh rate: " + payload.RefreshRate.ToString(), LogLevel.Debug);
-                                result.Result = (int)DisplayManager.Instance.SetRefreshRate(item, payload.RefreshRate, payload.Interlaced);
+                                result.Result = (int)DisplayManager.SetRefreshRate(item, payload.RefreshRate, payload.Interlaced);
                                 result.Success = result.Result == 0 && result.Success;
                             }
 
@@ -162,8 +160,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                             // The bool from the driver is mapped to the Ok/Fail codes. The Success
                             // test below compares with zero, so it is true only when Result.Ok is
                             // 0.
-                            result.Result = DisplayManager.Instance.SetDisplayOrientation(payload.DeviceId,
-                                                                              (int)payload.Orientation) ? (int)Result.Ok : (int)Result.Fail;
+                            result.Result = DisplayManager.SetDisplayOrientation(payload.DeviceId,
+                                                                              (DCRotation)payload.Orientation) == DispModeError.Success ? (int)Result.Ok : (int)Result.Fail;
                             result.Success = result.Result == 0;
                             LoggingServices.Instance.WriteLine<DisplayHandler>("Orientation. done.", LogLevel.Debug);
                         }
@@ -184,7 +182,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                             DisplaySetScalingPayload payload = iMode as DisplaySetScalingPayload;
 
                             LoggingServices.Instance.WriteLine<DisplayHandler>("Scaling. Device: " + payload.DeviceId + " Scale: " + payload.Scale.ToString(), LogLevel.Debug);
-                            result.Result = (int)DisplayManager.Instance.SetScaling(payload.DeviceId, (int)payload.Scale);
+                            result.Result = (int)DisplayManager.SetScaling(payload.DeviceId, (DCScaling)payload.Scale);
                             result.Success = result.Result == 0;
                             LoggingServices.Instance.WriteLine<DisplayHandler>("Scaling. done.", LogLevel.Debug);
                             mousePointerManager.RestoreCursorPosition();  // MouseCursorFix
@@ -314,7 +312,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                             DisplaySetAdaptiveSyncPayload payload = iMode as DisplaySetAdaptiveSyncPayload;
                             // The adaptive sync Values are passed through unchanged. Success
                             // follows the zero-means-success rule used above.
-                            result.Result = (int)DisplayManager.Instance.SetAdaptiveSync(payload.DeviceId, payload.Values);
+                            result.Result = (int)DisplayManager.SetAdaptiveSync(payload.DeviceId, payload.Values);
                             result.Success = result.Result == 0;
                         }
                         catch (Exception msgex)
@@ -328,7 +326,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                         try
                         {
                             DisplaySetAdaptiveSyncPayload payload = iMode as DisplaySetAdaptiveSyncPayload;
-                            result.Result = (int)DisplayManager.Instance.SetAdaptiveSyncHighFPS(payload.DeviceId, payload.Values);
+                            result.Result = (int)DisplayManager.SetAdaptiveSyncHighFPS(payload.DeviceId, payload.Values);
                             result.Success = result.Result == 0;
                         }
                         catch (Exception msgex)
@@ -342,7 +340,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                         try
                         {
                             DisplaySetAdaptiveSyncPayload payload = iMode as DisplaySetAdaptiveSyncPayload;
-                            result.Result = (int)DisplayManager.Instance.SetAdaptiveSyncLowFPS(payload.DeviceId, payload.Values);
+                            result.Result = (int)DisplayManager.SetAdaptiveSyncLowFPS(payload.DeviceId, payload.Values);
                             result.Success = result.Result == 0;
                         }
                         catch (Exception msgex)
@@ -358,7 +356,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                             DisplaySetDisplayProcessingPayload payload = iMode as DisplaySetDisplayProcessingPayload;
                             // Enable true maps to the force-back processing setting, and false
                             // maps to the normal setting. No third state is sent.
-                            result.Result = (int)DisplayManager.Instance.SetDisplayProcessing(payload.DeviceId, payload.Enable ? (int)DisplayProcessingSetting.FORCE_BACK_DISPLAY_PROCESSING_USAGE : (int)DisplayProcessingSetting.NORMAL_DISPLAY_PROCESSING_USAGE);
+                            result.Result = (int)DisplayManager.SetDisplayProcessing(payload.DeviceId, payload.Enable ? ITContent.Enable : ITContent.Disable);
                             result.Success = result.Result == 0;
                         }
                         catch (Exception msgex)
@@ -374,7 +372,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                             DisplaySetQuantizationRangePayload payload = iMode as DisplaySetQuantizationRangePayload;
                             // The range enum is passed to the driver as its integer value, so enum
                             // numbering must match what the driver expects.
-                            result.Result = (int)DisplayManager.Instance.SetQuantizationRange(payload.DeviceId, (int)payload.Range);
+                            result.Result = (int)DisplayManager.SetQuantizationRange(payload.DeviceId, (QRange)payload.Range);
                             result.Success = result.Result == 0;
                         }
                         catch (Exception msgex)
@@ -390,7 +388,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                             DisplaySetAspectRatioPayload payload = iMode as DisplaySetAspectRatioPayload;
                             // The aspect ratio enum is cast to int for the driver, so its
                             // numbering must match the driver's values.
-                            result.Result = (int)DisplayManager.Instance.SetAspectRatio(payload.DeviceId, (int)payload.Value);
+                            result.Result = (int)DisplayManager.SetAspectRatio(payload.DeviceId, (AspectRatioFlags)payload.Value);
                             result.Success = result.Result == 0;
                         }
                         catch (Exception msgex)
@@ -482,7 +480,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
 
             // Both triplets are sent as one JSON object, so DisplayColor receives brightness and
             // contrast in a single call for this device.
-            DisplayColor.SetBrightnessContrast(deviceName, JsonConvert.SerializeObject(display));
+            DisplayColor.SetBrightnessContrast(deviceName, display.Brightness, display.Contrast);
 
             await Task.CompletedTask;
         }

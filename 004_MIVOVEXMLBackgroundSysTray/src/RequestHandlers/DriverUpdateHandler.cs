@@ -2,6 +2,7 @@ using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge;
 using Newtonsoft.Json;
 using PellaRel.ZALSAREL.CoreLibrary.DSA;
+using PellaRel.ZALSAREL.Proxies;
 using MIVOVEX.DataAccessLibrary.Model;
 using MIVOVEX.ML.BackgroundSysTray.ServiceModel;
 using System;

@@ -1,15 +1,13 @@
 using System;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge;
-using IXROREL.CommonLibrary.Utilities;
 
 namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
 {
 	public class LaunchProcessHandler
 	{
 		/// <summary>
-		/// Status is true only for a non-null path; the normalized path is neither returned nor
-		/// started.
+		/// Status is true only when the process at the normalized path was started.
 		/// </summary>
 		public LaunchPayload Launch(string strExePath)
 		{
@@ -25,7 +23,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
 				// Doubled backslashes, as they appear in escaped JSON strings, are collapsed to
 				// single ones.
 				strExePath = strExePath.Replace(@"\\", @"\");
-				isSuccess = true;
+				isSuccess = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(strExePath) { UseShellExecute = false }) != null;
 			}
 			catch (Exception ex)
 			{

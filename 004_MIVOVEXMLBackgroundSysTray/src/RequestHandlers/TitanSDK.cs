@@ -88,13 +88,13 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
             if (IntPtr.Zero == _hModule)
             {
                 retValue = (int)TitanReturnStatus.ErrorLoadLibrary;
-                sdkPayload = Exit(retValue, sdkPayload);
+                return Exit(retValue, sdkPayload);
             }
             pFunction = PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods.GetProcAddress(_hModule, "StartStreaming");
             if (System.IntPtr.Zero == pFunction)
             {
                 retValue = (int)TitanReturnStatus.ErrorExportFunction;
-                sdkPayload = Exit(retValue, sdkPayload);
+                return Exit(retValue, sdkPayload);
             }
             try
             {
@@ -154,7 +154,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                 if (sharedParams.EnableAudio == 1)
                 {
                     sharedParams.StrAudioDeviceName = string.Empty;
-                    sharedParams.AudioBitrate = (uint)(payload.AudioBitrate != 0 ? payload.AudioBitrate * 1000 : 128);
+                    sharedParams.AudioBitrate = (uint)(payload.AudioBitrate != 0 ? payload.AudioBitrate * 1000 : 128000);
                 }
                 sharedParams.PresetId = 0;
 

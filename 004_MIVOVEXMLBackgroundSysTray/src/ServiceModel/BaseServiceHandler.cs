@@ -1,5 +1,4 @@
-using MIVOVEX.ML.BackgroundSysTray.ServiceModel.PlatformInfo;
-using MIVOVEX.ML.BackgroundSysTray.ServiceModel.SvcPipe;
+using PellaRel.ZALSAREL.Proxies;
 
 using IXROREL.CommonLibrary.Logging;
 
@@ -20,15 +19,15 @@ namespace MIVOVEX.ML.BackgroundSysTray.ServiceModel
         {
             try
             {
+				ApplicationDataContainer localSettings = ApplicationData.Current.LocalSettings;
+				// Set to "False" before the client is built and pinged, so a client that cannot be
+				// built or a failed or timed-out ping leaves the service marked unavailable rather
+				// than keeping an old "True".
+				localSettings.Values["IGCCServiceAvailable"] = "False";
                 IGCCClient igccServiceClient = new IGCCClient();
 
                 try
                 {
-					ApplicationDataContainer localSettings = ApplicationData.Current.LocalSettings;
-					// Set to "False" before the ping so a failed or timed-out ping leaves the
-					// service marked unavailable rather than keeping an old "True".
-					localSettings.Values["IGCCServiceAvailable"] = "False";
-
 					LoggingServices.Instance.WriteLine<BaseServiceHandler>($"ServiceAvailability. Checking is Svc available");
                     // Only success matters; the returned value is not checked.
                     int checkSvcAvailability = await igccServiceClient.PingIntAsync(1);

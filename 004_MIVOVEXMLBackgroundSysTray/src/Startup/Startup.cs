@@ -7,13 +7,13 @@ using System.Threading.Tasks;
 
 using MIVOVEX.DataAccessLibrary.Model;
 using MIVOVEX.ML.BackgroundSysTray.ServiceModel;
-using IGCC.PellaRel.CoreLibrary.Customization;
+using MIVOVEX.ML.BackgroundSysTray.Customization;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.Enums;
 using Newtonsoft.Json;
 using PellaRel.ZALSAREL.CoreLibrary.Power;
-using PellaRel.ZALSAREL.CoreLibrary.Registry;
+using PellaRel.ZALSAREL.Proxies;
 using PellaRel.ZALSAREL.CoreLibrary.SystemInformation.Svc.Model;
 using PellaRel.ZALSAREL.CoreLibrary.Video;
 
@@ -193,7 +193,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Startup
         {
 			try
 			{
-				new PellaRel.ZALSAREL.CoreLibrary.Video.VideoInterface().SplitScreenPreview(false);
+				new VideoInterface().SplitScreenPreview(false);
 			}
 			catch (Exception ex)
 			{

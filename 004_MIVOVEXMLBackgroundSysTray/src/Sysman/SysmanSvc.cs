@@ -1,6 +1,7 @@
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge;
 using Newtonsoft.Json;
+using PellaRel.ZALSAREL.Proxies;
 using System;
 
 namespace MIVOVEX.ML.BackgroundSysTray.Sysman

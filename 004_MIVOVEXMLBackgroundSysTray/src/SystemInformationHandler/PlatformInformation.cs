@@ -1,9 +1,7 @@
 using Newtonsoft.Json;
 using PellaRel.ZALSAREL.CoreLibrary.Display.Manager;
-using PellaRel.ZALSAREL.CoreLibrary.Driver.DriverInterface;
 using PellaRel.ZALSAREL.CoreLibrary.Driver.Native;
-using PellaRel.ZALSAREL.CoreLibrary.Model.Backend;
-using PellaRel.ZALSAREL.CoreLibrary.Registry;
+using GraphicsAdapterInfoPayload = PellaRel.ZALSAREL.CoreLibrary.Driver.Native.GraphicsAdapterInfoPayload;
 using PellaRel.ZALSAREL.CoreLibrary.SystemInformation;
 using System.Globalization;
 using IXROREL.CommonLibrary.Constants;

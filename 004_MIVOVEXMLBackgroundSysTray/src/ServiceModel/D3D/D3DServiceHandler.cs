@@ -1,7 +1,7 @@
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge;
 using Newtonsoft.Json;
-using PellaRel.ZALSAREL.CoreLibrary.D3D;
+using PellaRel.ZALSAREL.Proxies;
 using System;
 using System.Threading.Tasks;
 
@@ -59,8 +59,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.ServiceModel.D3D
 
                 if (!bSvcCall)
                 {
-                    var returnPayloadStr = await new D3DDriverInterface().SetD3DDriverProfile(JsonConvert.SerializeObject(profileTable));
-                    return JsonConvert.DeserializeObject<D3DDriverPayload>(returnPayloadStr);
+                    return new D3DDriverInterface().SetD3DDriverProfile(profileTable);
                 }
 
                 #endregion Track 2
@@ -118,8 +117,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.ServiceModel.D3D
 
                 if (!bSvcCall)
                 {
-                    var returnPayloadStr = await new D3DDriverInterface().DeleteD3DDriverProfile(profileTable);
-                    return JsonConvert.DeserializeObject<D3DDeleteDriverPayload>(returnPayloadStr);
+                    return new D3DDriverInterface().DeleteD3DDriverProfile(profileTable);
                 }
 
                 #endregion Track 2

@@ -11,6 +11,35 @@ namespace IXROREL.CommonLibrary.Model.Bridge.Display
     public class DisplayPayload
     {
         public string DeviceId { get; set; }
+        public string DisplayName { get; set; }
+        public string OSDeviceName { get; set; }
+        public DCVideoOutputTechnology ConnectorType { get; set; }
+        public bool IntelAdapter { get; set; }
+        public bool Active { get; set; }
+        public bool Primary { get; set; }
+        public int XPos { get; set; }
+        public int YPos { get; set; }
+        public string OperationMode { get; set; }
+        public DisplayModePayload CurrentMode { get; set; }
+        public DisplayModePayload OptimalMode { get; set; }
+        public List<DisplayModePayload> Modes { get; set; }
+    }
+
+    /// <summary>
+    /// One display mode; Scaling and Orientation hold the display configuration values, and
+    /// SupportedScaling the scaling choices of the mode as flags.
+    /// </summary>
+    [Serializable]
+    public class DisplayModePayload
+    {
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public int RefreshRate { get; set; }
+        public bool Interlaced { get; set; }
+        public bool IsCustom { get; set; }
+        public int Scaling { get; set; }
+        public int Orientation { get; set; }
+        public int SupportedScaling { get; set; }
     }
 
     [Serializable]

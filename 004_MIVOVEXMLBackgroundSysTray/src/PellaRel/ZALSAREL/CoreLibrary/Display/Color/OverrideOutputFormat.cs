@@ -1,11 +1,12 @@
 using System;
-using PellaRel.ZALSAREL.CoreLibrary.Logging;
+using IXROREL.CommonLibrary.Logging;
+using IXROREL.CommonLibrary.Model.Bridge.Display;
 
 using PellaRel.ZALSAREL.CoreLibrary.Driver;
-using PellaRel.ZALSAREL.CoreLibrary.Driver.DriverInterface;
+using EscapeCall = MIVOVEX.ML.BackgroundSysTray.EscapeCall;
 using PellaRel.ZALSAREL.CoreLibrary.Driver.Native;
 using PellaRel.ZALSAREL.CoreLibrary.Display.Model;
-using PellaRel.ZALSAREL.CoreLibrary.Display.Manager;
+using DisplayManager = MIVOVEX.ML.BackgroundSysTray.Display.DisplayManager;
 
 namespace PellaRel.ZALSAREL.CoreLibrary.Display.Color
 {
@@ -82,7 +83,7 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Display.Color
         private static NativeMethods.NTStatus SetSupportedEncoderAndBPC(string displayUID, OverrideOutputFormatPayload colorValuePayload)
         {
             NativeMethods.NTStatus ntStatus = NativeMethods.NTStatus.InvalidParameters;
-            int displayIndex = DisplayManager.Instance.IsDisplayIDValid(displayUID);
+            int displayIndex = DisplayManager.IsDisplayIDValid(displayUID);
             if (displayIndex != -1)
             {
                 IEscapeInterface EscapeInterface = new EscapeCall().GetEscapeInterface(displayIndex);
@@ -103,12 +104,12 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Display.Color
                     ntStatus = EscapeInterface.SetOverrideOutputFormat(Convert.ToUInt32(displayIndex), colorValuePayload);
                     // For a built-in panel the mode is reapplied after the write, even when the
                     // set call did not succeed.
-                    var internalDisplayIDs = DisplayManager.Instance.GetInternalDisplayIDs();
+                    var internalDisplayIDs = DisplayManager.GetInternalDisplayIDs();
                     foreach (int internalDisplayID in internalDisplayIDs)
                     {
                         if (internalDisplayID == displayIndex)
                         {
-                            DisplayManager.Instance.SetDummyDriverMode();
+                            DisplayManager.SetDummyDriverMode();
                         }
                     }
                 }

@@ -1,0 +1,60 @@
+using IXROREL.CommonLibrary.Model.Bridge.Display;
+using IXROREL.CommonLibrary.Model.Display;
+using MIVOVEX.ML.BackgroundSysTray;
+using MIVOVEX.ML.BackgroundSysTray.Display;
+using Newtonsoft.Json;
+using System.Threading.Tasks;
+using CustomModeType = MIVOVEX.ML.BackgroundSysTray.Display.CustomModeType;
+
+namespace PellaRel.ZALSAREL.CoreLibrary.Display.CustomMode
+{
+    /// <summary>
+    /// Adds and removes driver custom resolutions through the escape interface; requests and
+    /// answers are JSON (Display*CustomPayload in, DisplayResultPayload out).
+    /// </summary>
+    public static class DisplayCustomMode
+    {
+        public static Task<string> RemoveCustomResolutionAsync(string displayUID, ushort width, ushort height)
+        {
+            return Task.Run(() =>
+            {
+                int displayID = DisplayManager.IsDisplayIDValid(displayUID);
+                return Answer(displayID == DisplayManager.InvalidDisplayID ? DispModeError.BadParam :
+                    EscapeCall.GetEscapeInterface().RemoveDriverCustomResolution(displayID, width, height));
+            });
+        }
+
+        public static Task<string> AddBasicCustomResolutionAsync(string json)
+        {
+            var payload = JsonConvert.DeserializeObject<DisplayBasicCustomPayload>(json);
+            return Add(payload.DisplayUID, new EscapeCustomMode { modeType = CustomModeType.Gen9_BasicCustomMode, gen9BasicMode = payload.BasicModeParams });
+        }
+
+        public static Task<string> AddDetailCustomResolutionAsync(string json)
+        {
+            var payload = JsonConvert.DeserializeObject<DisplayAdvancedCustomPayload>(json);
+            return Add(payload.DisplayUID, new EscapeCustomMode { modeType = CustomModeType.Gen9_AdvanceCustomMode, gen9AdvancedMode = payload.AdvancedModeParams });
+        }
+
+        public static Task<string> AddStandardCustomResolutionAsync(string json)
+        {
+            var payload = JsonConvert.DeserializeObject<DisplayStandardCustomPayload>(json);
+            return Add(payload.DisplayUID, new EscapeCustomMode { modeType = CustomModeType.Gen11_StandardCustomMode, gen11StandardMode = payload.StandardModeParams });
+        }
+
+        private static Task<string> Add(string displayUID, EscapeCustomMode mode)
+        {
+            return Task.Run(() =>
+            {
+                mode.displayID = DisplayManager.IsDisplayIDValid(displayUID);
+                return Answer(mode.displayID == DisplayManager.InvalidDisplayID ? DispModeError.BadParam :
+                    EscapeCall.GetEscapeInterface().AddCustomResolution(mode));
+            });
+        }
+
+        private static string Answer(DispModeError error)
+        {
+            return JsonConvert.SerializeObject(new DisplayResultPayload { Result = (int)error, Success = error == 0 });
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using IXROREL.CommonLibrary.Logging;
+using IXROREL.CommonLibrary.Model.Bridge.Display;
+using MIVOVEX.ML.BackgroundSysTray.Display;
+using MIVOVEX.ML.BackgroundSysTray.Display.EDID;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace PellaRel.ZALSAREL.CoreLibrary.Display
+{
+    /// <summary>
+    /// JSON answers of the display information requests, built from the tray's DisplayManager and
+    /// DisplayEDID.
+    /// </summary>
+    public class DisplayHandlerCore
+    {
+        private static readonly object EdidLock = new object();
+
+        /// <summary>
+        /// Enumerates the displays again and lists each one with its current, preferred and
+        /// supported modes (DisplayPayloadCollection).
+        /// </summary>
+        public Task<string> GetDisplayinfo(bool overwrite)
+        {
+            return Task.Run(() =>
+            {
+                DisplayManager.EnumDisplayDevicesAsync(overwrite);
+                var collection = new DisplayPayloadCollection { DisplayPayloads = new List<DisplayPayload>() };
+                foreach (DisplayAdapter adapter in DisplayManager.DisplayAdaptersList)
+                {
+                    collection.DisplayPayloads.Add(new DisplayPayload
+                    {
+                        DeviceId = adapter.displayUID.ToString(),
+                        DisplayName = adapter.moitorName,
+                        OSDeviceName = adapter.OSDeviceName,
+                        ConnectorType = adapter.monitorType,
+                        IntelAdapter = adapter.intelAdapter,
+                        Active = adapter.Active,
+                        Primary = adapter.Primary,
+                        XPos = adapter.xPos,
+                        YPos = adapter.yPos,
+                        OperationMode = adapter.OpMode.ToString(),
+                        CurrentMode = ToPayload(adapter.CurrentMode),
+                        OptimalMode = ToPayload(adapter.OptimalMode),
+                        Modes = (adapter.ModeTable ?? new List<DisplayMode>()).Select(ToPayload).ToList()
+                    });
+                }
+                return JsonConvert.SerializeObject(collection);
+            });
+        }
+
+        /// <summary>
+        /// EDID-derived information (DisplayEDIDPayloadCollection) of every enumerated display; the
+        /// displays are enumerated first when asked to or when none is known yet.
+        /// </summary>
+        public Task<string> GetDisplayInformation(string json)
+        {
+            return Task.Run(() =>
+            {
+                var request = JsonConvert.DeserializeObject<DisplayEDIDPayload.DisplayEDIDRequestPayload>(json);
+                if (request.ForceEnumeration || DisplayManager.DisplayAdaptersList.Count == 0)
+                {
+                    DisplayManager.EnumDisplayDevicesAsync(false);
+                }
+                var collection = new DisplayEDIDPayload.DisplayEDIDPayloadCollection { DisplayEDIDPayloads = new List<DisplayEDIDPayload.GeneralInformation>() };
+                // DisplayEDID keeps its decoding state in static fields: one display at a time.
+                lock (EdidLock)
+                {
+                    foreach (DisplayAdapter adapter in DisplayManager.DisplayAdaptersList)
+                    {
+                        collection.DisplayEDIDPayloads.Add(DisplayEDID.GetDisplayInformation(adapter.displayUID));
+                    }
+                }
+                LoggingServices.Instance.WriteLine<DisplayHandlerCore>("GetDisplayInformation. Displays: " + collection.DisplayEDIDPayloads.Count, LogLevel.Debug);
+                return JsonConvert.SerializeObject(collection);
+            });
+        }
+
+        private static DisplayModePayload ToPayload(DisplayMode mode)
+        {
+            return new DisplayModePayload
+            {
+                Width = mode.Width,
+                Height = mode.Height,
+                RefreshRate = mode.RefreshRate,
+                Interlaced = mode.Interlaced,
+                IsCustom = mode.IsCustom,
+                Scaling = (int)mode.Scaling,
+                Orientation = (int)mode.Orientation,
+                SupportedScaling = (int)mode.SupportedScaling
+            };
+        }
+    }
+}
