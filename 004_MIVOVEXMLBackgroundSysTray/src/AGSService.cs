@@ -291,7 +291,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 PlatformInfo info = platInfo.GetPlatformInfo(null);
                 string platID = platInfo.GetPlatformID();
                 LoggingServices.Instance.WriteLine<AGSService>($"GetGameArguments. Platform ID: {platID}");
-                string strDisplayRes = PellaRel.ZALSAREL.CoreLibrary.Display.Manager.DisplayManager.Instance.GetCurrentMode();
+                string strDisplayRes = Display.DisplayManager.GetCurrentMode();
                 LoggingServices.Instance.WriteLine<AGSService>($"GetGameArguments. Display: {strDisplayRes}");
                 string strGPUID = info.GraphicsInfo.First().Value.GfxDeviceID != null ? info.GraphicsInfo.First().Value.GfxDeviceID.ToString(CultureInfo.InvariantCulture) : string.Empty;
                 LoggingServices.Instance.WriteLine<AGSService>($"GetGameArguments. GPU ID: {strGPUID}");

@@ -119,6 +119,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
         IGFX_ALDERLAKE_S,
         IGFX_ALDERLAKE_UH,
         IGFX_DG1 = 1210,
+        IGFX_XE_HP = 1260,
         IGFX_TIGERLAKE_HP = 1250,
         IGFX_DG2 = 1270,
         /// <summary>

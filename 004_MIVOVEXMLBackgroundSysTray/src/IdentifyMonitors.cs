@@ -69,6 +69,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 bgForm.Height = size.Height;
                 // The form is placed at the screen's top-left corner in virtual-desktop
                 // coordinates, so each label lands on its own monitor.
+                bgForm.StartPosition = FormStartPosition.Manual;
                 bgForm.Left = rect.X;
                 bgForm.Top = rect.Y;
                 bgForm.BringToFront();
@@ -207,9 +208,12 @@ namespace MIVOVEX.ML.BackgroundSysTray
                     form.TopMost = true;
                 }
 
-                // The labels stay on screen for three seconds. This thread pumps no messages in
-                // the meantime.
-                Thread.Sleep(3000);
+                // The labels stay on screen for three seconds. This thread has no message loop,
+                // so its messages are pumped here to let the forms paint.
+                for (DateTime end = DateTime.Now.AddSeconds(3); DateTime.Now < end; Thread.Sleep(50))
+                {
+                    Application.DoEvents();
+                }
             }
             catch(Exception ex)
             {

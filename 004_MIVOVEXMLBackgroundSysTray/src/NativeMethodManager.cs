@@ -7,7 +7,6 @@ namespace MIVOVEX.ML.BackgroundSysTray
     using global::IXROREL.CommonLibrary.Logging;
     using global::IXROREL.CommonLibrary.Model.Bridge.Display;
     using global::IXROREL.CommonLibrary.Model.Display;
-    using PellaRel.ZALSAREL.CoreLibrary.Driver.DriverInterface;
     using PellaRel.ZALSAREL.CoreLibrary.Display;
     using PellaRel.ZALSAREL.CoreLibrary.SystemInformation;
 

@@ -194,25 +194,29 @@ namespace MIVOVEX.ML.BackgroundSysTray
 					if (!SimulatedMachine.IsAdapter(path.targetInfo.adapterId.LowPart, path.targetInfo.adapterId.HighPart) ||
 						!next.TryGetValue((Int32)(path.targetInfo.id & 0xFFFFFF), out m) || !seen.Add(m.Uid))
 						return WinError.InvalidParameter;
+					bool packed = flags.HasFlag(SdcFlags.VirtualModeAware) && path.flags.HasFlag(DCPathInfoFlags.DCPathSupportVirtualMode);
+					UInt32 sourceIndex = packed ? (path.sourceInfo.sourceModeIdx == 0xFFFF ? InvalidIndex : path.sourceInfo.sourceModeIdx) : path.sourceInfo.modeInfoIdx;
+					UInt32 targetIndex = packed ? (path.targetInfo.targetModeIdx == 0xFFFF ? InvalidIndex : path.targetInfo.targetModeIdx) : path.targetInfo.modeInfoIdx;
+					// A mode index is either unset or names a mode of the matching kind.
+					if ((sourceIndex != InvalidIndex && (sourceIndex >= modeCount || modeInfoArray[sourceIndex].infoType != DCModeInfoType.Source)) ||
+						(targetIndex != InvalidIndex && (targetIndex >= modeCount || modeInfoArray[targetIndex].infoType != DCModeInfoType.Target)))
+						return WinError.InvalidParameter;
 					if (!path.flags.HasFlag(DCPathInfoFlags.DCPathActive))
 					{
 						m.Active = false;
 						continue;
 					}
-					bool packed = flags.HasFlag(SdcFlags.VirtualModeAware) && path.flags.HasFlag(DCPathInfoFlags.DCPathSupportVirtualMode);
-					UInt32 sourceIndex = packed ? (path.sourceInfo.sourceModeIdx == 0xFFFF ? InvalidIndex : path.sourceInfo.sourceModeIdx) : path.sourceInfo.modeInfoIdx;
-					UInt32 targetIndex = packed ? (path.targetInfo.targetModeIdx == 0xFFFF ? InvalidIndex : path.targetInfo.targetModeIdx) : path.targetInfo.modeInfoIdx;
 					// Sources given as "invalid" are joined by clone group.
 					Int64 sourceKey = path.sourceInfo.id == InvalidIndex && packed ? 0x100000000L + path.sourceInfo.cloneGroupId : path.sourceInfo.id;
 					DCSourceMode? sourceMode = null;
-					if (sourceIndex < modeCount && modeInfoArray[sourceIndex].infoType == DCModeInfoType.Source)
+					if (sourceIndex != InvalidIndex)
 						sourceMode = modeInfoArray[sourceIndex].sourceMode;
 					DCSourceMode? known;
 					if (!sources.TryGetValue(sourceKey, out known) || !known.HasValue)
 						sources[sourceKey] = sourceMode;
 					UInt32 refreshRate = path.targetInfo.refreshRate.GetHz();
 					bool interlaced = path.targetInfo.scanLineOrdering == DCScanLineOrdering.Interlaced;
-					if (targetIndex < modeCount && modeInfoArray[targetIndex].infoType == DCModeInfoType.Target)
+					if (targetIndex != InvalidIndex)
 					{
 						DCVideoSignalInfo signal = modeInfoArray[targetIndex].targetMode.targetVideoSignalInfo;
 						refreshRate = signal.vSyncFreq.GetHz();
@@ -230,9 +234,18 @@ namespace MIVOVEX.ML.BackgroundSysTray
 				foreach (SimMonitor m in next.Values.Where(x => !seen.Contains(x.Uid)))
 					m.Active = false;
 				Int32 rightEdge = members.Where(x => x.Item1.Active).Select(x => x.Item1.X + x.Item1.DesktopWidth).DefaultIfEmpty(0).Max();
-				Int32 sourceId = 0;
-				var sourceIds = new Dictionary<Int64, Int32>();
-				foreach (var member in members)
+				// Given source ids are kept; a clone group takes the source of its first member (the
+				// primary comes first, and a group without a source mode takes its desktop).
+				var ordered = members.OrderBy(x => x.Item1.Primary ? 0 : 1).ToList();
+				var sourceIds = members.Where(x => x.Item2 < 0x100000000L).Select(x => x.Item2).Distinct().ToDictionary(x => x, x => (Int32)x);
+				foreach (var member in ordered.Where(x => !sourceIds.ContainsKey(x.Item2)))
+				{
+					Int32 id = member.Item1.Source;
+					while (sourceIds.ContainsValue(id))
+						id = Enumerable.Range(0, 16).First(x => !sourceIds.ContainsValue(x));
+					sourceIds[member.Item2] = id;
+				}
+				foreach (var member in ordered)
 				{
 					SimMonitor m = member.Item1;
 					DCSourceMode? sourceMode = sources[member.Item2];
@@ -249,6 +262,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 					{
 						width = m.Current.Width;
 						height = m.Current.Height;
+						sources[member.Item2] = new DCSourceMode { width = m.DesktopWidth, height = m.DesktopHeight, position = new DCPoint { x = m.X, y = m.Y } };
 					}
 					else
 					{
@@ -275,16 +289,13 @@ namespace MIVOVEX.ML.BackgroundSysTray
 						return WinError.InvalidParameter;
 					m.Current = mode.Copy();
 					m.Active = true;
-					if (!sourceIds.ContainsKey(member.Item2))
-						sourceIds[member.Item2] = sourceId++;
 					m.Source = sourceIds[member.Item2];
 				}
 				var activeMonitors = next.Values.Where(x => x.Active).ToList();
 				SimMonitor primary = activeMonitors.FirstOrDefault(x => x.X == 0 && x.Y == 0);
 				if (primary == null)
 				{
-					if (!allowChanges)
-						return WinError.InvalidParameter;
+					// As the OS does, the desktop is moved so that a source sits at the origin.
 					primary = activeMonitors.FirstOrDefault(x => SimulatedMachine.Monitors.Any(o => o.Uid == x.Uid && o.Primary)) ?? activeMonitors[0];
 					Int32 dx = primary.X, dy = primary.Y;
 					activeMonitors.ForEach(x => { x.X -= dx; x.Y -= dy; });

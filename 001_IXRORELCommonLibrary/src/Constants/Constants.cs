@@ -5,7 +5,7 @@ namespace IXROREL.CommonLibrary.Constants
 	/// Shared constants. Values are compiled into callers, so a change needs the dependent
 	/// assemblies rebuilt.
 	/// </summary>
-	public static class Constants
+	public static partial class Constants
 	{
 		/// <summary>
 		/// Registry value type codes, held as plain ints.

@@ -73,7 +73,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                         yield return Tuple.Create((int)mode.gen9BasicMode.usXRes, (int)mode.gen9BasicMode.usYRes, (int)mode.gen9BasicMode.ucRRValue);
                         break;
                     case CustomModeType.Gen9_AdvanceCustomMode:
-                        yield return Tuple.Create((int)mode.gen9AdvancedMode.usHActive, (int)mode.gen9AdvancedMode.usVActive, (int)mode.gen9AdvancedMode.usVScanRate);
+                        yield return Tuple.Create((int)mode.gen9AdvancedMode.usHActive, (int)mode.gen9AdvancedMode.usVActive, mode.gen9AdvancedMode.usVScanRate / 100);
                         break;
                     case CustomModeType.Gen11_StandardCustomMode:
                         yield return Tuple.Create((int)mode.gen11StandardMode.usXRes, (int)mode.gen11StandardMode.usYRes, 0);

@@ -14,7 +14,6 @@ using MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge.Display;
 using IXROREL.CommonLibrary.Model.Display;
-using IXROREL.CommonLibrary.Model.Settings.Display;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -2436,7 +2435,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 
 		/// <summary>
 		/// An inactive display is activated in extend topology. An active one gets its own source:
-		/// a copy of its current source mode is written into the last mode slot, with an id one
+		/// a copy of its current source mode is written into a mode slot appended to the array, with an id one
 		/// above the highest source id and a position right of the rightmost source. The display's
 		/// path is then pointed at that slot.
 		/// </summary>
@@ -2472,7 +2471,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 								maxSourceID = (Int32)path.sourceInfo.id;
 							}
 						}
-						UInt32 newModeIndex = modeCount - 1;
+						Array.Resize(ref modeInfo, (Int32)modeCount + 1);
+						UInt32 newModeIndex = modeCount++;
 						UInt32 sourceModeIndex = pathInfo[pathIndex].sourceInfo.modeInfoIdx;
 						modeInfo[newModeIndex].sourceMode = modeInfo[sourceModeIndex].sourceMode;
 						modeInfo[newModeIndex].infoType = DCModeInfoType.Source;
@@ -2729,7 +2729,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 					{
 						pathInfo[pathIndex].flags &= ~DCPathInfoFlags.DCPathActive;
 						pathInfo[pathIndex].sourceInfo.modeInfoIdx = UInt32.MaxValue;
-						pathInfo[pathIndex].targetInfo.modeInfoIdx = DCInvalidTargetModeIndex;
+						pathInfo[pathIndex].targetInfo.modeInfoIdx = UInt32.MaxValue;
 						SdcFlags flags = SdcFlags.UseSuppliedDisplayConfig | SdcFlags.Apply | SdcFlags.SaveToDatabase;
 						status = NativeMethods.SetDisplayConfig(pathCount, pathInfo, (UInt32)modeInfo.Count(), modeInfo, flags);
 						if (status == NativeMethods.WinError.Success)
@@ -2753,7 +2753,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 		/// <summary>
 		/// Queries all paths so that an inactive target can be found, then marks its path active.
 		/// Clone shares the primary's source id and mode. Extend builds a new source at the
-		/// preferred size in the last mode slot, right of the rightmost source. None only sets the
+		/// preferred size in a mode slot appended to the array, right of the rightmost source. None only sets the
 		/// flag and leaves the rest to AllowChanges. An unmatched display returns BadParam.
 		/// </summary>
 		private static DispModeError ActivateDisplay(Int32 displayUID, DCTopologyId topologyId = DCTopologyId.None)
@@ -2788,7 +2788,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 									maxSourceID = (Int32)path.sourceInfo.id;
 								}
 							}
-							UInt32 newModeIndex = modeCount - 1;
+							Array.Resize(ref modeInfo, (Int32)modeCount + 1);
+							UInt32 newModeIndex = modeCount;
 							DCSourceMode sourceMode = new DCSourceMode();
 							DisplayMode preferredMode = GetTargetPreferredMode(pathInfo[pathIndex].targetInfo);
 							sourceMode.height = preferredMode.Height;

@@ -16,6 +16,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
         /// Check Min Max Resolution
         /// </summary>
         CheckMinMaxSize = 0x0002,
+        CheckMinSize = CheckMinMaxSize,
 
         /// <summary>
         /// Check Driver Support

@@ -3,7 +3,6 @@ using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge.Display;
 using static IXROREL.CommonLibrary.Model.Bridge.Display.DisplayEDIDPayload;
 using IXROREL.CommonLibrary.Model.Display;
-using IXROREL.CommonLibrary.Model.Settings.Display;
 using Newtonsoft.Json;
 using PellaRel.ZALSAREL.CoreLibrary.Display;
 using PellaRel.ZALSAREL.CoreLibrary.Display.Color;

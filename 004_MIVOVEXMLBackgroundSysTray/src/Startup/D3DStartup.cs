@@ -1,5 +1,4 @@
 using PellaRel.ZALSAREL.CoreLibrary.D3D;
-using PellaRel.ZALSAREL.CoreLibrary.Driver.DriverInterface;
 using PellaRel.ZALSAREL.CoreLibrary.Driver.Native;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -8,14 +8,15 @@ using System.Threading.Tasks;
 using MIVOVEX.DataAccessLibrary.Model;
 using MIVOVEX.ML.BackgroundSysTray.ServiceModel;
 using MIVOVEX.ML.BackgroundSysTray.Customization;
+using IXROREL.CommonLibrary.Constants;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.Enums;
+using IXROREL.CommonLibrary.Model.Settings;
 using Newtonsoft.Json;
 using PellaRel.ZALSAREL.CoreLibrary.Power;
 using PellaRel.ZALSAREL.Proxies;
 using PellaRel.ZALSAREL.CoreLibrary.SystemInformation.Svc.Model;
-using PellaRel.ZALSAREL.CoreLibrary.Video;
 
 namespace MIVOVEX.ML.BackgroundSysTray.Startup
 {
@@ -70,7 +71,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Startup
 
                 // There are circumstances where the power settings can become invalid/corrupt
                 // Re-apply power settings whenever the tray runs to account for the bad settings
-                 var gAdapterList = new PellaRel.ZALSAREL.CoreLibrary.Driver.DriverInterface.EscapeCall().GetGraphicsAdapters(false);
+                 var gAdapterList = new EscapeCall().GetGraphicsAdapters(false);
                  // Only Intel adapters get their power settings reapplied; other adapters in the
                  // list are skipped.
                  var iGpuIDs = from iGpu in gAdapterList where iGpu.bIntelAdapter select iGpu;

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using PellaRel.ZALSAREL.CoreLibrary.Display.Manager;
 using PellaRel.ZALSAREL.CoreLibrary.Driver.Native;
 using GraphicsAdapterInfoPayload = PellaRel.ZALSAREL.CoreLibrary.Driver.Native.GraphicsAdapterInfoPayload;
 using PellaRel.ZALSAREL.CoreLibrary.SystemInformation;
@@ -701,7 +700,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler
         {
             try
             {
-                _platformInfo.DispMonitor = DisplayManager.Instance.GetMonitorNameString(localizedBuiltInName);
+                _platformInfo.DispMonitor = Display.DisplayManager.GetMonitorNameString(localizedBuiltInName);
             }
             catch (Exception ex)
             {
