@@ -257,7 +257,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
                     var agsLoader = new Game.AGSLoaderService(payLoad);
                     if (agsLoader.Loaded)
                     {
-                        agsLoader.InitiateOptimization(payLoad.Token);
+                        returnPayload = agsLoader.InitiateOptimization(payLoad.Token);
+                        retResult = returnPayload.Success;
                     }
                 }
                 else

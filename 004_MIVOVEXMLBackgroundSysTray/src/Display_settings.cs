@@ -46,8 +46,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
         private string _regKeyName = string.Empty;
         /// <summary>
         /// The arguments are stored first, then ReadReg overwrites Value. After construction Value
-        /// holds the registry value, or 0.0 if the value is absent; curData survives only when the
-        /// read throws.
+        /// holds the registry value, or Default if the value is absent; curData survives only when
+        /// the read throws.
         /// </summary>
         public ColorData(float curData, float defData, float minData, float maxData, float stepsData, string regString, bool convert2Hex = false)
         {
@@ -135,9 +135,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 }
                 else
                 {
-                    // A missing value resets to 0.0 rather than to Default. For example,
-                    // Saturation, whose default is 1.0, reads back as 0.0.
-                    _colorSetting.Value = 0.0f;
+                    // A missing value resets to Default, e.g. Saturation reads back as 1.0.
+                    _colorSetting.Value = _colorSetting.Default;
                 }
 
             }

@@ -160,7 +160,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
         public virtual Dictionary<Tuple<PowerCharge, PowerPlanTypes>, Power_Features> GetEnabledFeatures(PowerCharge chargeType) => _enabledFeatures;
         #endregion
 
-        #region IEscapeInterface (features of later generations; none of them is offered by Gen9)
+        #region IEscapeInterface (features of later generations; of them Gen9 offers lock display only)
         public virtual PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods.NTStatus GetOverrideOutputFormat(uint displayUID, ref PellaRel.ZALSAREL.CoreLibrary.Display.Model.OverrideOutputFormatPayload payload)
             => PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods.NTStatus.NotSupported;
         public virtual PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods.NTStatus SetOverrideOutputFormat(uint displayUID, PellaRel.ZALSAREL.CoreLibrary.Display.Model.OverrideOutputFormatPayload payload)

@@ -28,6 +28,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
                     SystrayAppContext.Instance.CreateTrayIcon();
                     SystrayAppContext.Instance.InitializeAppServiceConnection().ContinueWith(t => SystrayAppContext.Instance.UpdateLocalization());
                     Application.Run(SystrayAppContext.Instance);
+                    // Removes the icon now: left to its finalizer, Mono's tray icon hangs the exit.
+                    SystrayAppContext.Instance.Dispose();
                 }
             }
         }

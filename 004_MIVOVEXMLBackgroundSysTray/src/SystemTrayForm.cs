@@ -251,6 +251,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
                                 personality = Marshal.PtrToStructure<Guid>(activePowerSchemeGuid).ToString();
 
                                 Marshal.FreeHGlobal(activePowerSchemeGuid);
+                                LoggingServices.Instance.WriteLine<SystrayAppContext>("WM_POWERBROADCAST. Active scheme: " + personality, LogLevel.Info);
+                                PowerManager.NotifyPowerSettingsChange();
                             }
                                 
                         }

@@ -376,7 +376,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
             if (_notifyIcon != null)
             {
                 // dont save to settings. Only UI has authority to toggle tray icon and control that
-                _notifyIcon.Visible = bShowIcon;
+                _configWindow.Invoke(new Action(() => _notifyIcon.Visible = bShowIcon));
             }
 
             return await Task.FromResult(returnPayload);
@@ -488,7 +488,9 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
                             case BridgeCommand.LocalizationStrings:
                                 var payload = RequestHandler.GetRequestPayload<LocalizationPayload>(args.Request.Message);
-                                responseValue = SetTrayIconLocalization(payload);
+                                // The tray icon and its menu change on the window's thread (Mono's X11 tray
+                                // is not thread-safe).
+                                responseValue = _configWindow.Invoke(new Func<LocalizationResult>(() => SetTrayIconLocalization(payload)));
                                 break;
                             case BridgeCommand.InitializeHotKeys:                               
                                 HotKeyTogglePayload initPayload = new HotKeyTogglePayload();

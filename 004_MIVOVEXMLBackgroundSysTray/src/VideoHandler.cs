@@ -11,7 +11,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
     /// <summary>
     /// Video requests: the media features the driver supports with the current values, and the
     /// settings of a video profile applied through VideoInterface. A setter succeeds when the value
-    /// reads back as given (VideoInterface drops out-of-range values).
+    /// reads back as given (VideoInterface drops out-of-range values); a missing payload fails.
     /// </summary>
     public static class VideoHandler
     {
@@ -65,6 +65,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
         public static VideoResultPayload SetSCC(VideoStandardColorCorrectionPayload payload)
         {
+            if (payload == null) return Result(false);
             VideoInterface video = new VideoInterface();
             video.SetSCC(payload);
             return Result(!payload.bEnabled || (video.Brightness == payload.Brightness && video.Contrast == payload.Contrast && video.Hue == payload.Hue && video.Saturation == payload.Saturation));
@@ -72,6 +73,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
         public static VideoResultPayload SetTCC(VideoTotalColorCorrectionPayload payload)
         {
+            if (payload == null) return Result(false);
             VideoInterface video = new VideoInterface();
             video.TotalColorCorrectionSupported = payload.bEnabled;
             if (payload.bEnabled)
@@ -86,6 +88,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
         public static VideoResultPayload SetContrastEnhancement(VideoValuePayload payload)
         {
+            if (payload == null) return Result(false);
             VideoInterface video = new VideoInterface();
             video.ContrastEnhancementSupported = payload.bEnabled;
             if (payload.bEnabled) video.ContrastEnhancement = payload.Value;
@@ -94,6 +97,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
         public static VideoResultPayload SetSharpness(VideoValuePayload payload)
         {
+            if (payload == null) return Result(false);
             VideoInterface video = new VideoInterface();
             video.SharpnessSupported = payload.bEnabled;
             if (payload.bEnabled) video.Sharpness = payload.Value;
@@ -102,6 +106,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
         public static VideoResultPayload SetSkinToneEnhancement(VideoValuePayload payload)
         {
+            if (payload == null) return Result(false);
             VideoInterface video = new VideoInterface();
             video.SkinToneEnhancementSupported = payload.bEnabled;
             if (payload.bEnabled) video.SkinToneEnhancement = payload.Value;
@@ -110,6 +115,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
         public static VideoResultPayload SetNoiseReduction(VideoValuePayload payload)
         {
+            if (payload == null) return Result(false);
             VideoInterface video = new VideoInterface();
             video.NoiseReductionSupported = payload.bEnabled;
             if (payload.bEnabled) video.NoiseReduction = payload.Value;
@@ -118,12 +124,14 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
         public static VideoResultPayload SetFilmModeDetection(VideoFilmModeDetectionPayload payload)
         {
+            if (payload == null) return Result(false);
             new VideoInterface().FilmModeDetectionSupported = payload.bEnabled;
             return Result(true);
         }
 
         public static VideoResultPayload SetInputRange(VideoInputRangePayload payload)
         {
+            if (payload == null) return Result(false);
             VideoInterface video = new VideoInterface();
             video.InputRangeValue = payload.InputRange;
             return Result(video.InputRangeValue == payload.InputRange);

@@ -1,7 +1,8 @@
 // Stand-in for the Windows native layer under the tray's driver code: gdi32 D3DKMTEscape (handed to the
 // simulated graphics driver, SimulatedDriver.cs), setupapi SetupDi* and advapi32 Reg* for the one display
-// device of the simulated machine, whose driver key ("...\Control\Class\{display class}\0000") and
-// hardware key live in Mono's registry (HKLM under MONO_REGISTRY_PATH), and kernel32 LoadLibrary,
+// device of the simulated machine and its control-panel software component (a child device), whose
+// driver keys ("...\Control\Class\{class}\0000") and hardware key live in Mono's registry (HKLM under
+// MONO_REGISTRY_PATH; the installed driver's DriverStorePathForMDF is recorded on first open), and kernel32 LoadLibrary,
 // which finds no native DLL here (zero handle), so the caller's own failure path runs.
 using System;
 using System.Collections.Generic;
@@ -51,6 +52,11 @@ namespace MIVOVEX.ML.BackgroundSysTray
 		public const string DisplayDriverKey = @"SYSTEM\CurrentControlSet\Control\Class\{4d36e968-e325-11ce-bfc1-08002be10318}\0000";
 		private const string DisplayParentId = @"ACPI\PNP0A08\0";
 		private const uint DisplayDevInst = 1;
+		/// <summary>The display driver's software component; its driver key holds the control panel's Inst/Version/InstPath.</summary>
+		public const string ComponentDriverKey = @"SYSTEM\CurrentControlSet\Control\Class\{5c4c3332-344d-483c-8739-259e934c9cc8}\0000";
+		private const string ComponentInstanceId = @"SWD\DRIVERENUM\{A7B3C1D2-0000-4000-8000-000000000001}#CUI#0";
+		private const uint ComponentDevInst = 2;
+		private const string DriverStorePath = @"C:\Windows\System32\DriverStore\FileRepository\display.inf_amd64_sim";
 
 		private static string DisplayInstanceId
 		{
@@ -118,6 +124,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
 			DeviceList list = new DeviceList { ClassGuid = classGuid };
 			if (classGuid == classGUIDDisplay && SimulatedMachine.AdapterName != null)
 				list.Devices.Add(DisplayDevInst);
+			else if (classGuid == classGUIDSWC && SimulatedMachine.AdapterName != null)
+				list.Devices.Add(ComponentDevInst);
 			return AddHandle(list);
 		}
 
@@ -131,8 +139,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
 			DeviceList list = GetHandle<DeviceList>(deviceInfoSet);
 			if (list == null || memberIndex >= list.Devices.Count)
 				return false;
-			deviceInfoData.ClassGuid = classGUIDDisplay;
 			deviceInfoData.DevInst = list.Devices[(int)memberIndex];
+			deviceInfoData.ClassGuid = deviceInfoData.DevInst == ComponentDevInst ? classGUIDSWC : classGUIDDisplay;
 			return true;
 		}
 
@@ -141,9 +149,10 @@ namespace MIVOVEX.ML.BackgroundSysTray
 		{
 			DeviceList list = GetHandle<DeviceList>(deviceInfoSet);
 			string id = deviceInstanceId == IntPtr.Zero ? null : Marshal.PtrToStringUni(deviceInstanceId);
-			if (list == null || !String.Equals(id, DisplayInstanceId, StringComparison.OrdinalIgnoreCase) || SimulatedMachine.AdapterName == null)
+			bool component = String.Equals(id, ComponentInstanceId, StringComparison.OrdinalIgnoreCase);
+			if (list == null || !(component || String.Equals(id, DisplayInstanceId, StringComparison.OrdinalIgnoreCase)) || SimulatedMachine.AdapterName == null)
 				return false;
-			list.Devices.Add(DisplayDevInst);
+			list.Devices.Add(component ? ComponentDevInst : DisplayDevInst);
 			return true;
 		}
 
@@ -158,6 +167,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
 				value = DisplayInstanceId;  // DEVPKEY_Device_InstanceId
 			else if (deviceInfoData.DevInst == DisplayDevInst && propertyKey.pid == 8)
 				value = DisplayParentId;    // DEVPKEY_Device_Parent
+			else if (deviceInfoData.DevInst == ComponentDevInst)
+				value = propertyKey.pid == 0x100 ? ComponentInstanceId : propertyKey.pid == 8 ? DisplayInstanceId : null;
 			if (value == null)
 				return false;
 			byte[] bytes = Encoding.Unicode.GetBytes(value + "\0");
@@ -173,10 +184,14 @@ namespace MIVOVEX.ML.BackgroundSysTray
 			DeviceList list = GetHandle<DeviceList>(deviceInfoSet);
 			if (list == null || !list.Devices.Contains(deviceInfoData.DevInst))
 				return new IntPtr(INVALID_HANDLE_VALUE);
-			string path = keyType == DIREG_DRV ? DisplayDriverKey : @"SYSTEM\CurrentControlSet\Enum\" + DisplayInstanceId + @"\Device Parameters";
+			string path = keyType == DIREG_DRV ? (deviceInfoData.DevInst == ComponentDevInst ? ComponentDriverKey : DisplayDriverKey)
+				: @"SYSTEM\CurrentControlSet\Enum\" + (deviceInfoData.DevInst == ComponentDevInst ? ComponentInstanceId : DisplayInstanceId) + @"\Device Parameters";
 			try
 			{
-				return AddHandle(Registry.LocalMachine.CreateSubKey(path));
+				RegistryKey key = Registry.LocalMachine.CreateSubKey(path);
+				if (path == DisplayDriverKey && key.GetValue("DriverStorePathForMDF") == null)
+					key.SetValue("DriverStorePathForMDF", DriverStorePath);
+				return AddHandle(key);
 			}
 			catch (Exception)
 			{

@@ -102,10 +102,13 @@ namespace MIVOVEX.ML.BackgroundSysTray
             return Control.FromHandle(hRecipient) == null ? IntPtr.Zero : (IntPtr)Interlocked.Increment(ref _lastNotificationHandle);
         }
 
-        /// <summary>The power scheme never changes here; the handle names the registration.</summary>
+        /// <summary>Scheme changes come from Simulation.SimulatedPower; the handle names the registration.</summary>
         public static IntPtr RegisterPowerSettingNotification(IntPtr hRecipient, ref Guid powerSettingGuid, uint flags)
         {
-            return Control.FromHandle(hRecipient) == null ? IntPtr.Zero : (IntPtr)Interlocked.Increment(ref _lastNotificationHandle);
+            if (Control.FromHandle(hRecipient) == null)
+                return IntPtr.Zero;
+            Simulation.SimulatedPower.Register(hRecipient, powerSettingGuid);
+            return (IntPtr)Interlocked.Increment(ref _lastNotificationHandle);
         }
 
         private sealed class HotKeyGrab
@@ -264,14 +267,11 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Driver.Native
 {
     partial class NativeMethods
     {
-        // The balanced scheme; this machine has no other.
-        private static readonly Guid ActivePowerScheme = new Guid("381b4222-f694-41f0-9685-ff5bb260df2e");
-
         /// <summary>Returns the active scheme GUID in a buffer the caller frees with FreeHGlobal.</summary>
         public static uint PowerGetActiveScheme(IntPtr userRootPowerKey, out IntPtr activePolicyGuid)
         {
             activePolicyGuid = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(Guid)));
-            Marshal.StructureToPtr(ActivePowerScheme, activePolicyGuid, false);
+            Marshal.StructureToPtr(MIVOVEX.ML.BackgroundSysTray.Simulation.SimulatedPower.ActiveScheme, activePolicyGuid, false);
             return 0;
         }
     }

@@ -20,8 +20,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 		private const int GammaEntries = 1024;
 		private const uint GET_REG_VALUE = 0x1, SET_REG_VALUE = 0x10;   // registry escape actions
 		private const uint CustomScalingMin = 50, CustomScalingMax = 100;
-		// Power feature bits as the driver reports them (EscapeCallGen9.ParsePowerFeatures): DPST, FBC, DPS, PSR.
-		private const uint PwrDPST = 0x2, PwrFBC = 0x10, PwrDPS = 0x40, PwrPSR = 0x100;
+		// Power feature bits as the driver reports them (EscapeCallGen9.ParsePowerFeatures): DPST, FBC, DPS, PSR, ADT.
+		private const uint PwrDPST = 0x2, PwrFBC = 0x10, PwrDPS = 0x40, PwrPSR = 0x100, PwrADT = 0x1000;
 		private const uint DpstLevels = 6;
 
 		private class DisplayState
@@ -83,6 +83,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 					case G9.CUI_COM_FUNCTIONS.SB_ESC_ADD_CUSTOM_MODE: return AddCustomMode(data, size);
 					case G9.CUI_COM_FUNCTIONS.SB_ESC_GET_CUSTOM_MODES: return GetCustomModes(data, size);
 					case G9.CUI_COM_FUNCTIONS.SB_ESC_REMOVE_CUSTOM_MODE: return RemoveCustomModes(data, size);
+					case G9.CUI_COM_FUNCTIONS.SB_ESC_GET_SET_LOCK_DISPLAY_CONFIG: return LockDisplay(data, size);
 					default:
 						return Status.NotSupported;
 				}
@@ -503,6 +504,24 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 		}
 		#endregion
 
+		#region Lock display (offered while the internal panel is connected)
+		private static bool lockDisplay;
+
+		private static Status LockDisplay(IntPtr data, int size)
+		{
+			G9.CUI_ESC_LOCK_DISPLAY_CONFIG_ARGS args;
+			if (!Read(data, size, out args) || args.ulOperation > 1)
+				return Status.InvalidParameters;
+			bool supported = SimulatedMachine.Monitors.Any(m => m.Connected && m.Internal);
+			if (args.ulOperation == 1 && supported)
+				lockDisplay = args.bEnabled != 0;
+			args.bSupported = (byte)(supported ? 1 : 0);
+			args.bEnabled = (byte)(supported && lockDisplay ? 1 : 0);
+			Reply(data, size, args);
+			return supported ? Status.Success : Status.NotSupported;
+		}
+		#endregion
+
 		#region Registry
 		/// <summary>Where the driver keeps a location's values: the CUI keys for 3D and media, else the driver key.</summary>
 		private static RegistryKey OpenLocation(G9.CUI_ESC_REG_LOC location)
@@ -586,7 +605,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 				return Status.NotSupported;
 			SimMonitor panel = SimulatedMachine.Connected.FirstOrDefault(m => m.Internal);
 			// Display power features need the internal panel; frame buffer compression works on any display.
-			uint supported = panel != null ? PwrDPST | PwrFBC | PwrDPS | PwrPSR : PwrFBC;
+			uint supported = panel != null ? PwrDPST | PwrFBC | PwrDPS | PwrPSR | PwrADT : PwrFBC;
 			List<uint> rates = panel == null ? new List<uint>() : panel.Modes.Where(m => m.Width == panel.Modes[0].Width && m.Height == panel.Modes[0].Height && !m.Interlaced)
 				.Select(m => (uint)m.RefreshRate).Distinct().OrderByDescending(r => r).Take(10).ToList();
 			G9.PWR_SRC_FLAG source = args.PwrSrcType == G9.PWR_SRC_FLAG.PWR_DC ? G9.PWR_SRC_FLAG.PWR_DC : G9.PWR_SRC_FLAG.PWR_AC;

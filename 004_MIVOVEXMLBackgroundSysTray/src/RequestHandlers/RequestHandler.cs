@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using MIVOVEX.ML.BackgroundSysTray.Startup;
 using IXROREL.CommonLibrary.Logging;
@@ -56,10 +57,171 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                     await new CaptureStartup().Invoke();
                     return null;
 
+                case BridgeCommand.Get_All_InitializationFeatures:
+                    return await new AllComponentInitializer().InitializeAllComponents(message);
+
+                case BridgeCommand.DRIVER_CUI_INFO:
+                    return RegistryService.Driver_CUI_Info();
+
+                case BridgeCommand.Show_Gaming_Info:
+                    return new SystemInformationHandler.PlatformInformation().GetCorporateUserSetting();
+
+                case BridgeCommand.System_GetPlatformId:
+                    return new SystemInformationHandler.PlatformInformation().GetPlatformID();
+
+                case BridgeCommand.System_GetPlatformInfo:
+                    return new SystemInformationHandler.PlatformInformation().GetPlatformInfo(GetRequestPayload<PlatformPayload>(message));
+
+                case BridgeCommand.Preferences_GeneralSetting:
+                    return await new Preferences.PreferencesService().Invoke(GetRequestPayload<IXROREL.CommonLibrary.Model.ControlCenter.PreferencesInputPayload>(message));
+
+                case BridgeCommand.GlobalSettings_Get:
+                    return await new GlobalSettings().GetGlobalSettings();
+
+                case BridgeCommand.GlobalSettings_Set:
+                    return await new GlobalSettings().SetGlobalSettings(GetRequestPayload<GlobalSettingsPayload>(message));
+
+                // The captcha bitmap is drawn for six characters (Captcha.GenerateCaptcha).
+                case BridgeCommand.Support_GenerateCaptcha:
+                    return await Support.Captcha.GenerateCode(6, GetRequestPayload<CaptchaPayload>(message));
+
+                case BridgeCommand.Support_SpeakCaptcha:
+                    return await Support.Captcha.SpeakCaptchaAsync(GetRequestPayload<CaptchaPayload>(message));
+
+                case BridgeCommand.File_Operations:
+                    return FileOperationsManager.FileOperationsManager.Process(GetRequestPayload<FileOperationsPayload>(message));
+
+                case BridgeCommand.DSA_GetUpdates:
+                    return await new DriverUpdateHandler().GetProductsToDownloadAsync(GetRequestPayload<UpdateRequestPayload>(message));
+
+                case BridgeCommand.D3D_SetGameProfile:
+                    return await new ServiceModel.D3D.D3DServiceHandler().InvokeD3DSettingsSaveAsync(GetRequestPayload<MIVOVEX.DataAccessLibrary.Model.ProgramProfileTable>(message));
+
+                case BridgeCommand.D3D_RemoveGameProfile:
+                    return await new ServiceModel.D3D.D3DServiceHandler().InvokeD3DSettingsDeleteAsync(GetRequestPayload<string>(message));
+
+                // No payload type exists: the folder and the comma-separated exe names as a string pair.
+                case BridgeCommand.Game_Info:
+                    var gameInfo = GetRequestPayload<string[]>(message);
+                    return await new GameHandler().GetExePath(gameInfo?[0], gameInfo?[1]);
+
+                case BridgeCommand.Game_SaveCustomArt:
+                    return await new Game.EditGameDetails().CopyFileToLocalFolderAsync(GetRequestPayload<ChangeGameArtPayload>(message));
+
+                case BridgeCommand.Launch_Process:
+                    return new LaunchProcessHandler().Launch(GetRequestPayload<string>(message));
+
+                case BridgeCommand.AGS_IGLOO:
+                    return await new Game.AGSIGLOOService().Invoke(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Game.IGLOORequestPayload>(message));
+
+                case BridgeCommand.AGS_GetURLData:
+                    return await new AGSService().GetURLData(GetRequestPayload<AGSBridgeURLPayload>(message));
+
+                // Optimize/restore (AGS 2.0 or an AGS 1.x app folder) goes to ProcessAGSPayload, every other call to Invoke.
+                case BridgeCommand.AGS_Process:
+                    var ags = GetRequestPayload<AGSBridgePayload>(message);
+                    return ags != null && (ags.AGS20Enabled || !string.IsNullOrEmpty(ags.AppFolder)) ? await new AGSService().ProcessAGSPayload(ags) : await new AGSService().Invoke(ags);
+
+                case BridgeCommand.CaptureSDK:
+                    return await TitanSDK.InvokeAsync(GetRequestPayload<TitanSDKRequestPayload>(message));
+
+                case BridgeCommand.CaptureStatus:
+                    return await TitanSDK.GetTitanStatus();
+
+                // Video: media features and the driver's media keys (VideoHandler / VideoInterface).
+                case BridgeCommand.Video_GetMediaFeatures:
+                    return await VideoHandler.GetMediaFeatures();
+
+                case BridgeCommand.Video_AllSettings:
+                    message.TryGetValue("request_payload", out object allVideoSettings);
+                    return await VideoHandler.SetAllVideoSettings(allVideoSettings as string ?? JsonConvert.SerializeObject(allVideoSettings));
+
+                case BridgeCommand.Video_SCC:
+                    return VideoHandler.SetSCC(GetRequestPayload<VideoStandardColorCorrectionPayload>(message));
+
+                case BridgeCommand.Video_TCC:
+                    return VideoHandler.SetTCC(GetRequestPayload<VideoTotalColorCorrectionPayload>(message));
+
+                case BridgeCommand.Video_Sharpness:
+                    return VideoHandler.SetSharpness(GetRequestPayload<VideoSharpnessPayload>(message));
+
+                case BridgeCommand.Video_SkinToneEnhancement:
+                    return VideoHandler.SetSkinToneEnhancement(GetRequestPayload<VideoSkinToneEnhancementPayload>(message));
+
+                case BridgeCommand.Video_NoiseReduction:
+                    return VideoHandler.SetNoiseReduction(GetRequestPayload<VideoNoiseReductionPayload>(message));
+
+                case BridgeCommand.Video_ContrastEnhancement:
+                    return VideoHandler.SetContrastEnhancement(GetRequestPayload<VideoContrastEnhancementPayload>(message));
+
+                case BridgeCommand.Video_FilmModeDetection:
+                    return VideoHandler.SetFilmModeDetection(GetRequestPayload<VideoFilmModeDetectionPayload>(message));
+
+                case BridgeCommand.Video_InputRange:
+                    return VideoHandler.SetInputRange(GetRequestPayload<VideoInputRangePayload>(message));
+
+                // The payload is a bool (or its JSON text): true turns the split-screen preview on.
+                case BridgeCommand.Video_SplitScreen:
+                    message.TryGetValue("request_payload", out object splitScreen);
+                    new VideoInterface().SplitScreenPreview(splitScreen is bool splitOn ? splitOn : JsonConvert.DeserializeObject<bool>(splitScreen as string ?? "false"));
+                    return new VideoResultPayload { Success = true };
+
+                case BridgeCommand.Video_IntelAdapterStatus:
+                    return SystemInformationHandler.PlatformCapability.IsIntelAdapterPresent();
+
+                case BridgeCommand.Video_IsAutoProcessingEnabled:
+                    return RegistryService.IsAutoVideoProcessingEnabled();
+
+                // Power: PowerRequestPayload carries the arguments of the PowerManager setters.
+                case BridgeCommand.Power_Panel_Self_Refresh:
+                case BridgeCommand.Power_Select_Plan:
+                case BridgeCommand.Power_DPST:
+                case BridgeCommand.Power_DPST_Level:
+                case BridgeCommand.Power_DPST_EPSM:
+                case BridgeCommand.Power_Set_EBLG:
+                case BridgeCommand.Power_Set_DRRS:
+                case BridgeCommand.Power_Set_DRRS_Level:
+                case BridgeCommand.Power_AdaptiveBrightness:
+                case BridgeCommand.Power_Set_Lace:
+                case BridgeCommand.Power_Get_Supported_Features:
+                case BridgeCommand.Power_Get_Enabled_Features:
+                    return GetPowerResponse(command, GetRequestPayload<IXROREL.CommonLibrary.Model.Power.PowerRequestPayload>(message));
+
+                case BridgeCommand.Power_Get_All_Initialization_Features:
+                    return PowerManager.GetAllInitializationFeatures();
+
                 default:
                     LoggingServices.Instance.WriteLine<RequestHandler>($"GetResponse: no handler for {command}");
                     return null;
             }
+        }
+
+        /// <summary>
+        /// Without a request payload a setter fails; the feature queries list the plans of the
+        /// requested power source.
+        /// </summary>
+        private static object GetPowerResponse(BridgeCommand command, IXROREL.CommonLibrary.Model.Power.PowerRequestPayload r)
+        {
+            if (r == null)
+            {
+                return new IXROREL.CommonLibrary.Model.Power.PowerResultPayload();
+            }
+            switch (command)
+            {
+                case BridgeCommand.Power_Panel_Self_Refresh: return PowerManager.SetPanelSelfRefresh(r.Enable, r.PowerPlanTypes, r.PowerCharge, r.AdapterID);
+                case BridgeCommand.Power_Select_Plan: return PowerManager.SetPowerPlan(r.PowerPlanTypes, r.PowerCharge, r.AdapterID);
+                case BridgeCommand.Power_DPST: return PowerManager.SetDPST(r.Enable, r.PowerPlanTypes, r.PowerCharge, r.AdapterID);
+                case BridgeCommand.Power_DPST_Level: return PowerManager.SetDPSTLevel(r.Level, r.PowerPlanTypes, r.PowerCharge, r.AdapterID);
+                case BridgeCommand.Power_DPST_EPSM: return PowerManager.SetEPSM(r.Enable, r.PowerPlanTypes, r.PowerCharge, r.AdapterID);
+                case BridgeCommand.Power_Set_EBLG: return PowerManager.SetEBLG(r.Enable, r.AdapterID);
+                case BridgeCommand.Power_Set_DRRS: return PowerManager.SetDRRS(r.Enable, (uint)r.Level, r.AdapterID);
+                case BridgeCommand.Power_Set_DRRS_Level: return PowerManager.SetDRRSLevel((uint)r.Level, r.AdapterID);
+                case BridgeCommand.Power_AdaptiveBrightness: return PowerManager.SetAdaptiveBrightness(r.Enable, r.AdapterID);
+                case BridgeCommand.Power_Set_Lace: return PowerManager.SetLace(r.Enable, r.DisplayId);
+            }
+            EscapeCall escape = EscapeCall.GetEscapeInterface();
+            var features = escape == null ? null : command == BridgeCommand.Power_Get_Supported_Features ? escape.GetSupportedFeatures(r.PowerCharge) : escape.GetEnabledFeatures(r.PowerCharge);
+            return features?.Select(f => new IXROREL.CommonLibrary.Model.Power.PowerPlanFeatures { PowerCharge = f.Key.Item1, PowerPlanTypes = f.Key.Item2, Features = f.Value }).ToList();
         }
     }
 }

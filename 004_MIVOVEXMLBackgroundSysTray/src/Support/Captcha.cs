@@ -122,6 +122,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Support
 					{
 						using (System.Media.SoundPlayer soundPlayer = new System.Media.SoundPlayer(newStream))
 						{
+							// Loaded before the stream is disposed (Mono's Play reads it later, on another thread).
+							soundPlayer.Load();
 							// Play starts playback without waiting for it to finish.
 							soundPlayer.Play();
 							captchaReturnPayload.Status = true;

@@ -60,11 +60,13 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Power
         }
 
         /// <summary>
-        /// The escape has no backlight gamma feature, so this always reports failure.
+        /// The feature word has no EBLG bit and the setting has no plan: the driver keeps it as a
+        /// DWORD (1 on, 0 off) in its D3D registry location, written through the registry escape.
         /// </summary>
         public static string SetEBLG(bool enable, string adapterId)
         {
-            return Result(false);
+            var access = new MIVOVEXRegAccess { ValueName = "EBLG", Location = MIVOVEXRegLocation.CUI_ESC_D3D, Size = 4 };
+            return Result(Status(escape => escape.SetRegistryDWORD(access, (uint)(enable ? 1 : 0))));
         }
 
         public static string SetLace(bool enable, string displayId)
