@@ -1,36 +1,45 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.Bridge.Display;
-using MIVOVEX.ML.BackgroundSysTray.RequestHandlers;
+using IXROREL.CommonLibrary.Model.Display;
 using MIVOVEX.ML.BackgroundSysTray.Simulation;
 using Xunit;
-using DM = MIVOVEX.ML.BackgroundSysTray.Display.DisplayManager;
 
 namespace Tests
 {
     /// <summary>
-    /// Display jobs (004 DisplayHandler / DisplayManager) on the simulated machine of
-    /// stubs/Native/machine.json: an internal panel (UID 4160) and an HDMI monitor (UID 4353).
+    /// Display jobs through RequestHandler on the simulated machine of stubs/Native/machine.json:
+    /// an internal panel (UID 4160) and an HDMI monitor (UID 4353).
     /// </summary>
     public class DisplayTests
     {
-        private readonly DisplayHandler handler = new DisplayHandler();
-
         public DisplayTests()
         {
             SimulatedMachine.Load(Path.Combine(Path.GetDirectoryName(typeof(SimulatedMachine).Assembly.Location), "stubs", "Native", "machine.json"));
+            Info();
         }
 
-        private DisplayPayload Display(string uid)
+        private static List<DisplayPayload> Info()
         {
-            return handler.GetDisplayinfo(false).Result.DisplayPayloads.Single(d => d.DeviceId == uid);
+            return ((DisplayPayloadCollection)TrayRequest.Send(BridgeCommand.Display_Info).Result).DisplayPayloads;
+        }
+
+        private static DisplayPayload Display(string uid)
+        {
+            return Info().Single(d => d.DeviceId == uid);
+        }
+
+        private static DisplayResultPayload Send(BridgeCommand command, object payload)
+        {
+            return (DisplayResultPayload)TrayRequest.Send(command, payload).Result;
         }
 
         [Fact]
         public void DisplayInfoListsBothMonitorsWithModes()
         {
-            List<DisplayPayload> displays = handler.GetDisplayinfo(true).Result.DisplayPayloads;
+            List<DisplayPayload> displays = Info();
 
             Assert.Equal(new[] { "4160", "4353" }, displays.Select(d => d.DeviceId));
             Assert.Equal("DELL P2419H", displays[1].DisplayName);
@@ -42,7 +51,7 @@ namespace Tests
         [Fact]
         public void GeneralInfoComesFromTheEdid()
         {
-            var info = handler.GetDisplayInformation(new DisplayEDIDPayload.DisplayEDIDRequestPayload { ForceEnumeration = true }).Result.DisplayEDIDPayloads;
+            var info = ((DisplayEDIDPayload.DisplayEDIDPayloadCollection)TrayRequest.Send(BridgeCommand.Display_GeneralInfo, new DisplayEDIDPayload.DisplayEDIDRequestPayload()).Result).DisplayEDIDPayloads;
 
             var hdmi = info.Single(i => i.DisplayId == 4353);
             Assert.Equal("7C6J4T2", hdmi.SerialNo.Trim());
@@ -53,9 +62,7 @@ namespace Tests
         [Fact]
         public void ResolutionChangeShowsInDisplayInfo()
         {
-            handler.GetDisplayinfo(true).Wait();
-
-            DisplayResultPayload result = handler.SetDisplaySetting(new DisplaySetModeResolutionPayload { DeviceId = "4353", Width = 1280, Height = 720 }).Result;
+            DisplayResultPayload result = Send(BridgeCommand.Display_Set_Mode_Resolution, new DisplaySetModeResolutionPayload { DeviceId = "4353", Width = 1280, Height = 720 });
 
             Assert.True(result.Success);
             Assert.Equal(1280, Display("4353").CurrentMode.Width);
@@ -66,9 +73,7 @@ namespace Tests
         [InlineData("999", 1280, 720)]
         public void UnsupportedResolutionOrUnknownDisplayFails(string uid, int width, int height)
         {
-            handler.GetDisplayinfo(true).Wait();
-
-            DisplayResultPayload result = handler.SetDisplaySetting(new DisplaySetModeResolutionPayload { DeviceId = uid, Width = width, Height = height }).Result;
+            DisplayResultPayload result = Send(BridgeCommand.Display_Set_Mode_Resolution, new DisplaySetModeResolutionPayload { DeviceId = uid, Width = width, Height = height });
 
             Assert.False(result.Success);
             Assert.Equal(1920, Display("4353").CurrentMode.Width);
@@ -77,10 +82,8 @@ namespace Tests
         [Fact]
         public void RefreshRateAndRotationChange()
         {
-            handler.GetDisplayinfo(true).Wait();
-
-            Assert.True(handler.SetDisplaySetting(new DisplaySetModeRefreshRatePayload { DeviceIds = new[] { "4353" }, RefreshRate = 50 }).Result.Success);
-            Assert.True(handler.SetDisplaySetting(new DisplaySetModeOrientationPayload { DeviceId = "4160", Orientation = DisplayOrientation.Portrait }).Result.Success);
+            Assert.True(Send(BridgeCommand.Display_Set_Mode_RefreshRate, new DisplaySetModeRefreshRatePayload { DeviceIds = new[] { "4353" }, RefreshRate = 50 }).Success);
+            Assert.True(Send(BridgeCommand.Display_Set_Mode_Rotation, new DisplaySetModeOrientationPayload { DeviceId = "4160", Orientation = DisplayOrientation.Portrait }).Success);
 
             Assert.Equal(50, Display("4353").CurrentMode.RefreshRate);
             Assert.Equal((int)DisplayOrientation.Portrait, Display("4160").CurrentMode.Orientation);
@@ -89,22 +92,18 @@ namespace Tests
         [Fact]
         public void ToggleSwitchesTheDisplayOffAndOn()
         {
-            handler.GetDisplayinfo(true).Wait();
-
-            Assert.Equal(0, DM.ToggleDisplayPower("4353").Result);
+            Assert.Equal(0, Send(BridgeCommand.Display_Toggle_Active_InActive, new DisplayPayload { DeviceId = "4353" }).Result);
             Assert.False(Display("4353").Active);
-            Assert.Equal(0, DM.ToggleDisplayPower("4353").Result);
+            Assert.Equal(0, Send(BridgeCommand.Display_Toggle_Active_InActive, new DisplayPayload { DeviceId = "4353" }).Result);
             Assert.True(Display("4353").Active);
         }
 
         [Fact]
         public void MirrorThenExtendGivesTheDisplayItsOwnSourceAgain()
         {
-            handler.GetDisplayinfo(true).Wait();
-
-            Assert.Equal(0, DM.CloneDisplays("4353").Result);
+            Assert.Equal(0, Send(BridgeCommand.Display_Mirror_Primary, new DisplayPayload { DeviceId = "4353" }).Result);
             Assert.Equal("Clone", Display("4353").OperationMode);
-            Assert.Equal(0, DM.ExtendDisplay("4353").Result);
+            Assert.Equal(0, Send(BridgeCommand.Display_Extend_Primary, new DisplayPayload { DeviceId = "4353" }).Result);
             DisplayPayload hdmi = Display("4353");
             Assert.Equal("Extended", hdmi.OperationMode);
             Assert.NotEqual(Display("4160").OSDeviceName, hdmi.OSDeviceName);
@@ -113,11 +112,9 @@ namespace Tests
         [Fact]
         public void CustomScalingSetThenGet()
         {
-            handler.GetDisplayinfo(true).Wait();
+            Assert.True(Send(BridgeCommand.Display_Set_Custom_Scaling, new CustomScaling { displayID = 4353, customScalingX = 90, customScalingY = 80 }).Success);
 
-            DM.SetCustomScaling("4353", 90, 80);
-
-            var scaling = DM.GetCustomScaling("4353");
+            var scaling = (CustomScaling)TrayRequest.Send(BridgeCommand.Display_Get_Custom_Scaling, new DisplayPayload { DeviceId = "4353" }).Result;
             Assert.True(scaling.bEnabled);
             Assert.Equal(90u, scaling.customScalingX);
             Assert.Equal(80u, scaling.customScalingY);

@@ -4,9 +4,13 @@ cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
 export HOME_TMP=$(mktemp -d)
 export IGCC_LOCAL_FOLDER="$HOME_TMP/LocalState" MONO_REGISTRY_PATH="$HOME_TMP/registry"
+# The tray's single-instance pipe lives in the temp folder: keep the tests' tray apart from other trays.
+export TMPDIR="$HOME_TMP"
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+# A home of their own keeps Mono's HKCU registry and the logs of the tests apart from the user's.
+export HOME="$HOME_TMP/home"; mkdir -p "$HOME"
 xml="$HOME_TMP/results.xml"
-xvfb-run -a mono "$runner" tests/bin/Release/net48/Tests.dll -xml "$xml" -noshadow "$@" > "$HOME_TMP/log.txt" 2>&1
+timeout 1500 xvfb-run -a mono "$runner" "${TESTS_DLL:-tests/bin/Release/net48/Tests.dll}" -xml "$xml" -noshadow "$@" > "$HOME_TMP/log.txt" 2>&1
 code=$?
 cat "$HOME_TMP/log.txt"
 if [ -f "$xml" ]; then

@@ -286,10 +286,17 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 return;
             }
 
-            DisplaySvcInterface displaySvcInterface = new DisplaySvcInterface();
-            // The list is sent as a JSON array of display IDs, one entry per display payload.
-            string displayData = await displaySvcInterface.GetDisplayData("c4e8522f-7aa0-4245-94af-79ed3bc90074", JsonConvert.SerializeObject(list)).ConfigureAwait(true);
-            Instance._allDisplayColorData = JsonConvert.DeserializeObject<List<DisplayColorRegistryValues>>(displayData);
+            try
+            {
+                DisplaySvcInterface displaySvcInterface = new DisplaySvcInterface();
+                // The list is sent as a JSON array of display IDs, one entry per display payload.
+                string displayData = await displaySvcInterface.GetDisplayData("c4e8522f-7aa0-4245-94af-79ed3bc90074", JsonConvert.SerializeObject(list)).ConfigureAwait(true);
+                Instance._allDisplayColorData = JsonConvert.DeserializeObject<List<DisplayColorRegistryValues>>(displayData);
+            }
+            catch (Exception ex)
+            {
+                LoggingServices.Instance.WriteLine<AllComponentInitializer>($"All Initialization Error PopulateDisplayColorValues. Exception:{ex.Message}{ex.InnerException}", LogLevel.Error);
+            }
         }
     }
 }

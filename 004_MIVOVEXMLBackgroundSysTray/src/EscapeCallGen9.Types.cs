@@ -83,7 +83,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
         public enum CUI_ESC_PRODUCT_FAMILY : uint   // numbered as GFX_PRODUCT_FAMILY
         {
             IGFX_UNKNOWN = 0,
-            IGFX_SKYLAKE = 18
+            IGFX_SKYLAKE = 18,
+            IGFX_JASPERLAKE = 0x1F
         }
 
         public enum CUI_ESC_PLATFORM_TYPE : uint    // numbered as PLATFORM_TYPE

@@ -49,6 +49,9 @@ namespace IGCCService
         private string Get(string area, string strGUID, string inputData)
         {
             string value;
+            // The display colour records read back (GET_DISPLAY_COLOR) are those SET_DISPLAY_COLOR stored.
+            if (area == "Display" && strGUID == "c4e8522f-7aa0-4245-94af-79ed3bc90074")
+                strGUID = "02cb9096-f833-46ff-94a8-f7554b009bc2";
             if (!kept.TryGetValue(area + "/" + strGUID, out value))
                 value = "{\"Status\":false}";
             return Served($"Get{area}Settings({strGUID}, {inputData})", value);

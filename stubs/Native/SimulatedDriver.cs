@@ -136,7 +136,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			args.stBiosGopInfo = new G9.CUI_ESC_BIOS_GOP_INFO { versionType = G9.BIOS_GOP_INFO_VERSION_TYPES.BIOS_GOP_INFO_VERSION_TYPE_VBT, ucBuildNum = gop };
 			args.stChipSetInfo = new G9.CUI_ESC_CHIPSET_INFO
 			{
-				eChipsetFamily = G9.CUI_ESC_PRODUCT_FAMILY.IGFX_SKYLAKE,
+				// DEV_9A49 is one of the tray's TGL device ids, which it names from sysman data for the JSL/EHL family (0x1F).
+				eChipsetFamily = G9.CUI_ESC_PRODUCT_FAMILY.IGFX_JASPERLAKE,
 				ePlatformType = SimulatedMachine.Connected.Any(m => m.Internal) ? G9.CUI_ESC_PLATFORM_TYPE.PLATFORM_MOBILE : G9.CUI_ESC_PLATFORM_TYPE.PLATFORM_DESKTOP
 			};
 			args.stCPUInfo = new G9.CUI_ESC_CPU_INFO { eCPU_ID = G9.CUI_ESC_CPU_ID.CUI_ESC_CPU_CORE_I7, wcAdpterType = SimulatedMachine.AdapterName };

@@ -46,6 +46,21 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
             return null;
         }
 
+        /// <summary>
+        /// A display setting request; the command names the setting, so the payload's Type is set
+        /// from it.
+        /// </summary>
+        private static Task<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayResultPayload> SetDisplay<T>(ValueSet message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType type)
+            where T : IXROREL.CommonLibrary.Model.Bridge.Display.BaseDisplaySetMode
+        {
+            T payload = GetRequestPayload<T>(message);
+            if (payload != null)
+            {
+                payload.Type = type;
+            }
+            return new DisplayHandler().SetDisplaySetting(payload);
+        }
+
         public async Task<object> GetResponse(BridgeCommand command, ValueSet message)
         {
             switch (command)
@@ -189,6 +204,94 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
 
                 case BridgeCommand.Power_Get_All_Initialization_Features:
                     return PowerManager.GetAllInitializationFeatures();
+
+                // Display jobs: DisplayHandler and DisplayManager; the display is named by its UID
+                // (DeviceId), the answers are the handlers' payloads.
+                case BridgeCommand.Display_Info:
+                    return await new DisplayHandler().GetDisplayinfo(false);
+
+                case BridgeCommand.Display_GeneralInfo:
+                    return await new DisplayHandler().GetDisplayInformation(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayEDIDPayload.DisplayEDIDRequestPayload>(message));
+
+                case BridgeCommand.Display_Set_Mode_Resolution:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetModeResolutionPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.Resolution);
+                case BridgeCommand.Display_Set_Mode_RefreshRate:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetModeRefreshRatePayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.RefreshRate);
+                case BridgeCommand.Display_Set_Mode_Rotation:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetModeOrientationPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.Orientation);
+                case BridgeCommand.Display_Set_Scaling:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetScalingPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.Scaling);
+                case BridgeCommand.Display_ColorBrightness:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetColorPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.Brightness);
+                case BridgeCommand.Display_ColorContrast:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetColorPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.Contrast);
+                case BridgeCommand.Display_ColorHueSaturation:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayHueSaturationPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.HueSaturation);
+                case BridgeCommand.Display_ColorYCbCr:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayYCbCrPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.YCbCr);
+                case BridgeCommand.Display_ColorAccuracy:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayColorAccuracyPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.ColorAccuracy);
+                case BridgeCommand.Display_ColorDepth:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayColorDepthPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.ColorDepth);
+                case BridgeCommand.Display_ColorFormat:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayColorFormatPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.ColorFormat);
+                case BridgeCommand.Display_HueSatColorGamut:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayHueSaturationColorGamutPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.HueSaturationColorGamut);
+                case BridgeCommand.Display_Set_Adaptive_Sync:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetAdaptiveSyncPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.AdpativeSync);
+                case BridgeCommand.Display_Set_Adaptive_Sync_HighFPS:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetAdaptiveSyncPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.AdpativeSyncHighFPS);
+                case BridgeCommand.Display_Set_Adaptive_Sync_LowFPS:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetAdaptiveSyncPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.AdpativeSyncLowFPS);
+                case BridgeCommand.Display_Set_Display_Processing:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetDisplayProcessingPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.DisplayProcessing);
+                case BridgeCommand.Display_Set_Quantization_Range:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetQuantizationRangePayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.QuantizationRange);
+                case BridgeCommand.Display_Set_Aspect_Ratio:
+                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetAspectRatioPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.AspectRatio);
+
+                case BridgeCommand.Display_Get_Custom_Scaling:
+                    return Display.DisplayManager.GetCustomScaling(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayload>(message)?.DeviceId);
+                case BridgeCommand.Display_Set_Custom_Scaling:
+                    var customScaling = GetRequestPayload<IXROREL.CommonLibrary.Model.Display.CustomScaling>(message);
+                    var customStatus = Display.DisplayManager.SetCustomScaling(customScaling?.displayID.ToString(), customScaling?.customScalingX ?? 0, customScaling?.customScalingY ?? 0);
+                    return new IXROREL.CommonLibrary.Model.Bridge.Display.DisplayResultPayload { Result = (int)customStatus, Success = customStatus == NativeMethods.NTStatus.Success };
+
+                case BridgeCommand.Display_CollageMode:
+                    return Display.DisplayCollageMode.SetCollageModeLegacy(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.CollageModePayload>(message));
+                case BridgeCommand.Display_CollageModeYangra:
+                    return Display.DisplayCollageMode.SetCollageModeYangra(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.CollageMonitorDeviceNamePayload>(message));
+                case BridgeCommand.Display_SetCollageBezelLegacy:
+                    return Display.DisplayCollageMode.Display_SetCollageBezelLegacy(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.CollageModePayload>(message));
+                case BridgeCommand.Display_GetCollageBezelYangra:
+                    return Display.DisplayCollageMode.GetBezelValuesFromRegistry();
+                case BridgeCommand.Display_SetCollageBezelYangra:
+                    return Display.DisplayCollageMode.Display_SetCollageBezelYangra(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.CollageModePayload>(message));
+
+                case BridgeCommand.Identify_Monitors:
+                    return IdentifyMonitors.ShowMonitorAsync(GetRequestPayload<System.Collections.Generic.List<IXROREL.CommonLibrary.Model.Bridge.Display.IdentifyDisplaysItem>>(message));
+                case BridgeCommand.Display_Detect:
+                    return Display.DisplayManager.DetectDisplays();
+                case BridgeCommand.Display_Make_Primary:
+                    return Display.DisplayManager.SetPrimaryDisplay(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayload>(message)?.DeviceId);
+                case BridgeCommand.Display_Mirror_Primary:
+                    return Display.DisplayManager.CloneDisplays(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayload>(message)?.DeviceId);
+                case BridgeCommand.Display_Extend_Primary:
+                    return Display.DisplayManager.ExtendDisplay(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayload>(message)?.DeviceId);
+                case BridgeCommand.Display_Toggle_Active_InActive:
+                    return Display.DisplayManager.ToggleDisplayPower(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayload>(message)?.DeviceId);
+                case BridgeCommand.Display_Apply_New_Display_Positions:
+                    return await new DisplayHandler().DisplayApplyPositionsAsync(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetNewPositionPayload>(message));
+
+                case BridgeCommand.Add_Basic_Custom_Settings:
+                    var basicMode = GetRequestPayload<Display.DisplayBasicCustomPayload>(message);
+                    return await Display.DisplayCustomMode.AddBasicCustomResolution(basicMode?.DisplayUID, basicMode?.BasicModeParams ?? default(Display.Gen9BasicCustomMode));
+                case BridgeCommand.Add_Advanced_Custom_Settings:
+                    var advancedMode = GetRequestPayload<Display.DisplayAdvancedCustomPayload>(message);
+                    return await Display.DisplayCustomMode.AddDetailCustomResolution(advancedMode?.DisplayUID, advancedMode?.AdvancedModeParams ?? default(Display.Gen9AdvancedCustomMode));
+                case BridgeCommand.Delete_Custom_Settings:
+                    var deleteMode = GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.DeletePayLoad>(message);
+                    return await Display.DisplayCustomMode.RemoveCustomResolution(deleteMode?.DeviceId, (ushort)(deleteMode?.Width ?? 0), (ushort)(deleteMode?.Height ?? 0));
 
                 default:
                     LoggingServices.Instance.WriteLine<RequestHandler>($"GetResponse: no handler for {command}");

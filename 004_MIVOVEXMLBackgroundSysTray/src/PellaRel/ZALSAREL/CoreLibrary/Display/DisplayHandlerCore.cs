@@ -16,7 +16,11 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Display
     /// </summary>
     public class DisplayHandlerCore
     {
-        private static readonly object EdidLock = new object();
+        /// <summary>
+        /// DisplayManager rebuilds its static display list on every enumeration and DisplayEDID
+        /// decodes into static fields: one request at a time.
+        /// </summary>
+        private static readonly object EnumerationLock = new object();
 
         /// <summary>
         /// Enumerates the displays again and lists each one with its current, preferred and
@@ -26,26 +30,29 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Display
         {
             return Task.Run(() =>
             {
-                DisplayManager.EnumDisplayDevicesAsync(overwrite);
                 var collection = new DisplayPayloadCollection { DisplayPayloads = new List<DisplayPayload>() };
-                foreach (DisplayAdapter adapter in DisplayManager.DisplayAdaptersList)
+                lock (EnumerationLock)
                 {
-                    collection.DisplayPayloads.Add(new DisplayPayload
+                    DisplayManager.EnumDisplayDevicesAsync(overwrite);
+                    foreach (DisplayAdapter adapter in DisplayManager.DisplayAdaptersList)
                     {
-                        DeviceId = adapter.displayUID.ToString(),
-                        DisplayName = adapter.moitorName,
-                        OSDeviceName = adapter.OSDeviceName,
-                        ConnectorType = adapter.monitorType,
-                        IntelAdapter = adapter.intelAdapter,
-                        Active = adapter.Active,
-                        Primary = adapter.Primary,
-                        XPos = adapter.xPos,
-                        YPos = adapter.yPos,
-                        OperationMode = adapter.OpMode.ToString(),
-                        CurrentMode = ToPayload(adapter.CurrentMode),
-                        OptimalMode = ToPayload(adapter.OptimalMode),
-                        Modes = (adapter.ModeTable ?? new List<DisplayMode>()).Select(ToPayload).ToList()
-                    });
+                        collection.DisplayPayloads.Add(new DisplayPayload
+                        {
+                            DeviceId = adapter.displayUID.ToString(),
+                            DisplayName = adapter.moitorName,
+                            OSDeviceName = adapter.OSDeviceName,
+                            ConnectorType = adapter.monitorType,
+                            IntelAdapter = adapter.intelAdapter,
+                            Active = adapter.Active,
+                            Primary = adapter.Primary,
+                            XPos = adapter.xPos,
+                            YPos = adapter.yPos,
+                            OperationMode = adapter.OpMode.ToString(),
+                            CurrentMode = ToPayload(adapter.CurrentMode),
+                            OptimalMode = ToPayload(adapter.OptimalMode),
+                            Modes = (adapter.ModeTable ?? new List<DisplayMode>()).Select(ToPayload).ToList()
+                        });
+                    }
                 }
                 return JsonConvert.SerializeObject(collection);
             });
@@ -60,14 +67,13 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Display
             return Task.Run(() =>
             {
                 var request = JsonConvert.DeserializeObject<DisplayEDIDPayload.DisplayEDIDRequestPayload>(json);
-                if (request.ForceEnumeration || DisplayManager.DisplayAdaptersList.Count == 0)
-                {
-                    DisplayManager.EnumDisplayDevicesAsync(false);
-                }
                 var collection = new DisplayEDIDPayload.DisplayEDIDPayloadCollection { DisplayEDIDPayloads = new List<DisplayEDIDPayload.GeneralInformation>() };
-                // DisplayEDID keeps its decoding state in static fields: one display at a time.
-                lock (EdidLock)
+                lock (EnumerationLock)
                 {
+                    if (request.ForceEnumeration || DisplayManager.DisplayAdaptersList.Count == 0)
+                    {
+                        DisplayManager.EnumDisplayDevicesAsync(false);
+                    }
                     foreach (DisplayAdapter adapter in DisplayManager.DisplayAdaptersList)
                     {
                         collection.DisplayEDIDPayloads.Add(DisplayEDID.GetDisplayInformation(adapter.displayUID));

@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using IXROREL.CommonLibrary.Model.Bridge;
+using IXROREL.CommonLibrary.Model.Power;
+using Microsoft.Win32;
+using MIVOVEX.ML.BackgroundSysTray;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Power jobs (PowerManager -> CorePowerManager -> EscapeCallGen9's power-conservation escape)
+    /// on the simulated driver: the internal panel supports DPST, FBC, DPS (DRRS), PSR and ADT,
+    /// DPST levels 0-6, DRRS refresh rates 60 and 48.
+    /// </summary>
+    public class PowerTests
+    {
+        private const PowerCharge AC = PowerCharge.AC, DC = PowerCharge.batteryPower;
+
+        private static bool Set(BridgeCommand command, object request)
+        {
+            return ((PowerResultPayload)TrayRequest.Send(command, request).Result).Success;
+        }
+
+        private static Power_Features Enabled(PowerCharge charge, PowerPlanTypes plan)
+        {
+            var plans = (List<PowerPlanFeatures>)TrayRequest.Send(BridgeCommand.Power_Get_Enabled_Features, new PowerRequestPayload { PowerCharge = charge }).Result;
+            return plans.Single(p => p.PowerCharge == charge && p.PowerPlanTypes == plan).Features;
+        }
+
+        [Theory]
+        [InlineData(BridgeCommand.Power_Panel_Self_Refresh, "PSR")]
+        [InlineData(BridgeCommand.Power_DPST, "DPST")]
+        [InlineData(BridgeCommand.Power_DPST_EPSM, "EPSM")]
+        public void PlanSetterChangesThatPlanAndPowerSourceOnly(BridgeCommand command, string feature)
+        {
+            Func<Power_Features, bool> value = f => (bool)typeof(Power_Features).GetProperty(feature).GetValue(f);
+            bool onAC = value(Enabled(AC, PowerPlanTypes.BETTER_POWER_SAVINGS));
+            foreach (bool enable in new[] { true, false })
+            {
+                Assert.True(Set(command, new PowerRequestPayload { Enable = enable, PowerPlanTypes = PowerPlanTypes.BETTER_POWER_SAVINGS, PowerCharge = DC }));
+                Assert.Equal(enable, value(Enabled(DC, PowerPlanTypes.BETTER_POWER_SAVINGS)));
+            }
+            Assert.Equal(onAC, value(Enabled(AC, PowerPlanTypes.BETTER_POWER_SAVINGS)));
+        }
+
+        [Fact]
+        public void SelectedPlanIsTheOneActiveSchemeChanges()
+        {
+            Assert.True(Set(BridgeCommand.Power_Select_Plan, new PowerRequestPayload { PowerPlanTypes = PowerPlanTypes.DISBALE_POWER_SAVINGS, PowerCharge = DC }));
+            Assert.True(Set(BridgeCommand.Power_DPST, new PowerRequestPayload { Enable = true, PowerPlanTypes = PowerPlanTypes.ActiveScheme, PowerCharge = DC }));
+            Assert.True(Enabled(DC, PowerPlanTypes.DISBALE_POWER_SAVINGS).DPST);
+            Assert.False(Set(BridgeCommand.Power_Select_Plan, new PowerRequestPayload { PowerPlanTypes = PowerPlanTypes.ActiveScheme, PowerCharge = DC }));
+            Set(BridgeCommand.Power_Select_Plan, new PowerRequestPayload { PowerPlanTypes = PowerPlanTypes.BETTER_POWER_SAVINGS, PowerCharge = DC });
+        }
+
+        [Theory]
+        [InlineData(5, true)]
+        [InlineData(7, false)]
+        [InlineData(-1, false)]
+        public void DpstLevelIsStoredWithinTheDriversLevels(int level, bool success)
+        {
+            Set(BridgeCommand.Power_DPST_Level, new PowerRequestPayload { Level = 2, PowerPlanTypes = PowerPlanTypes.BEST_POWER_SAVINGS, PowerCharge = AC });
+            Assert.Equal(success, Set(BridgeCommand.Power_DPST_Level, new PowerRequestPayload { Level = level, PowerPlanTypes = PowerPlanTypes.BEST_POWER_SAVINGS, PowerCharge = AC }));
+            Assert.Equal(success ? level : 2, Enabled(AC, PowerPlanTypes.BEST_POWER_SAVINGS).DPSTLevel);
+        }
+
+        [Fact]
+        public void EblgIsKeptByTheDriver()
+        {
+            Assert.True(Set(BridgeCommand.Power_Set_EBLG, new PowerRequestPayload { Enable = true }));
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\Intel\Display\igfxcui\3D"))
+                Assert.Equal(1, key.GetValue("EBLG"));
+        }
+
+        [Fact]
+        public void DrrsSwitchesRefreshRateSwitchingOnBattery()
+        {
+            Assert.True(Set(BridgeCommand.Power_Set_DRRS, new PowerRequestPayload { Enable = false }));
+            Assert.False(Enabled(DC, PowerPlanTypes.BEST_POWER_SAVINGS).DPS);
+            Assert.True(Set(BridgeCommand.Power_Set_DRRS, new PowerRequestPayload { Enable = true, Level = 60 }));
+            Power_Features features = Enabled(DC, PowerPlanTypes.BEST_POWER_SAVINGS);
+            Assert.True(features.DPS);
+            Assert.Equal(60u, features.DPSPARAMS.BaseLowRefreshRate);
+        }
+
+        [Theory]
+        [InlineData(48, true)]
+        [InlineData(30, false)]
+        public void DrrsLevelMustBeARefreshRateOfThePanel(int level, bool success)
+        {
+            Set(BridgeCommand.Power_Set_DRRS_Level, new PowerRequestPayload { Level = 60 });
+            Assert.Equal(success, Set(BridgeCommand.Power_Set_DRRS_Level, new PowerRequestPayload { Level = level }));
+            Assert.Equal(success ? 48u : 60u, Enabled(DC, PowerPlanTypes.BEST_POWER_SAVINGS).DPSPARAMS.BaseLowRefreshRate);
+        }
+
+        [Fact]
+        public void AdaptiveBrightnessChangesTheActivePlanOnAC()
+        {
+            Assert.True(Set(BridgeCommand.Power_AdaptiveBrightness, new PowerRequestPayload { Enable = false }));
+            Assert.False(Enabled(AC, PowerPlanTypes.BETTER_POWER_SAVINGS).ADT);
+            Assert.True(Set(BridgeCommand.Power_AdaptiveBrightness, new PowerRequestPayload { Enable = true }));
+            Assert.True(Enabled(AC, PowerPlanTypes.BETTER_POWER_SAVINGS).ADT);
+        }
+
+        [Fact]
+        public void LaceIsUnsupportedOnThisGenerationAndAMissingPayloadFails()
+        {
+            Assert.False(Set(BridgeCommand.Power_Set_Lace, new PowerRequestPayload { Enable = true, DisplayId = "4160" }));
+            Assert.False(((PowerResultPayload)TrayRequest.Send(BridgeCommand.Power_DPST).Result).Success);
+        }
+
+        [Fact]
+        public void AllInitializationFeaturesReportTheAdapterAndTheChange()
+        {
+            Set(BridgeCommand.Power_Panel_Self_Refresh, new PowerRequestPayload { Enable = false, PowerPlanTypes = PowerPlanTypes.BEST_POWER_SAVINGS, PowerCharge = DC });
+            var all = ((PowerFeatureSettingsPayload)TrayRequest.Send(BridgeCommand.Power_Get_All_Initialization_Features).Result).PowerFeatureSettings.Single();
+            Assert.Equal(50594u, all._adapterId.LowPart);
+            Assert.False(all._enabledFeatures.Single(p => p.PowerCharge == DC && p.PowerPlanTypes == PowerPlanTypes.BEST_POWER_SAVINGS).Features.PSR);
+            Assert.True(all._supportedFeatures.Single(p => p.PowerCharge == DC && p.PowerPlanTypes == PowerPlanTypes.BEST_POWER_SAVINGS).Features.PSR);
+            Assert.Equal(6, all._supportedFeatures.Count);
+        }
+
+        [Fact]
+        public void SupportedFeaturesListEveryPlanOfThePowerSource()
+        {
+            var plans = (List<PowerPlanFeatures>)TrayRequest.Send(BridgeCommand.Power_Get_Supported_Features, new PowerRequestPayload { PowerCharge = DC }).Result;
+            Assert.Equal(new[] { PowerPlanTypes.BEST_POWER_SAVINGS, PowerPlanTypes.BETTER_POWER_SAVINGS, PowerPlanTypes.DISBALE_POWER_SAVINGS }, plans.Select(p => p.PowerPlanTypes).ToArray());
+            Assert.All(plans, p => Assert.True(p.PowerCharge == DC && p.Features.DPST && p.Features.EPSM && !p.Features.LACE));
+        }
+
+        [Fact]
+        public void PowerEventsPushPowerChangeToTheApp()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Environment.SetEnvironmentVariable("IGCC_APPSERVICE_PORT", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
+            var settings = Windows.Storage.ApplicationData.Current.LocalSettings.Values;
+            settings.TryGetValue("AppSuspendedKey", out object suspended);
+            settings["AppSuspendedKey"] = false;
+            try
+            {
+                Assert.True(SystrayAppContext.Instance.InitializeAppServiceConnection().Result);
+                using (TcpClient app = listener.AcceptTcpClient())
+                {
+                    var reader = new StreamReader(app.GetStream());
+                    PowerManager.SystemPowerChangeEvent(null, new PowerModeChangedEventArgs(PowerModes.Resume));
+                    Assert.Contains("\"IGEData\":\"PowerChange\",\"Result\":\"PowerResume\"", reader.ReadLine());
+                    PowerManager.NotifyPowerSettingsChange();
+                    Assert.Contains("\"IGEData\":\"PowerChange\",\"Result\":\"PowerSettingsChange\"", reader.ReadLine());
+                }
+            }
+            finally
+            {
+                settings.Remove("AppSuspendedKey");
+                if (suspended != null)
+                    settings["AppSuspendedKey"] = suspended;
+                listener.Stop();
+            }
+        }
+    }
+}
