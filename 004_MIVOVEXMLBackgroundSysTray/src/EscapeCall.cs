@@ -143,6 +143,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
         public virtual bool GetYCbCr(int displayID) => false;
         public virtual bool GetColorAccuracyValue(int displayID) => false;
         public virtual NativeMethods.NTStatus SetColorAccuracyValue(DisplayColorData dispColorData) => NativeMethods.NTStatus.NotSupported;
+        public virtual void SetHueSaturationWG(DisplayColorData colorData, float hue, float saturation, int gamutExpansionLevel) => SetHueSaturation(colorData);
         public virtual DispModeError AddCustomResolution(Display.EscapeCustomMode escapeCustomMode) => DispModeError.UNSUCCESSFUL;
         public virtual DispModeError RemoveDriverCustomResolution(int displayID, ushort width, ushort height) => DispModeError.UNSUCCESSFUL;
         public virtual uint GetCustomModes(int displayID, ref Display.EscapeCustomMode[] customModes) => 0;
@@ -160,11 +161,11 @@ namespace MIVOVEX.ML.BackgroundSysTray
         public virtual Dictionary<Tuple<PowerCharge, PowerPlanTypes>, Power_Features> GetEnabledFeatures(PowerCharge chargeType) => _enabledFeatures;
         #endregion
 
-        #region IEscapeInterface (features of later generations; of them Gen9 offers lock display only)
+        #region IEscapeInterface (features of later generations: the output format goes to the driver's output-format interface; Gen9 offers lock display)
         public virtual PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods.NTStatus GetOverrideOutputFormat(uint displayUID, ref PellaRel.ZALSAREL.CoreLibrary.Display.Model.OverrideOutputFormatPayload payload)
-            => PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods.NTStatus.NotSupported;
+            => Simulation.SimulatedDriver.GetOverrideOutputFormat(displayUID, ref payload);
         public virtual PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods.NTStatus SetOverrideOutputFormat(uint displayUID, PellaRel.ZALSAREL.CoreLibrary.Display.Model.OverrideOutputFormatPayload payload)
-            => PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods.NTStatus.NotSupported;
+            => Simulation.SimulatedDriver.SetOverrideOutputFormat(displayUID, payload);
         public virtual void NotifyRotationChangeToDriver()
         {
         }

@@ -597,12 +597,11 @@ namespace MIVOVEX.ML.BackgroundSysTray
         /// </summary>
         /// <param name="displayID">displayID parameter</param>        
         /// <param name="CSCArgs">CSCArgs parameter</param>
-        private void EnableCSCBlocks(int displayID, EscapeCallGen9.CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG CSCArgs)
+        private void EnableCSCBlocks(int displayID, ref EscapeCallGen9.CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG CSCArgs)
         {
             //It will enable Custom CSC on Desktop and program it from hueSat to csc_wg model
             CSCArgs.eCSCOperationType = EscapeCallGen9.CUI_ESC_CSC_OPERATION_TYPE.CUI_ESC_SET_CSC_PARAMETERS;
-            // The fields are set on this method's own copy of CSCArgs, so the caller's struct is
-            // left unchanged. The status of the set call is dropped.
+            // The fields are set on the caller's struct. The status of the set call is dropped.
             CSCArgs.eMatrixType = EscapeCallGen9.CUI_ESC_CSC_MATRIX_TYPE_EN.CUI_ESC_eCustomWideGamutMatrixType;
             CSCArgs.stCustomWGParams.eFlag = EscapeCallGen9.CUI_ESC_CSC_CUSTOM_FLAG_EN.CUI_ESC_eEnCustomCSCForDesktop;
             CSCArgs.ulDisplayID = displayID;
@@ -615,7 +614,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
         /// </summary>
         /// <param name="displayID">displayID parameter</param>        
         /// <param name="CSCArgs">CSCArgs parameter</param>
-        private void DisableGEunit(int displayID, EscapeCallGen9.CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG CSCArgs)
+        private void DisableGEunit(int displayID, ref EscapeCallGen9.CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG CSCArgs)
         {
             //It will disable Gamut Expansion
             CSCArgs.eCSCOperationType = EscapeCallGen9.CUI_ESC_CSC_OPERATION_TYPE.CUI_ESC_SET_CSC_PARAMETERS;
@@ -632,7 +631,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
         /// <param name="displayID">displayID parameter</param>        
         /// <param name="CSCArgs">CSCArgs parameter</param>
         /// <param name="CoEff">CoEff parameter</param>
-        private void EnableHueSatCSC(int displayID, EscapeCallGen9.CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS CSCArgs, float[] CoEff)
+        private void EnableHueSatCSC(int displayID, ref EscapeCallGen9.CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS CSCArgs, float[] CoEff)
         {
             CSCArgs.eCSCOperationType = EscapeCallGen9.CUI_ESC_CSC_OPERATION_TYPE.CUI_ESC_SET_CSC_PARAMETERS;
             CSCArgs.eMatrixType = EscapeCallGen9.CUI_ESC_CSC_MATRIX_TYPE_EN.CUI_ESC_eHueAndSaturationMatrixType;
@@ -663,7 +662,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
             }
         }
 
-        private void Fill_coordinate(EscapeCallGen9.COORDINATE r, float xx, float yy)
+        private void Fill_coordinate(ref EscapeCallGen9.COORDINATE r, float xx, float yy)
         {
             r.x = xx;
             r.y = yy;

@@ -39,10 +39,10 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
             // Each primary and the white point is taken from its x and y fields scaled by 1024,
             // with the stored value divided by 1024.
-            this.Fill_coordinate(coordinate1, CSCArgs.stCustomWGParams.stChromaticityDetails.Red.usXScaledBy1024 / 1024, CSCArgs.stCustomWGParams.stChromaticityDetails.Red.usYScaledBy1024 / 1024);
-            this.Fill_coordinate(coordinate2, CSCArgs.stCustomWGParams.stChromaticityDetails.Green.usXScaledBy1024 / 1024, CSCArgs.stCustomWGParams.stChromaticityDetails.Green.usYScaledBy1024 / 1024);
-            this.Fill_coordinate(coordinate3, CSCArgs.stCustomWGParams.stChromaticityDetails.Blue.usXScaledBy1024 / 1024, CSCArgs.stCustomWGParams.stChromaticityDetails.Blue.usYScaledBy1024 / 1024);
-            this.Fill_coordinate(coordinate4, CSCArgs.stCustomWGParams.stChromaticityDetails.White.usXScaledBy1024 / 1024, CSCArgs.stCustomWGParams.stChromaticityDetails.White.usYScaledBy1024 / 1024);
+            this.Fill_coordinate(ref coordinate1, CSCArgs.stCustomWGParams.stChromaticityDetails.Red.usXScaledBy1024 / 1024f, CSCArgs.stCustomWGParams.stChromaticityDetails.Red.usYScaledBy1024 / 1024f);
+            this.Fill_coordinate(ref coordinate2, CSCArgs.stCustomWGParams.stChromaticityDetails.Green.usXScaledBy1024 / 1024f, CSCArgs.stCustomWGParams.stChromaticityDetails.Green.usYScaledBy1024 / 1024f);
+            this.Fill_coordinate(ref coordinate3, CSCArgs.stCustomWGParams.stChromaticityDetails.Blue.usXScaledBy1024 / 1024f, CSCArgs.stCustomWGParams.stChromaticityDetails.Blue.usYScaledBy1024 / 1024f);
+            this.Fill_coordinate(ref coordinate4, CSCArgs.stCustomWGParams.stChromaticityDetails.White.usXScaledBy1024 / 1024f, CSCArgs.stCustomWGParams.stChromaticityDetails.White.usYScaledBy1024 / 1024f);
             // Only the three primaries are checked. The white point is passed on unchecked, so an
             // all-zero white point still reaches the transformation step.
             if (coordinate1.x <= 0.0 || coordinate1.y <= 0.0 || (coordinate2.x <= 0.0 || coordinate2.y <= 0.0) || (coordinate3.x <= 0.0 || coordinate3.y <= 0.0))
@@ -60,15 +60,15 @@ namespace MIVOVEX.ML.BackgroundSysTray
             // it combined with the BT.709 YUV conversion (offset 27) and the BT.601 YUV conversion
             // (offset 18).
             int startIndex1 = 9;
-            Array.Copy((Array)Mt3, 0, (Array)CSCArgs.stCustomWGParams.flCSCCoefecients, startIndex1, EscapeCallGen9.MAXCustomWGMatrixArraySize);
+            Buffer.BlockCopy(Mt3, 0, CSCArgs.stCustomWGParams.flCSCCoefecients, startIndex1 * sizeof(float), EscapeCallGen9.MAXCustomWGMatrixArraySize);
             int startIndex2 = 0;
-            Array.Copy((Array)Mt3, 0, (Array)CSCArgs.stCustomWGParams.flCSCCoefecients, startIndex2, EscapeCallGen9.MAXCustomWGMatrixArraySize);
+            Buffer.BlockCopy(Mt3, 0, CSCArgs.stCustomWGParams.flCSCCoefecients, startIndex2 * sizeof(float), EscapeCallGen9.MAXCustomWGMatrixArraySize);
             this.matrixmult_3x3(Mt3, this.YUV_To_RGB_709, ref Mt4);
             int startIndex3 = 27;
-            Array.Copy((Array)Mt4, 0, (Array)CSCArgs.stCustomWGParams.flCSCCoefecients, startIndex3, EscapeCallGen9.MAXCustomWGMatrixArraySize);
+            Buffer.BlockCopy(Mt4, 0, CSCArgs.stCustomWGParams.flCSCCoefecients, startIndex3 * sizeof(float), EscapeCallGen9.MAXCustomWGMatrixArraySize);
             this.matrixmult_3x3(Mt3, this.YUV_To_RGB_601, ref Mt5);
             int startIndex4 = 18;
-            Array.Copy((Array)Mt5, 0, (Array)CSCArgs.stCustomWGParams.flCSCCoefecients, startIndex4, EscapeCallGen9.MAXCustomWGMatrixArraySize);
+            Buffer.BlockCopy(Mt5, 0, CSCArgs.stCustomWGParams.flCSCCoefecients, startIndex4 * sizeof(float), EscapeCallGen9.MAXCustomWGMatrixArraySize);
         }
 
         /// <summary>
@@ -92,10 +92,10 @@ namespace MIVOVEX.ML.BackgroundSysTray
             EscapeCallGen9.COORDINATE coordinate3 = new EscapeCallGen9.COORDINATE();
             EscapeCallGen9.COORDINATE coordinate4 = new EscapeCallGen9.COORDINATE();
 
-            this.Fill_coordinate(coordinate1, WGArgs.stCustomWGParams.stChromaticityDetails.Red.usXScaledBy1024 / 1024, WGArgs.stCustomWGParams.stChromaticityDetails.Red.usYScaledBy1024 / 1024);
-            this.Fill_coordinate(coordinate2, WGArgs.stCustomWGParams.stChromaticityDetails.Green.usXScaledBy1024 / 1024, WGArgs.stCustomWGParams.stChromaticityDetails.Green.usYScaledBy1024 / 1024);
-            this.Fill_coordinate(coordinate3, WGArgs.stCustomWGParams.stChromaticityDetails.Blue.usXScaledBy1024 / 1024, WGArgs.stCustomWGParams.stChromaticityDetails.Blue.usYScaledBy1024 / 1024);
-            this.Fill_coordinate(coordinate4, WGArgs.stCustomWGParams.stChromaticityDetails.White.usXScaledBy1024 / 1024, WGArgs.stCustomWGParams.stChromaticityDetails.White.usYScaledBy1024 / 1024);
+            this.Fill_coordinate(ref coordinate1, WGArgs.stCustomWGParams.stChromaticityDetails.Red.usXScaledBy1024 / 1024f, WGArgs.stCustomWGParams.stChromaticityDetails.Red.usYScaledBy1024 / 1024f);
+            this.Fill_coordinate(ref coordinate2, WGArgs.stCustomWGParams.stChromaticityDetails.Green.usXScaledBy1024 / 1024f, WGArgs.stCustomWGParams.stChromaticityDetails.Green.usYScaledBy1024 / 1024f);
+            this.Fill_coordinate(ref coordinate3, WGArgs.stCustomWGParams.stChromaticityDetails.Blue.usXScaledBy1024 / 1024f, WGArgs.stCustomWGParams.stChromaticityDetails.Blue.usYScaledBy1024 / 1024f);
+            this.Fill_coordinate(ref coordinate4, WGArgs.stCustomWGParams.stChromaticityDetails.White.usXScaledBy1024 / 1024f, WGArgs.stCustomWGParams.stChromaticityDetails.White.usYScaledBy1024 / 1024f);
             if (coordinate1.x <= 0.0 || coordinate1.y <= 0.0 || (coordinate2.x <= 0.0 || coordinate2.y <= 0.0) || (coordinate3.x <= 0.0 || coordinate3.y <= 0)) {
                 LoggingServices.Instance.WriteLine<SystrayAppContext>("CalculateCSCCoeffsEx. Color is all 0.", LogLevel.Error);
                 return;
@@ -105,7 +105,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
             float[,] Mt1_1 = new float[3, 3];
             // Mt1_1 takes the hue and saturation coefficients held in HueSaturationArgs. In
             // practice this is _HueSaturationCSC as last read by GetDisplayColorsFeatures.
-            Array.Copy((Array)HueSaturationArgs.stConfigParams.flCSCCoefecients, (Array)Mt1_1, EscapeCallGen9.MAXCustomWGMatrixArraySize);
+            Buffer.BlockCopy(HueSaturationArgs.stConfigParams.flCSCCoefecients, 0, Mt1_1, 0, EscapeCallGen9.MAXCustomWGMatrixArraySize);
             // Level 5 fills the whole lookup table with 32 in FillLUTCoeffs. Here it also drops
             // the panel gamut matrix, so the driver applies only hue and saturation.
             if (GamutExpansionLevel != 5)
@@ -113,21 +113,21 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 this.matrixmult_3x3(Mt1_1, Mt3, ref Mt4);
             }
             else {
-                Array.Copy((Array)Mt1_1, (Array)Mt4, EscapeCallGen9.MAXCustomWGMatrixArraySize);
+                Buffer.BlockCopy(Mt1_1, 0, Mt4, 0, EscapeCallGen9.MAXCustomWGMatrixArraySize);
             }
 
             int startIndex1 = 9;
-            Array.Copy((Array)Mt4, 0, (Array)WGArgs.stCustomWGParams.flCSCCoefecients, startIndex1, EscapeCallGen9.MAXCustomWGMatrixArraySize);
+            Buffer.BlockCopy(Mt4, 0, WGArgs.stCustomWGParams.flCSCCoefecients, startIndex1 * sizeof(float), EscapeCallGen9.MAXCustomWGMatrixArraySize);
             int startIndex2 = 0;
-            Array.Copy((Array)Mt4, 0, (Array)WGArgs.stCustomWGParams.flCSCCoefecients, startIndex2, EscapeCallGen9.MAXCustomWGMatrixArraySize);
+            Buffer.BlockCopy(Mt4, 0, WGArgs.stCustomWGParams.flCSCCoefecients, startIndex2 * sizeof(float), EscapeCallGen9.MAXCustomWGMatrixArraySize);
             // The YUV variants are derived from the combined matrix, so hue and saturation apply
             // equally to RGB and YUV sources.
             this.matrixmult_3x3(Mt4, this.YUV_To_RGB_709, ref Mt5);
             int startIndex3 = 27;
-            Array.Copy((Array)Mt5, 0, (Array)WGArgs.stCustomWGParams.flCSCCoefecients, startIndex3, EscapeCallGen9.MAXCustomWGMatrixArraySize);
+            Buffer.BlockCopy(Mt5, 0, WGArgs.stCustomWGParams.flCSCCoefecients, startIndex3 * sizeof(float), EscapeCallGen9.MAXCustomWGMatrixArraySize);
             this.matrixmult_3x3(Mt4, this.YUV_To_RGB_601, ref Mt6);
             int startIndex4 = 18;
-            Array.Copy((Array)Mt6, 0, (Array)WGArgs.stCustomWGParams.flCSCCoefecients, startIndex4, EscapeCallGen9.MAXCustomWGMatrixArraySize);
+            Buffer.BlockCopy(Mt6, 0, WGArgs.stCustomWGParams.flCSCCoefecients, startIndex4 * sizeof(float), EscapeCallGen9.MAXCustomWGMatrixArraySize);
         }
 
         /// <summary>
@@ -184,7 +184,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
         /// Level 1 changes no entries. Any other level is logged as an error, and the header fields
         /// are still written.
         /// </summary>
-        private void FillLUTCoeffs(int displayID, EscapeCallGen9.CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG CSCArgs, int gamutExpansionLevel, bool bflag)
+        private void FillLUTCoeffs(int displayID, ref EscapeCallGen9.CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG CSCArgs, int gamutExpansionLevel, bool bflag)
         {
             switch (gamutExpansionLevel)
             {
@@ -282,30 +282,30 @@ namespace MIVOVEX.ML.BackgroundSysTray
         /// matrix. The wide gamut path relies on _HueSaturationCSC having been filled by
         /// GetDisplayColorsFeatures.
         /// </summary>
-        private void SetHueSaturationWG(DisplayColorData colorData, float hue, float saturation, int gamutExpansionLevel)
+        public override void SetHueSaturationWG(DisplayColorData colorData, float hue, float saturation, int gamutExpansionLevel)
         {
             NativeMethods.NTStatus ntStatus = NativeMethods.NTStatus.Success;
             float[] fArray = new float[9];
             if (colorData.ColorFeatures.WideGamutSuported)
             {
-                CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG wGamutMatrix = new CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG();
+                CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG wGamutMatrix = new CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG { ulDisplayID = colorData.DisplayID };
                 ntStatus = GetWideGamutMatrix(ref wGamutMatrix);
                 // Clearing comes before the CSC and lookup steps, so a display without gamut
                 // expansion is sent a zeroed table.
                 ClearLUTCoeffs(wGamutMatrix);
                 CalculateCSCCoeffsEx(wGamutMatrix, _HueSaturationCSC, gamutExpansionLevel);
-                EnableCSCBlocks(colorData.DisplayID, wGamutMatrix);
+                EnableCSCBlocks(colorData.DisplayID, ref wGamutMatrix);
                 if (colorData.ColorFeatures.GamutExpansionSupported)
                 {
                     // The order matters here. FillLUTCoeffs sets the level's curve, and
                     // ChangeWeights then reduces it for the requested hue and saturation.
                     // Reversing them would overwrite the reduction.
-                    FillLUTCoeffs(colorData.DisplayID, wGamutMatrix, gamutExpansionLevel, true);
+                    FillLUTCoeffs(colorData.DisplayID, ref wGamutMatrix, gamutExpansionLevel, true);
                     ChangeWeights(wGamutMatrix, hue, saturation);
                 }
                 else
                 {
-                    this.DisableGEunit(colorData.DisplayID, wGamutMatrix);
+                    this.DisableGEunit(colorData.DisplayID, ref wGamutMatrix);
                 }
                 ntStatus = SetWideGamutMatrix(ref wGamutMatrix);
             }
@@ -326,7 +326,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                     bRGB = true;
                 }
                 ValidateAndCorrect(hue, saturation, bRGB, ref fArray);
-                EnableHueSatCSC(colorData.DisplayID, HSMatrix, fArray);
+                EnableHueSatCSC(colorData.DisplayID, ref HSMatrix, fArray);
                 ntStatus = SetHueSaturationMatrix(ref HSMatrix);
             }
         }
@@ -351,7 +351,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                         CalculateCSCCoeffs(CSCArgs);
                     EnableWGCSCBlocks(colorData.DisplayID, CSCArgs);
                     ClearLUTCoeffs(CSCArgs);
-                    FillLUTCoeffs(colorData.DisplayID, CSCArgs, gamutExpansionLevel, true);
+                    FillLUTCoeffs(colorData.DisplayID, ref CSCArgs, gamutExpansionLevel, true);
                     SetWideGamutMatrix(ref CSCArgs);
                 }
             }
@@ -561,6 +561,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 else if (pColorSpace.eColorspace == EscapeCallGen9.CUI_ESC_COLORSPACE_SUPPORTED.CUI_ESC_SUPPORTS_COLORSPACE_YCbCr)
                 {
                     colorFeatures.YCbCrSupport = true;
+                    colorFeatures.YCbCrEnablePreference = pColorSpace.bEnablePreference == 1;
                 }
             }
 

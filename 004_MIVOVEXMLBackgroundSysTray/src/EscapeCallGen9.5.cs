@@ -142,6 +142,42 @@ namespace MIVOVEX.ML.BackgroundSysTray
             return nTStatus;
         }
 
+        /// <summary>
+        /// Set twin of GetHDMIConectorInfo: reads the AVI infoframe, changes the sections marked
+        /// Supported in connector (only those are flagged) and sends the frame back.
+        /// </summary>
+        public override NativeMethods.NTStatus SetHDMIConectorInfo(int displayID, Display.ConnectorFeatures connector)
+        {
+            CUI_ESC_AVI_INFOFRAME_CUSTOM avifInfo = new CUI_ESC_AVI_INFOFRAME_CUSTOM();
+            NativeMethods.NTStatus nTStatus = SendAVIFrameInfo(displayID, ref avifInfo, false);
+            if (nTStatus != NativeMethods.NTStatus.Success)
+            {
+                return nTStatus;
+            }
+            avifInfo.dwFlags = 0;
+            if (connector.displayProcessing.Supported)
+            {
+                Display.ITContent content = connector.displayProcessing.CurrentITContent;
+                avifInfo.dwFlags |= CUI_ESC_INFOFRAME_FLAG.CUI_ESC_AVI_FLAG_ITCONTENT;
+                avifInfo.bITContent = (byte)(content.HasFlag(Display.ITContent.Enable) ? 1 : 0);
+                if (content.HasFlag(Display.ITContent.Game)) avifInfo.dwITContentType = CUI_ESC_AVI_IT_CONTENT.CUI_ESC_AVI_ITC_GAME;
+                else if (content.HasFlag(Display.ITContent.Cinema)) avifInfo.dwITContentType = CUI_ESC_AVI_IT_CONTENT.CUI_ESC_AVI_ITC_CINEMA;
+                else if (content.HasFlag(Display.ITContent.Photo)) avifInfo.dwITContentType = CUI_ESC_AVI_IT_CONTENT.CUI_ESC_AVI_ITC_PHOTO;
+                else if (content.HasFlag(Display.ITContent.Graphics)) avifInfo.dwITContentType = CUI_ESC_AVI_IT_CONTENT.CUI_ESC_AVI_ITC_GRAPHICS;
+            }
+            if (connector.quantizationRange.Supported)
+            {
+                avifInfo.dwFlags |= CUI_ESC_INFOFRAME_FLAG.CUI_ESC_AVI_FLAG_RGB_QUANT_RANGE;
+                avifInfo.dwQuantRange = (CUI_ESC_INFOFRAME_QRANGE)connector.quantizationRange.CurrentQRange;
+            }
+            if (connector.aspectRatio.Supported)
+            {
+                avifInfo.dwFlags |= CUI_ESC_INFOFRAME_FLAG.CUI_ESC_AVI_FLAG_PAR_INFO;
+                avifInfo.dwAspectRatio = (avifInfo.dwAspectRatio & CUI_ESC_AVIFRAME_INFO_PAR_SUPPORTED_VALUES) | ((uint)connector.aspectRatio.CurrentRatio & CUI_ESC_AVIFRAMEINFO_CURRENT_VALUE_MASK);
+            }
+            return SendAVIFrameInfo(displayID, ref avifInfo, true);
+        }
+
         internal NativeMethods.NTStatus GetPowerConservationData(ref COM_ESC_POWER_CONSERVATION_ARGS powerConsData)
         {
             // This initial value is always overwritten by the escape result and is never returned

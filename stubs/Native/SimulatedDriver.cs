@@ -1,7 +1,7 @@
 // Stand-in for the graphics driver's escape handler (the kernel-mode side of D3DKMTEscape). It answers the
 // Gen9 escape functions by function code from the simulated machine (SimulatedMachine: monitors, EDID,
 // modes) and from its own state (gamma, colour matrices, colour space, AVI infoframe, custom scaling,
-// custom modes, collage, power conservation per power source and plan). Set escapes change that state and
+// custom modes, collage, power conservation per power source and plan, output format). Set escapes change that state and
 // later gets show it. Registry escapes read and write Mono's registry. The payload follows the 16-byte
 // header in the caller's buffer; the reply is written back in place.
 using System;
@@ -12,6 +12,9 @@ using System.Text;
 using Microsoft.Win32;
 using G9 = MIVOVEX.ML.BackgroundSysTray.EscapeCallGen9;
 using Status = MIVOVEX.ML.BackgroundSysTray.NativeMethods.NTStatus;
+using PZCStatus = PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods.NTStatus;
+using PZC = PellaRel.ZALSAREL.CoreLibrary;
+using IXROREL.CommonLibrary.Model.Bridge.Display;
 
 namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 {
@@ -393,7 +396,12 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			return details;
 		}
 
-		/// <summary>Hue/saturation matrix for every display; the narrow gamut (colour accuracy) matrix for the internal panel.</summary>
+		private static bool WideGamut(SimMonitor monitor)
+		{
+			return !monitor.Internal;
+		}
+
+		/// <summary>Hue/saturation matrix and narrow gamut (colour accuracy) matrix for every display; the wide gamut matrix for the external one.</summary>
 		private static Status Csc(IntPtr data, int size)
 		{
 			if (size < 16)
@@ -420,7 +428,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 					return Status.Success;
 				}
 				args.bCSCFeatureSupport = 1;
-				args.bIsWGFeatureSuported = 0;
+				args.bIsWGFeatureSuported = (byte)(WideGamut(monitor) ? 1 : 0);
 				args.stConfigParams.flCSCCoefecients = (float[])state.HueSatCoefficients.Clone();
 				args.stConfigParams.eCSCMode = state.CscMode;
 				return Reply(data, size, args);
@@ -428,24 +436,28 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			G9.CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG wg;
 			if (!Read(data, size, out wg))
 				return Status.InvalidParameters;
-			bool narrowGamut = monitor.Internal;
+			// The external monitor has a wide gamut panel (custom matrix + gamut expansion table); the
+			// narrow gamut matrix (colour accuracy) is offered on every display.
+			bool narrowGamut = matrixType == G9.CUI_ESC_CSC_MATRIX_TYPE_EN.CUI_ESC_eCustomNarrowGamutMatrixType;
 			if (set)
 			{
-				// No wide gamut panel here; the narrow gamut matrix switches colour accuracy on and off.
-				if (matrixType == G9.CUI_ESC_CSC_MATRIX_TYPE_EN.CUI_ESC_eCustomWideGamutMatrixType || !narrowGamut)
-					return Status.NotSupported;
-				if (matrixType == G9.CUI_ESC_CSC_MATRIX_TYPE_EN.CUI_ESC_eCustomNarrowGamutMatrixType)
+				if (narrowGamut)
 					state.NarrowGamutEnabled = wg.stCustomWGParams.bEnable == 1;
-				state.WideGamut = wg.stCustomWGParams;
+				else if (!WideGamut(monitor))
+					return Status.NotSupported;
+				else if (wg.stCustomWGParams.flCSCCoefecients == null || wg.stCustomWGParams.flGELUTCoefficients == null)
+					return Status.InvalidParameters;
+				else
+					state.WideGamut = wg.stCustomWGParams;
 				return Status.Success;
 			}
-			wg.bIsWGFeatureSuported = 0;
-			wg.bIsNarrowGamutFeatureSuported = (byte)(narrowGamut ? 1 : 0);
+			wg.bIsWGFeatureSuported = (byte)(WideGamut(monitor) && !narrowGamut ? 1 : 0);
+			wg.bIsNarrowGamutFeatureSuported = 1;
 			wg.stCustomWGParams = state.WideGamut;
 			wg.stCustomWGParams.flCSCCoefecients = wg.stCustomWGParams.flCSCCoefecients ?? new float[36];
 			wg.stCustomWGParams.flGELUTCoefficients = wg.stCustomWGParams.flGELUTCoefficients ?? new float[17];
 			wg.stCustomWGParams.stChromaticityDetails = Chromaticity(monitor);
-			wg.stCustomWGParams.bIsGamutExpansionEnabled = (byte)(state.NarrowGamutEnabled ? 1 : 0);
+			wg.stCustomWGParams.bIsGamutExpansionEnabled = narrowGamut ? (byte)(state.NarrowGamutEnabled ? 1 : 0) : state.WideGamut.bEnableGamutExpansion;
 			return Reply(data, size, wg);
 		}
 
@@ -487,10 +499,22 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			DisplayState state = State(monitor.Uid);
 			if (avi.dwCommand == G9.CUI_ESC_HDMI_COMMAND.CUI_ESC_HDMI_COMMAND_SET)
 			{
-				state.ITContentEnabled = avi.bITContent;
-				state.ITContentType = avi.dwITContentType;
-				state.QuantRange = avi.dwQuantRange;
-				state.AspectRatio = avi.dwAspectRatio & 0xFFFF;
+				// Only the flagged sections change; a value outside the infoframe's range (or a ratio
+				// other than 4:3 / 16:9) is refused.
+				uint ratio = avi.dwAspectRatio & 0xFFFF;
+				bool it = avi.dwFlags.HasFlag(G9.CUI_ESC_INFOFRAME_FLAG.CUI_ESC_AVI_FLAG_ITCONTENT), quant = avi.dwFlags.HasFlag(G9.CUI_ESC_INFOFRAME_FLAG.CUI_ESC_AVI_FLAG_RGB_QUANT_RANGE), par = avi.dwFlags.HasFlag(G9.CUI_ESC_INFOFRAME_FLAG.CUI_ESC_AVI_FLAG_PAR_INFO);
+				if ((it && (avi.bITContent > 1 || avi.dwITContentType > G9.CUI_ESC_AVI_IT_CONTENT.CUI_ESC_AVI_ITC_GAME))
+					|| (quant && avi.dwQuantRange > G9.CUI_ESC_INFOFRAME_QRANGE.CUI_ESC_QRANGE_FULL) || (par && ratio != 1 && ratio != 2))
+					return Status.InvalidParameters;
+				if (it)
+				{
+					state.ITContentEnabled = avi.bITContent;
+					state.ITContentType = avi.dwITContentType;
+				}
+				if (quant)
+					state.QuantRange = avi.dwQuantRange;
+				if (par)
+					state.AspectRatio = ratio;
 				return Status.Success;
 			}
 			avi.dwFlags = G9.CUI_ESC_INFOFRAME_FLAG.CUI_ESC_AVI_FLAG_ITCONTENT | G9.CUI_ESC_INFOFRAME_FLAG.CUI_ESC_AVI_FLAG_RGB_QUANT_RANGE | G9.CUI_ESC_INFOFRAME_FLAG.CUI_ESC_AVI_FLAG_PAR_INFO;
@@ -502,6 +526,48 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			avi.byBarInfo = avi.byBarInfo ?? new byte[8];
 			args.Set(avi);
 			return Reply(data, size, args);
+		}
+		#endregion
+
+		#region Output format (the later-generation driver interface's override output format)
+		private static readonly Dictionary<int, PZC.Display.Model.OverrideOutputFormatPayload> outputFormats = new Dictionary<int, PZC.Display.Model.OverrideOutputFormatPayload>();
+
+		/// <summary>Encodings and bit depths a display takes: RGB 6/8 bpc on the internal panel, RGB and YCbCr 8-12 bpc on HDMI.</summary>
+		private static PZC.Display.Model.OverrideOutputFormatPayload OutputFormatCaps(SimMonitor monitor)
+		{
+			return monitor.Internal
+				? new PZC.Display.Model.OverrideOutputFormatPayload { OutputEncoding = OverrideOutputEncoding.ENC_DEFAULT | OverrideOutputEncoding.RGB, OutputBPC = OverrideOutputBPC.BPC_DEFAULT | OverrideOutputBPC.BPC_6 | OverrideOutputBPC.BPC_8 }
+				: new PZC.Display.Model.OverrideOutputFormatPayload { OutputEncoding = OverrideOutputEncoding.ENC_DEFAULT | OverrideOutputEncoding.RGB | OverrideOutputEncoding.YCBCR_420 | OverrideOutputEncoding.YCBCR_422 | OverrideOutputEncoding.YCBCR_444, OutputBPC = OverrideOutputBPC.BPC_DEFAULT | OverrideOutputBPC.BPC_8 | OverrideOutputBPC.BPC_10 | OverrideOutputBPC.BPC_12 };
+		}
+
+		public static PZCStatus GetOverrideOutputFormat(uint displayUID, ref PZC.Display.Model.OverrideOutputFormatPayload payload)
+		{
+			lock (SimulatedMachine.Sync)
+			{
+				if (Monitor(displayUID) == null)
+					return PZCStatus.InvalidParameters;
+				PZC.Display.Model.OverrideOutputFormatPayload current;
+				payload = outputFormats.TryGetValue((int)displayUID, out current) ? current
+					: new PZC.Display.Model.OverrideOutputFormatPayload { OutputEncoding = OverrideOutputEncoding.RGB, OutputBPC = OverrideOutputBPC.BPC_8 };
+				return PZCStatus.Success;
+			}
+		}
+
+		/// <summary>Takes one encoding and one bit depth that the display offers.</summary>
+		public static PZCStatus SetOverrideOutputFormat(uint displayUID, PZC.Display.Model.OverrideOutputFormatPayload payload)
+		{
+			lock (SimulatedMachine.Sync)
+			{
+				SimMonitor monitor = Monitor(displayUID);
+				if (monitor == null)
+					return PZCStatus.InvalidParameters;
+				PZC.Display.Model.OverrideOutputFormatPayload caps = OutputFormatCaps(monitor);
+				Func<uint, uint, bool> single = (value, offered) => value != 0 && (value & (value - 1)) == 0 && (value & offered) == value;
+				if (!single((uint)payload.OutputEncoding, (uint)caps.OutputEncoding) || !single((uint)payload.OutputBPC, (uint)caps.OutputBPC))
+					return PZCStatus.InvalidParameters;
+				outputFormats[monitor.Uid] = payload;
+				return PZCStatus.Success;
+			}
 		}
 		#endregion
 

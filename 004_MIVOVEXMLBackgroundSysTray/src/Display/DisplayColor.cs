@@ -554,13 +554,31 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
         }
 
         /// <summary>
-        /// Sets hue and saturation together with the gamut expansion level. The escape interface
-        /// offers no gamut expansion call, so only hue and saturation reach the driver.
+        /// Sets hue and saturation together with the gamut expansion level: on a wide gamut display
+        /// the driver's wide gamut matrix and expansion table, otherwise the hue and saturation matrix.
         /// </summary>
         public static void SetHueSaturationColorGamut(string displayUID, float hue, float saturation, int gamutExpansionLevel)
         {
-            LoggingServices.Instance.WriteLine<SystrayAppContext>("SetHueSaturationColorGamut. Gamut expansion level: " + gamutExpansionLevel.ToString());
-            SetHueSaturation(displayUID, hue, saturation);
+            try
+            {
+                int id = DisplayManager.IsDisplayIDValid(displayUID);
+                DisplayColorData[] colorData = _colorData.ToArray();
+                for (int curDisplay = 0; id != -1 && curDisplay < colorData.Length; curDisplay++)
+                {
+                    if (colorData[curDisplay].DisplayID == id)
+                    {
+                        colorData[curDisplay].Hue = hue;
+                        colorData[curDisplay].Saturation = saturation;
+                        EscapeCall.GetEscapeInterface().SetHueSaturationWG(colorData[curDisplay], hue, saturation, gamutExpansionLevel);
+                        break;
+                    }
+                }
+                _colorData = colorData.ToList();
+            }
+            catch (Exception exc)
+            {
+                LoggingServices.Instance.WriteLine<SystrayAppContext>("SetHueSaturationColorGamut. Exception:" + exc.Message + exc.InnerException?.ToString());
+            }
         }
 
         /// <summary>

@@ -17,33 +17,11 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
     public class RequestHandler
     {
         /// <summary>
-        /// Accepts the "request_payload" entry either as an already typed object or as a JSON
-        /// string. Returns null when the key is missing, the value is null, or it is of any other
-        /// type. A null valueSet throws ArgumentNullException.
+        /// The request payload, read the way AllComponentInitializer reads it.
         /// </summary>
         public static T GetRequestPayload<T>(ValueSet valueSet) where T : class
         {
-            if (valueSet == null)
-            {
-                LoggingServices.Instance.WriteLine<T>($"GetRequestPayload. Null", LogLevel.Error);
-                throw new ArgumentNullException(nameof(valueSet));
-            }
-
-            object requestPayloadObject;
-            valueSet.TryGetValue("request_payload", out requestPayloadObject);
-
-            if (requestPayloadObject != null)
-            {
-                if (requestPayloadObject is T)
-                {
-                    return requestPayloadObject as T;
-                }
-                else if (requestPayloadObject is string)
-                {
-                    return JsonConvert.DeserializeObject<T>(requestPayloadObject as string);
-                }
-            }
-            return null;
+            return new AllComponentInitializer().GetRequestPayload<T>(valueSet);
         }
 
         /// <summary>

@@ -98,10 +98,12 @@ namespace IXROREL.CommonLibrary.Model.Bridge.Display
         public List<string> MonitorDeviceNames { get; set; }
     }
 
+    /// <summary>
+    /// Read from the Get_All_InitializationFeatures request; the tray reads none of its fields.
+    /// </summary>
     [Serializable]
     public class BezelRegistry
     {
-        public bool ShowBezel { get; set; }
     }
 
     [Serializable]

@@ -8,8 +8,8 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Display.Collage
 {
     /// <summary>
     /// Collage (one desktop over several monitors) and its bezel correction, through the driver
-    /// escape interface. Requests and answers are JSON; the bezel values are kept as a BezelStatus
-    /// blob in the driver's registry.
+    /// escape interface. Requests and answers are JSON; the bezel values and whether the bezel is
+    /// shown (collage on) are kept as a BezelStatus blob in the driver's registry.
     /// </summary>
     public static class DisplayCollageMode
     {
@@ -67,7 +67,16 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Display.Collage
             NativeMethods.NTStatus status = NativeMethods.NTStatus.NotSupported;
             if (escape != null && escape.IsCollageSupported())
             {
-                status = escape.SetCollageStatus(collageType != CollageType.UnCollageAll);
+                bool enable = collageType != CollageType.UnCollageAll;
+                status = escape.SetCollageStatus(enable);
+                if (status == NativeMethods.NTStatus.Success)
+                {
+                    // The bezel correction is shown while collage is on.
+                    BezelStatus bezel;
+                    ReadBezel(out bezel);
+                    bezel.bBezelStatus = (byte)(enable ? 1 : 0);
+                    status = escape.SetRegistryBinary(BezelValue, DriverInterface<BezelStatus>.GetByteArray(bezel));
+                }
             }
             return Answer(status);
         }
@@ -81,7 +90,6 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Display.Collage
             }
             BezelStatus status;
             ReadBezel(out status);
-            status.bBezelStatus = 1;
             status.bezelTop = bezelInfo.TopBezelSize;
             status.bezelBottom = bezelInfo.BottomBezelSize;
             status.bezelRight = bezelInfo.RightBezelSize;

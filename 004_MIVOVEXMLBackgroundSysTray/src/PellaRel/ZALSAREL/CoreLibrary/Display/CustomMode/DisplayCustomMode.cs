@@ -27,28 +27,36 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Display.CustomMode
         public static Task<string> AddBasicCustomResolutionAsync(string json)
         {
             var payload = JsonConvert.DeserializeObject<DisplayBasicCustomPayload>(json);
-            return Add(payload.DisplayUID, new EscapeCustomMode { modeType = CustomModeType.Gen9_BasicCustomMode, gen9BasicMode = payload.BasicModeParams });
+            var mode = payload.BasicModeParams;
+            return Add(payload.DisplayUID, new EscapeCustomMode { modeType = CustomModeType.Gen9_BasicCustomMode, gen9BasicMode = mode }, mode.usXRes, mode.usYRes, mode.ucRRValue);
         }
 
         public static Task<string> AddDetailCustomResolutionAsync(string json)
         {
             var payload = JsonConvert.DeserializeObject<DisplayAdvancedCustomPayload>(json);
-            return Add(payload.DisplayUID, new EscapeCustomMode { modeType = CustomModeType.Gen9_AdvanceCustomMode, gen9AdvancedMode = payload.AdvancedModeParams });
+            var mode = payload.AdvancedModeParams;
+            return Add(payload.DisplayUID, new EscapeCustomMode { modeType = CustomModeType.Gen9_AdvanceCustomMode, gen9AdvancedMode = mode }, mode.usHActive, mode.usVActive, (ushort)(mode.usVScanRate / 100));
         }
 
         public static Task<string> AddStandardCustomResolutionAsync(string json)
         {
             var payload = JsonConvert.DeserializeObject<DisplayStandardCustomPayload>(json);
-            return Add(payload.DisplayUID, new EscapeCustomMode { modeType = CustomModeType.Gen11_StandardCustomMode, gen11StandardMode = payload.StandardModeParams });
+            var mode = payload.StandardModeParams;
+            return Add(payload.DisplayUID, new EscapeCustomMode { modeType = CustomModeType.Gen11_StandardCustomMode, gen11StandardMode = mode }, mode.usXRes, mode.usYRes, 0);
         }
 
-        private static Task<string> Add(string displayUID, EscapeCustomMode mode)
+        /// <summary>
+        /// The size and rate are checked as DisplayManager checks custom modes (a standard mode has
+        /// no rate) before the driver is asked.
+        /// </summary>
+        private static Task<string> Add(string displayUID, EscapeCustomMode mode, ushort width, ushort height, ushort refreshRate)
         {
             return Task.Run(() =>
             {
                 mode.displayID = DisplayManager.IsDisplayIDValid(displayUID);
-                return Answer(mode.displayID == DisplayManager.InvalidDisplayID ? DispModeError.BadParam :
-                    EscapeCall.GetEscapeInterface().AddCustomResolution(mode));
+                DispModeError check = mode.displayID == DisplayManager.InvalidDisplayID ? DispModeError.BadParam :
+                    DisplayManager.CheckCustomModeParameters(mode.displayID, width, height, refreshRate);
+                return Answer(check != DispModeError.Success ? check : EscapeCall.GetEscapeInterface().AddCustomResolution(mode));
             });
         }
 
