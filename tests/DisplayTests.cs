@@ -1,9 +1,13 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.Bridge.Display;
 using IXROREL.CommonLibrary.Model.Display;
+using MIVOVEX.ML.BackgroundSysTray;
 using MIVOVEX.ML.BackgroundSysTray.Simulation;
 using Xunit;
 
@@ -13,9 +17,15 @@ namespace Tests
     /// Display jobs through RequestHandler on the simulated machine of stubs/Native/machine.json:
     /// an internal panel (UID 4160) and an HDMI monitor (UID 4353).
     /// </summary>
-    public class DisplayTests
+    public class DisplayTests : IDisposable
     {
         public DisplayTests()
+        {
+            Dispose();
+        }
+
+        /// <summary>Puts the simulated machine back as machine.json describes it (other tests share it).</summary>
+        public void Dispose()
         {
             SimulatedMachine.Load(Path.Combine(Path.GetDirectoryName(typeof(SimulatedMachine).Assembly.Location), "stubs", "Native", "machine.json"));
             Info();
@@ -118,6 +128,75 @@ namespace Tests
             Assert.True(scaling.bEnabled);
             Assert.Equal(90u, scaling.customScalingX);
             Assert.Equal(80u, scaling.customScalingY);
+        }
+
+        [Fact]
+        public void ScalingChangeShowsInDisplayInfo()
+        {
+            Assert.Equal(0, Send(BridgeCommand.Display_Set_Scaling, new DisplaySetScalingPayload { DeviceId = "4353", Scale = DisplayScaling.Centered }).Result);
+            Assert.Equal((int)DisplayScaling.Centered, Display("4353").CurrentMode.Scaling);
+        }
+
+        [Fact]
+        public void DetectFindsAnUnpluggedMonitor()
+        {
+            Assert.False(Send(BridgeCommand.Display_Detect, null).Success);
+            SimulatedMachine.Monitors[1].Connected = false;
+            Assert.True(Send(BridgeCommand.Display_Detect, null).Success);
+        }
+
+        [Fact]
+        public void MakePrimaryMovesThePrimaryToTheOrigin()
+        {
+            Assert.Equal(0, Send(BridgeCommand.Display_Make_Primary, new DisplayPayload { DeviceId = "4353" }).Result);
+            DisplayPayload hdmi = Display("4353");
+            Assert.True(hdmi.Primary && hdmi.XPos == 0);
+            Assert.False(Display("4160").Primary);
+        }
+
+        [Fact]
+        public void NewPositionsShowInDisplayInfo()
+        {
+            var positions = new DisplaySetNewPositionPayload { NewPositions = new List<DisplaySetNewPosition> { new DisplaySetNewPosition { DisplayName = "4353", XPos = 0, YPos = 1080 } } };
+            Assert.Equal(0, Send(BridgeCommand.Display_Apply_New_Display_Positions, positions).Result);
+            DisplayPayload hdmi = Display("4353");
+            Assert.Equal(new[] { 0, 1080 }, new[] { hdmi.XPos, hdmi.YPos });
+        }
+
+        [Fact]
+        public void IdentifyShowsANumberedFormPerActiveMonitor()
+        {
+            Func<string[]> shown = () => { try { return Application.OpenForms.Cast<Form>().Select(f => f.Name).ToArray(); } catch (InvalidOperationException) { return null; } }; // changed while read
+            var items = new[] { new IdentifyDisplaysItem { TargetID = "4160", MonitorNum = 1 }, new IdentifyDisplaysItem { TargetID = "4353", MonitorNum = 2 } };
+            Assert.True(Send(BridgeCommand.Identify_Monitors, items).Success);
+            Assert.True(SpinWait.SpinUntil(() => shown()?.Intersect(new[] { "Display1", "Display2" }).Count() == 2, 5000));
+            Assert.True(SpinWait.SpinUntil(() => shown()?.Any(n => n.StartsWith("Display")) == false, 10000));
+        }
+
+        [Fact]
+        public void HotplugPushesUpdateDisplayToTheApp()
+        {
+            var settings = Windows.Storage.ApplicationData.Current.LocalSettings.Values;
+            settings.TryGetValue("AppSuspendedKey", out object suspended);
+            settings["AppSuspendedKey"] = false;
+            using (var ui = new UiPeer())
+                try
+                {
+                    Environment.SetEnvironmentVariable("IGCC_APPSERVICE_PORT", ui.Port);
+                    Assert.True(SystrayAppContext.Instance.InitializeAppServiceConnection().Result);
+                    Thread.Sleep(1000); // a change left by an earlier test pushes within 500 ms
+                    ui.Clear();
+                    SimulatedMachine.Monitors[1].Connected = false;
+                    SimulatedMachine.RaiseDisplayChanged();
+                    Assert.NotNull(ui.Push("IGEData", "UpdateDisplay"));
+                    Assert.Equal(new[] { "4160" }, Info().Select(d => d.DeviceId));
+                }
+                finally
+                {
+                    settings.Remove("AppSuspendedKey");
+                    if (suspended != null)
+                        settings["AppSuspendedKey"] = suspended;
+                }
         }
     }
 }
