@@ -1,9 +1,7 @@
-using System.IO;
 using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.Bridge.Display;
 using IXROREL.CommonLibrary.Model.Display;
 using MIVOVEX.ML.BackgroundSysTray;
-using MIVOVEX.ML.BackgroundSysTray.Simulation;
 using Xunit;
 using G9 = MIVOVEX.ML.BackgroundSysTray.EscapeCallGen9;
 using PZCStatus = PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods.NTStatus;
@@ -20,13 +18,12 @@ namespace Tests
 
         public ColorTests()
         {
-            SimulatedMachine.Load(Path.Combine(Path.GetDirectoryName(typeof(SimulatedMachine).Assembly.Location), "stubs", "Native", "machine.json"));
-            TrayRequest.Send(BridgeCommand.Display_Info).Wait();
+            TrayRequest.ResetMachine();
         }
 
-        private static DisplayResultPayload Send(BridgeCommand command, string payload)
+        private static DisplayResultPayload Send(BridgeCommand command, string payload, int deviceId = Hdmi)
         {
-            return (DisplayResultPayload)TrayRequest.Send(command, "{\"DeviceId\":\"" + Hdmi + "\"," + payload + "}").Result;
+            return (DisplayResultPayload)TrayRequest.Send(command, "{\"DeviceId\":\"" + deviceId + "\"," + payload + "}").Result;
         }
 
         private static T Escape<T>(G9.CUI_COM_FUNCTIONS function, T args) where T : struct
@@ -121,13 +118,13 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(BridgeCommand.Display_ColorDepth, "4353", "\"ColorDepth\":64", unchecked((int)PZCStatus.InvalidParameters))]
-        [InlineData(BridgeCommand.Display_ColorFormat, "99", "\"ColorFormat\":2", unchecked((int)PZCStatus.InvalidParameters))]
-        [InlineData(BridgeCommand.Display_Set_Quantization_Range, "4353", "\"Range\":7", unchecked((int)NativeMethods.NTStatus.InvalidParameters))]
-        [InlineData(BridgeCommand.Display_Set_Aspect_Ratio, "99", "\"Value\":1", unchecked((int)NativeMethods.NTStatus.NotSupported))]
-        public void OutOfRangeValueOrUnknownDisplayGivesTheError(BridgeCommand command, string deviceId, string payload, int expected)
+        [InlineData(BridgeCommand.Display_ColorDepth, Hdmi, "\"ColorDepth\":64", unchecked((int)PZCStatus.InvalidParameters))]
+        [InlineData(BridgeCommand.Display_ColorFormat, 99, "\"ColorFormat\":2", unchecked((int)PZCStatus.InvalidParameters))]
+        [InlineData(BridgeCommand.Display_Set_Quantization_Range, Hdmi, "\"Range\":7", unchecked((int)NativeMethods.NTStatus.InvalidParameters))]
+        [InlineData(BridgeCommand.Display_Set_Aspect_Ratio, 99, "\"Value\":1", unchecked((int)NativeMethods.NTStatus.NotSupported))]
+        public void OutOfRangeValueOrUnknownDisplayGivesTheError(BridgeCommand command, int deviceId, string payload, int expected)
         {
-            var result = (DisplayResultPayload)TrayRequest.Send(command, "{\"DeviceId\":\"" + deviceId + "\"," + payload + "}").Result;
+            DisplayResultPayload result = Send(command, payload, deviceId);
 
             Assert.False(result.Success);
             Assert.Equal(expected, result.Result);

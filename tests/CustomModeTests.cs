@@ -1,10 +1,8 @@
-using System.IO;
 using System.Linq;
 using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.Bridge.Display;
 using IXROREL.CommonLibrary.Model.Display;
 using MIVOVEX.ML.BackgroundSysTray.Display;
-using MIVOVEX.ML.BackgroundSysTray.Simulation;
 using Xunit;
 
 namespace Tests
@@ -17,8 +15,7 @@ namespace Tests
     {
         public CustomModeTests()
         {
-            SimulatedMachine.Load(Path.Combine(Path.GetDirectoryName(typeof(SimulatedMachine).Assembly.Location), "stubs", "Native", "machine.json"));
-            TrayRequest.Send(BridgeCommand.Display_Info).Wait();
+            TrayRequest.ResetMachine();
         }
 
         private static DisplayResultPayload Send(BridgeCommand command, object payload)

@@ -26,8 +26,7 @@ namespace Tests
         public DetectionTests()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Exe));
-            File.WriteAllText(Exe, "#!/bin/sh\necho \"$@\" > \"$(dirname \"$0\")/started.txt\"\n");
-            Process.Start("chmod", $"+x \"{Exe}\"").WaitForExit();
+            TrayRequest.Script(Exe);
             SQLitePCL.Batteries_V2.Init();
             using (var db = new SqliteConnection("Filename=" + Path.Combine(dir, "MIVOVEXApp.db")))
             {
@@ -123,8 +122,7 @@ namespace Tests
             detector.DetectGame(1);
             Assert.Equal(IntPtr.Zero, detector.StartGame(1));
             var started = Path.Combine(dir, "game", "started.txt");
-            for (var i = 0; i < 50 && !File.Exists(started); i++)
-                System.Threading.Thread.Sleep(100);
+            System.Threading.SpinWait.SpinUntil(() => File.Exists(started), 5000);
             Assert.Equal("-fast", File.ReadAllText(started).Trim());
         }
 

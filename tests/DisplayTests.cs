@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.Bridge.Display;
 using IXROREL.CommonLibrary.Model.Display;
-using MIVOVEX.ML.BackgroundSysTray;
 using MIVOVEX.ML.BackgroundSysTray.Simulation;
 using Xunit;
 
@@ -17,19 +15,18 @@ namespace Tests
     /// Display jobs through RequestHandler on the simulated machine of stubs/Native/machine.json:
     /// an internal panel (UID 4160) and an HDMI monitor (UID 4353).
     /// </summary>
+    [Collection("Tray")] // the started tray gets the hot-plug push; forms shown before its Main runs keep the tray from starting under Mono
     public class DisplayTests : IDisposable
     {
-        public DisplayTests()
+        private readonly TrayFixture tray;
+
+        public DisplayTests(TrayFixture tray)
         {
+            this.tray = tray;
             Dispose();
         }
 
-        /// <summary>Puts the simulated machine back as machine.json describes it (other tests share it).</summary>
-        public void Dispose()
-        {
-            SimulatedMachine.Load(Path.Combine(Path.GetDirectoryName(typeof(SimulatedMachine).Assembly.Location), "stubs", "Native", "machine.json"));
-            Info();
-        }
+        public void Dispose() => TrayRequest.ResetMachine();
 
         private static List<DisplayPayload> Info()
         {
@@ -176,27 +173,12 @@ namespace Tests
         [Fact]
         public void HotplugPushesUpdateDisplayToTheApp()
         {
-            var settings = Windows.Storage.ApplicationData.Current.LocalSettings.Values;
-            settings.TryGetValue("AppSuspendedKey", out object suspended);
-            settings["AppSuspendedKey"] = false;
-            using (var ui = new UiPeer())
-                try
-                {
-                    Environment.SetEnvironmentVariable("IGCC_APPSERVICE_PORT", ui.Port);
-                    Assert.True(SystrayAppContext.Instance.InitializeAppServiceConnection().Result);
-                    Thread.Sleep(1000); // a change left by an earlier test pushes within 500 ms
-                    ui.Clear();
-                    SimulatedMachine.Monitors[1].Connected = false;
-                    SimulatedMachine.RaiseDisplayChanged();
-                    Assert.NotNull(ui.Push("IGEData", "UpdateDisplay"));
-                    Assert.Equal(new[] { "4160" }, Info().Select(d => d.DeviceId));
-                }
-                finally
-                {
-                    settings.Remove("AppSuspendedKey");
-                    if (suspended != null)
-                        settings["AppSuspendedKey"] = suspended;
-                }
+            Thread.Sleep(1000); // a change left by an earlier test pushes within 500 ms
+            tray.Clear();
+            SimulatedMachine.Monitors[1].Connected = false;
+            SimulatedMachine.RaiseDisplayChanged();
+            Assert.NotNull(tray.Push("IGEData", "UpdateDisplay"));
+            Assert.Equal(new[] { "4160" }, Info().Select(d => d.DeviceId));
         }
     }
 }

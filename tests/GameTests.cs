@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Threading;
@@ -32,20 +31,6 @@ namespace Tests
 
         public void Dispose() => Directory.Delete(dir, true);
 
-        private string Script(string path)
-        {
-            File.WriteAllText(path, "#!/bin/sh\necho \"$@\" > \"$(dirname \"$0\")/started.txt\"\n");
-            Process.Start("chmod", $"+x \"{path}\"").WaitForExit();
-            return path;
-        }
-
-        private static bool Eventually(Func<bool> condition)
-        {
-            for (var i = 0; i < 50 && !condition(); i++)
-                Thread.Sleep(100);
-            return condition();
-        }
-
         private static DetectionGameItem Title(int id, string exe) => new DetectionGameItem
         {
             TitleId = id, Name = "Game " + id, AGSStatus = 1, StartupArguments = "[{\"StarterId\":1,\"Arguments\":\"-fast\"}]",
@@ -60,7 +45,7 @@ namespace Tests
         [Fact]
         public void DetectGameReturnsTheInstalledTitleAndStartGameRunsIt()
         {
-            var exe = Script(Path.Combine(dir, "g1", "game.sh"));
+            var exe = TrayRequest.Script(Path.Combine(dir, "g1", "game.sh"));
             var detect = Ags("DetectGame");
             detect.DetectionGameLists = new List<DetectionGameItem> { Title(901, exe), Title(902, Path.Combine(dir, "absent", "game.sh")) };
 
@@ -75,7 +60,7 @@ namespace Tests
                 Assert.Equal("2," + exe, cmd.ExecuteScalar());
             }
             Assert.True(((AGSBridgeReturnPayload)TrayRequest.Send(BridgeCommand.AGS_Process, Ags("StartGame", "901")).Result).Success);
-            Assert.True(Eventually(() => File.Exists(Path.Combine(dir, "g1", "started.txt"))));
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(Path.Combine(dir, "g1", "started.txt")), 5000));
         }
 
         [Fact]
@@ -117,9 +102,9 @@ namespace Tests
         [Fact]
         public void IglooRunExecutableStartsIt()
         {
-            var payload = new IGLOORequestPayload { BridgeType = AGS_IGLOO_BridgeType.RunExecutable, Data = Script(Path.Combine(dir, "g1", "run.sh")) };
+            var payload = new IGLOORequestPayload { BridgeType = AGS_IGLOO_BridgeType.RunExecutable, Data = TrayRequest.Script(Path.Combine(dir, "g1", "run.sh")) };
             Assert.True(((IGLOOBridgeReturnPayload)TrayRequest.Send(BridgeCommand.AGS_IGLOO, payload).Result).Success);
-            Assert.True(Eventually(() => File.Exists(Path.Combine(dir, "g1", "started.txt"))));
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(Path.Combine(dir, "g1", "started.txt")), 5000));
         }
 
         [Fact]
@@ -141,8 +126,8 @@ namespace Tests
         [Fact]
         public void LaunchProcessStartsAScriptAndFailsForAMissingFile()
         {
-            Assert.True(((LaunchPayload)TrayRequest.Send(BridgeCommand.Launch_Process, Script(Path.Combine(dir, "launch.sh"))).Result).Status);
-            Assert.True(Eventually(() => File.Exists(Path.Combine(dir, "started.txt"))));
+            Assert.True(((LaunchPayload)TrayRequest.Send(BridgeCommand.Launch_Process, TrayRequest.Script(Path.Combine(dir, "launch.sh"))).Result).Status);
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(Path.Combine(dir, "started.txt")), 5000));
             Assert.False(((LaunchPayload)TrayRequest.Send(BridgeCommand.Launch_Process, Path.Combine(dir, "missing.sh")).Result).Status);
         }
 

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.Power;
 using Microsoft.Win32;
@@ -18,9 +14,13 @@ namespace Tests
     /// on the simulated driver: the internal panel supports DPST, FBC, DPS (DRRS), PSR and ADT,
     /// DPST levels 0-6, DRRS refresh rates 60 and 48.
     /// </summary>
+    [Collection("Tray")] // the started tray pushes power changes to its UI app
     public class PowerTests
     {
         private const PowerCharge AC = PowerCharge.AC, DC = PowerCharge.batteryPower;
+        private readonly TrayFixture tray;
+
+        public PowerTests(TrayFixture tray) { this.tray = tray; }
 
         private static bool Set(BridgeCommand command, object request)
         {
@@ -112,7 +112,7 @@ namespace Tests
         public void LaceIsUnsupportedOnThisGenerationAndAMissingPayloadFails()
         {
             Assert.False(Set(BridgeCommand.Power_Set_Lace, new PowerRequestPayload { Enable = true, DisplayId = "4160" }));
-            Assert.False(((PowerResultPayload)TrayRequest.Send(BridgeCommand.Power_DPST).Result).Success);
+            Assert.False(Set(BridgeCommand.Power_DPST, null));
         }
 
         [Fact]
@@ -137,31 +137,11 @@ namespace Tests
         [Fact]
         public void PowerEventsPushPowerChangeToTheApp()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Environment.SetEnvironmentVariable("IGCC_APPSERVICE_PORT", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
-            var settings = Windows.Storage.ApplicationData.Current.LocalSettings.Values;
-            settings.TryGetValue("AppSuspendedKey", out object suspended);
-            settings["AppSuspendedKey"] = false;
-            try
-            {
-                Assert.True(SystrayAppContext.Instance.InitializeAppServiceConnection().Result);
-                using (TcpClient app = listener.AcceptTcpClient())
-                {
-                    var reader = new StreamReader(app.GetStream());
-                    PowerManager.SystemPowerChangeEvent(null, new PowerModeChangedEventArgs(PowerModes.Resume));
-                    Assert.Contains("\"IGEData\":\"PowerChange\",\"Result\":\"PowerResume\"", reader.ReadLine());
-                    PowerManager.NotifyPowerSettingsChange();
-                    Assert.Contains("\"IGEData\":\"PowerChange\",\"Result\":\"PowerSettingsChange\"", reader.ReadLine());
-                }
-            }
-            finally
-            {
-                settings.Remove("AppSuspendedKey");
-                if (suspended != null)
-                    settings["AppSuspendedKey"] = suspended;
-                listener.Stop();
-            }
+            tray.Clear();
+            PowerManager.SystemPowerChangeEvent(null, new PowerModeChangedEventArgs(PowerModes.Resume));
+            Assert.Equal("PowerChange", (string)tray.Push("Result", "PowerResume")?["IGEData"]);
+            PowerManager.NotifyPowerSettingsChange();
+            Assert.Equal("PowerChange", (string)tray.Push("Result", "PowerSettingsChange")?["IGEData"]);
         }
     }
 }

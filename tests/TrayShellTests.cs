@@ -1,135 +1,14 @@
 using System;
-using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using MIVOVEX.ML.BackgroundSysTray;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using Windows.Storage;
 using Xunit;
 using static Tests.TrayFixture;
 
 namespace Tests
 {
-    /// <summary>The UI app on the tray's app service port (JSON lines, as stubs/UIApp).</summary>
-    public class UiPeer : IDisposable
-    {
-        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        private readonly BlockingCollection<JObject> pushes = new BlockingCollection<JObject>(), replies = new BlockingCollection<JObject>();
-        private TcpClient client;
-        private StreamWriter writer;
-        public int Connections;
-
-        public UiPeer()
-        {
-            listener.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        var c = listener.AcceptTcpClient();
-                        var w = new StreamWriter(c.GetStream(), new UTF8Encoding(false)) { NewLine = "\n", AutoFlush = true };
-                        lock (this) { client = c; writer = w; Connections++; Monitor.PulseAll(this); }
-                        new Thread(() => Read(new StreamReader(c.GetStream()), w)) { IsBackground = true }.Start();
-                    }
-                }
-                catch (Exception) { } // stopped
-            }) { IsBackground = true }.Start();
-        }
-
-        public string Port => ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
-
-        private void Read(StreamReader reader, StreamWriter w)
-        {
-            try
-            {
-                for (string text; (text = reader.ReadLine()) != null;)
-                {
-                    var line = JObject.Parse(text);
-                    (line["message"] == null ? replies : pushes).Add((JObject)(line["message"] ?? line["response"]));
-                    if (line["message"] != null)
-                        Write(w, new JObject { ["id"] = line["id"], ["status"] = "Success" });
-                }
-            }
-            catch (Exception) { } // closed
-        }
-
-        private static void Write(StreamWriter w, JObject line) { lock (w) w.WriteLine(line.ToString(Formatting.None)); }
-
-        public JObject Send(string request, object payload = null, bool wait = true)
-        {
-            var message = new JObject { ["request"] = request };
-            if (payload != null)
-                message["request_payload"] = JsonConvert.SerializeObject(payload);
-            lock (this)
-                while (writer == null) Assert.True(Monitor.Wait(this, 90000), "tray not connected");
-            Write(writer, new JObject { ["id"] = 1, ["message"] = message });
-            Assert.True(!wait || replies.TryTake(out message, 30000), request + ": no reply");
-            return message;
-        }
-
-        public JToken Response(string request, object payload = null)
-        {
-            var reply = Send(request, payload);
-            Assert.Equal("OK", (string)reply["Status"]);
-            return JToken.Parse((string)reply["response"]);
-        }
-
-        /// <summary>The next push with this key and value; null when none comes in time.</summary>
-        public JObject Push(string key, string value, int seconds = 20)
-        {
-            var end = DateTime.Now.AddSeconds(seconds);
-            while (pushes.TryTake(out var push, (int)Math.Max(0, (end - DateTime.Now).TotalMilliseconds)))
-                if ((string)push[key] == value)
-                    return push;
-            return null;
-        }
-
-        public void Clear() { while (pushes.TryTake(out _)) { } }
-
-        public void Drop() { lock (this) { writer = null; client?.Close(); } }
-
-        public virtual void Dispose()
-        {
-            listener.Stop();
-            Drop();
-        }
-    }
-
-    /// <summary>The tray run by its own Main on a thread of the test process.</summary>
-    public sealed class TrayFixture : UiPeer
-    {
-        public readonly JObject StartPush;
-
-        public TrayFixture()
-        {
-            Environment.SetEnvironmentVariable("IGCC_APPSERVICE_PORT", Port);
-            ApplicationData.Current.LocalSettings.Values["AppSuspendedKey"] = false;
-            new Thread(() => typeof(SystrayAppContext).Assembly.EntryPoint.Invoke(null, null)) { IsBackground = true }.Start();
-            StartPush = Push("IGEData", "UpdateLocalization", 90);
-        }
-
-        public static T Field<T>(string name) => (T)typeof(SystrayAppContext).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SystrayAppContext.Instance);
-
-        /// <summary>Leaves the tray running without a connection, for tests that play the UI app themselves.</summary>
-        public override void Dispose()
-        {
-            base.Dispose();
-            SpinWait.SpinUntil(() => Field<object>("_connection") == null, 10000);
-        }
-    }
-
-    [CollectionDefinition("Tray")]
-    public class TrayCollection : ICollectionFixture<TrayFixture> { }
-
     /// <summary>Jobs T1-T9: the tray's start and shell.</summary>
     [Collection("Tray")]
     public class TrayShellTests
