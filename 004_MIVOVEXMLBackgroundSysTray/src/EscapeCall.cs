@@ -98,7 +98,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                         info.DeviceID = desc.DeviceID;
                         info.RevisionID = desc.RevisionID;
                         info.bIntelAdapter = desc.VendorID == "8086";
-                        info.MaxSupportedPipes = CUI_ESC_MAX_PIPES;
+                        info.MaxSupportedPipes = EscapeCallGen9.CUI_ESC_MAX_PATHS;
                         info.ProductFamily = sysInfo.MivovexPlatformInfo.ProductFamily;
                         info.GfxGOPVersion = sysInfo.GOPVersion;
                         _adapters.Add(info);
@@ -107,8 +107,6 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 return _adapters;
             }
         }
-
-        private const int CUI_ESC_MAX_PIPES = 3;
 
         public string GetGraphicsAdapterData(bool refresh) => JsonConvert.SerializeObject(GetGraphicsAdapters(refresh));
 
@@ -163,9 +161,9 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
         #region IEscapeInterface (features of later generations: the output format goes to the driver's output-format interface; Gen9 offers lock display)
         public virtual PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods.NTStatus GetOverrideOutputFormat(uint displayUID, ref PellaRel.ZALSAREL.CoreLibrary.Display.Model.OverrideOutputFormatPayload payload)
-            => Simulation.SimulatedDriver.GetOverrideOutputFormat(displayUID, ref payload);
+            => PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods.GetOverrideOutputFormat(displayUID, ref payload);
         public virtual PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods.NTStatus SetOverrideOutputFormat(uint displayUID, PellaRel.ZALSAREL.CoreLibrary.Display.Model.OverrideOutputFormatPayload payload)
-            => Simulation.SimulatedDriver.SetOverrideOutputFormat(displayUID, payload);
+            => PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods.SetOverrideOutputFormat(displayUID, payload);
         public virtual void NotifyRotationChangeToDriver()
         {
         }

@@ -23,7 +23,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 			return new LUID { LowPart = SimulatedMachine.AdapterLuidLow, HighPart = SimulatedMachine.AdapterLuidHigh };
 		}
 
-		private static DCVideoSignalInfo SimSignal(SimMode mode)
+		internal static DCVideoSignalInfo SimSignal(SimMode mode)
 		{
 			// CEA-like totals (1920x1080 -> 2200x1125); an interlaced mode sends half the frames.
 			var signal = new DCVideoSignalInfo();
@@ -440,11 +440,6 @@ namespace MIVOVEX.ML.BackgroundSysTray
 					return 0;
 				return 1;
 			}
-		}
-
-		public static Int32 EnumDisplaySettingsEx(String deviceName, Int32 modeNum, ref DEVMODE devMode, UInt32 dwFlags)
-		{
-			return EnumDisplaySettings(deviceName, modeNum, ref devMode);
 		}
 
 		public static Int32 ChangeDisplaySettingsEx(String deviceName, ref DEVMODE devMode, IntPtr hwnd, CDSFlags dwflags, IntPtr lParam)

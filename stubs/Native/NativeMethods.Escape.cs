@@ -228,8 +228,9 @@ namespace MIVOVEX.ML.BackgroundSysTray
 			return (int)WinError.Success;
 		}
 
-		/// <summary>Reads a value as the Win32 call does: its type, its bytes (strings as UTF-16 with the terminator) and its size.</summary>
-		private static WinError QueryValue(IntPtr hKey, string valueName, ref int type, out byte[] data)
+		/// <summary>Reads a value as the Win32 call does: its type, its bytes (strings as UTF-16 with the terminator) and its size;
+		/// with a buffer (hasBuffer) too small for the bytes it answers MoreData.</summary>
+		private static WinError QueryValue(IntPtr hKey, string valueName, ref int type, bool hasBuffer, ref int dataSize, out byte[] data)
 		{
 			data = null;
 			RegistryKey key = GetHandle<RegistryKey>(hKey);
@@ -250,41 +251,31 @@ namespace MIVOVEX.ML.BackgroundSysTray
 				data = Encoding.Unicode.GetBytes(String.Join("\0", (string[])value) + "\0\0");
 			else
 				data = Encoding.Unicode.GetBytes(value + "\0");
-			return WinError.Success;
+			bool fits = data.Length <= dataSize;
+			dataSize = data.Length;
+			return hasBuffer && !fits ? WinError.MoreData : WinError.Success;
 		}
 
 		public static WinError RegQueryValueEx(IntPtr hKey, string valueName, int reserved, ref int type, StringBuilder data, ref int dataSize)
 		{
 			byte[] bytes;
-			WinError result = QueryValue(hKey, valueName, ref type, out bytes);
-			if (result != WinError.Success)
-				return result;
 			// For a StringBuilder buffer dataSize counts bytes, as with the wide Win32 entry point.
-			bool fits = bytes.Length <= dataSize;
-			dataSize = bytes.Length;
-			if (data == null)
-				return WinError.Success;
-			if (!fits)
-				return WinError.MoreData;
-			data.Length = 0;
-			data.Append(Encoding.Unicode.GetString(bytes).TrimEnd('\0'));
-			return WinError.Success;
+			WinError result = QueryValue(hKey, valueName, ref type, data != null, ref dataSize, out bytes);
+			if (result == WinError.Success && data != null)
+			{
+				data.Length = 0;
+				data.Append(Encoding.Unicode.GetString(bytes).TrimEnd('\0'));
+			}
+			return result;
 		}
 
 		public static WinError RegQueryValueEx(IntPtr hKey, string valueName, int reserved, ref int type, IntPtr data, ref int dataSize)
 		{
 			byte[] bytes;
-			WinError result = QueryValue(hKey, valueName, ref type, out bytes);
-			if (result != WinError.Success)
-				return result;
-			bool fits = bytes.Length <= dataSize;
-			dataSize = bytes.Length;
-			if (data == IntPtr.Zero)
-				return WinError.Success;
-			if (!fits)
-				return WinError.MoreData;
-			Marshal.Copy(bytes, 0, data, bytes.Length);
-			return WinError.Success;
+			WinError result = QueryValue(hKey, valueName, ref type, data != IntPtr.Zero, ref dataSize, out bytes);
+			if (result == WinError.Success && data != IntPtr.Zero)
+				Marshal.Copy(bytes, 0, data, bytes.Length);
+			return result;
 		}
 		#endregion
 	}
@@ -317,5 +308,12 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Driver.Native
 		{
 			return module != IntPtr.Zero;
 		}
+
+		// The driver's output-format interface of later generations, answered by the simulated driver.
+		public static NTStatus GetOverrideOutputFormat(uint displayUID, ref PellaRel.ZALSAREL.CoreLibrary.Display.Model.OverrideOutputFormatPayload payload)
+			=> MIVOVEX.ML.BackgroundSysTray.Simulation.SimulatedDriver.GetOverrideOutputFormat(displayUID, ref payload);
+
+		public static NTStatus SetOverrideOutputFormat(uint displayUID, PellaRel.ZALSAREL.CoreLibrary.Display.Model.OverrideOutputFormatPayload payload)
+			=> MIVOVEX.ML.BackgroundSysTray.Simulation.SimulatedDriver.SetOverrideOutputFormat(displayUID, payload);
 	}
 }

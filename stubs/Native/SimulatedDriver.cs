@@ -309,15 +309,15 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			{
 				SimMonitor monitor = Monitor(args.stTopology.stPathInfo[i].ulTargetId);
 				G9.CUI_ESC_PATH_MODE_INFO mode = args.stTopology.stPathInfo[i].stModeInfo;
-				if (monitor == null || !DriverModes(monitor).Any(m => m.Width == mode.usSourceX && m.Height == mode.usSourceY && m.RefreshRate == mode.usRefreshRate))
+				SimMode known = monitor == null ? null : DriverModes(monitor).FirstOrDefault(m => m.Width == mode.usSourceX && m.Height == mode.usSourceY && m.RefreshRate == mode.usRefreshRate);
+				if (known == null)
 					continue;
-				// Blanking as in the CEA 1920x1080 timing (2200 x 1125 total), scaled to the mode.
-				uint hTotal = mode.usSourceX + mode.usSourceX / 8u + 40u, vTotal = mode.usSourceY + mode.usSourceY / 24u;
-				uint pixelRate = hTotal * vTotal * mode.usRefreshRate;
+				// The same timing the OS reports for the mode (QueryDisplayConfig).
+				DCVideoSignalInfo signal = NativeMethods.SimSignal(known);
 				args.stRR_RationalInfo[i] = new G9.CUI_ESC_RR_RATIONAL_INFO
 				{
-					ulVSyncNumerator = pixelRate, ulVSyncDenominator = hTotal * vTotal, ulHSyncNumerator = pixelRate, ulHSyncDenominator = hTotal,
-					ulPixelRate = pixelRate, ulHActive = mode.usSourceX, ulVActive = mode.usSourceY, ulHTotal = hTotal, ulVTotal = vTotal
+					ulVSyncNumerator = signal.vSyncFreq.numerator, ulVSyncDenominator = signal.vSyncFreq.denominator, ulHSyncNumerator = signal.hSyncFreq.numerator, ulHSyncDenominator = signal.hSyncFreq.denominator,
+					ulPixelRate = (uint)signal.pixelRate, ulHActive = signal.activeSize.cx, ulVActive = signal.activeSize.cy, ulHTotal = signal.totalSize.cx, ulVTotal = signal.totalSize.cy
 				};
 			}
 			return Reply(data, size, args);
@@ -544,10 +544,11 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 		{
 			lock (SimulatedMachine.Sync)
 			{
-				if (Monitor(displayUID) == null)
+				SimMonitor monitor = Monitor(displayUID);
+				if (monitor == null)
 					return PZCStatus.InvalidParameters;
 				PZC.Display.Model.OverrideOutputFormatPayload current;
-				payload = outputFormats.TryGetValue((int)displayUID, out current) ? current
+				payload = outputFormats.TryGetValue(monitor.Uid, out current) ? current
 					: new PZC.Display.Model.OverrideOutputFormatPayload { OutputEncoding = OverrideOutputEncoding.RGB, OutputBPC = OverrideOutputBPC.BPC_8 };
 				return PZCStatus.Success;
 			}

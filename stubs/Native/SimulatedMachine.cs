@@ -78,8 +78,6 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 		public static uint AdapterLuidHigh;
 		public static string AdapterName, AdapterDevicePath;
 		public static List<SimMonitor> Monitors = new List<SimMonitor>();
-		/// <summary>Raised after every change of the display state.</summary>
-		public static event EventHandler DisplayChanged;
 
 		private static FileSystemWatcher watcher;
 		private static string loadedPath;
@@ -157,7 +155,6 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 		/// WM_DISPLAYCHANGE / SystemEvents.DisplaySettingsChanged.</summary>
 		public static void RaiseDisplayChanged()
 		{
-			DisplayChanged?.Invoke(null, EventArgs.Empty);
 			Display.DisplayHotplug.DisplaySettingsChangeEvent(null, EventArgs.Empty);
 		}
 	}
