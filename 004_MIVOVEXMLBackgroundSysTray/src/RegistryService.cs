@@ -995,7 +995,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
         {
             bool retValue = false;
             data = default(T);
-            // An empty machine name to OpenRemoteBaseKey opens the local registry, here in the
+            // The local registry (OpenBaseKey, as OpenRemoteBaseKey is absent under Mono), here in the
             // default view rather than the forced 64-bit view used by OpenBaseRegistryKey.
             using (RegistryKey lmKey = RegistryKey.OpenBaseKey(hive, RegistryView.Default))
             {

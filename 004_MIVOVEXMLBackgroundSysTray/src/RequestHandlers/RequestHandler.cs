@@ -1,9 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using MIVOVEX.DataAccessLibrary.Model;
 using MIVOVEX.ML.BackgroundSysTray.Startup;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge;
+using IXROREL.CommonLibrary.Model.Bridge.Display;
+using IXROREL.CommonLibrary.Model.Bridge.Game;
+using IXROREL.CommonLibrary.Model.ControlCenter;
+using IXROREL.CommonLibrary.Model.Power;
+using CustomScaling = IXROREL.CommonLibrary.Model.Display.CustomScaling;
 using Newtonsoft.Json;
 using Windows.Foundation.Collections;
 using Windows.Storage;
@@ -28,8 +35,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
         /// A display setting request; the command names the setting, so the payload's Type is set
         /// from it.
         /// </summary>
-        private static Task<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayResultPayload> SetDisplay<T>(ValueSet message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType type)
-            where T : IXROREL.CommonLibrary.Model.Bridge.Display.BaseDisplaySetMode
+        private static Task<DisplayResultPayload> SetDisplay<T>(ValueSet message, DisplayPayloadType type)
+            where T : BaseDisplaySetMode
         {
             T payload = GetRequestPayload<T>(message);
             if (payload != null)
@@ -66,7 +73,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                     return new SystemInformationHandler.PlatformInformation().GetPlatformInfo(GetRequestPayload<PlatformPayload>(message));
 
                 case BridgeCommand.Preferences_GeneralSetting:
-                    return await new Preferences.PreferencesService().Invoke(GetRequestPayload<IXROREL.CommonLibrary.Model.ControlCenter.PreferencesInputPayload>(message));
+                    return await new Preferences.PreferencesService().Invoke(GetRequestPayload<PreferencesInputPayload>(message));
 
                 case BridgeCommand.GlobalSettings_Get:
                     return await new GlobalSettings().GetGlobalSettings();
@@ -88,7 +95,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                     return await new DriverUpdateHandler().GetProductsToDownloadAsync(GetRequestPayload<UpdateRequestPayload>(message));
 
                 case BridgeCommand.D3D_SetGameProfile:
-                    return await new ServiceModel.D3D.D3DServiceHandler().InvokeD3DSettingsSaveAsync(GetRequestPayload<MIVOVEX.DataAccessLibrary.Model.ProgramProfileTable>(message));
+                    return await new ServiceModel.D3D.D3DServiceHandler().InvokeD3DSettingsSaveAsync(GetRequestPayload<ProgramProfileTable>(message));
 
                 case BridgeCommand.D3D_RemoveGameProfile:
                     return await new ServiceModel.D3D.D3DServiceHandler().InvokeD3DSettingsDeleteAsync(GetRequestPayload<string>(message));
@@ -105,7 +112,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                     return new LaunchProcessHandler().Launch(GetRequestPayload<string>(message));
 
                 case BridgeCommand.AGS_IGLOO:
-                    return await new Game.AGSIGLOOService().Invoke(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Game.IGLOORequestPayload>(message));
+                    return await new Game.AGSIGLOOService().Invoke(GetRequestPayload<IGLOORequestPayload>(message));
 
                 case BridgeCommand.AGS_GetURLData:
                     return await new AGSService().GetURLData(GetRequestPayload<AGSBridgeURLPayload>(message));
@@ -178,7 +185,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                 case BridgeCommand.Power_Set_Lace:
                 case BridgeCommand.Power_Get_Supported_Features:
                 case BridgeCommand.Power_Get_Enabled_Features:
-                    return GetPowerResponse(command, GetRequestPayload<IXROREL.CommonLibrary.Model.Power.PowerRequestPayload>(message));
+                    return GetPowerResponse(command, GetRequestPayload<PowerRequestPayload>(message));
 
                 case BridgeCommand.Power_Get_All_Initialization_Features:
                     return PowerManager.GetAllInitializationFeatures();
@@ -189,77 +196,77 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                     return await new DisplayHandler().GetDisplayinfo(false);
 
                 case BridgeCommand.Display_GeneralInfo:
-                    return await new DisplayHandler().GetDisplayInformation(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayEDIDPayload.DisplayEDIDRequestPayload>(message));
+                    return await new DisplayHandler().GetDisplayInformation(GetRequestPayload<DisplayEDIDPayload.DisplayEDIDRequestPayload>(message));
 
                 case BridgeCommand.Display_Set_Mode_Resolution:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetModeResolutionPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.Resolution);
+                    return await SetDisplay<DisplaySetModeResolutionPayload>(message, DisplayPayloadType.Resolution);
                 case BridgeCommand.Display_Set_Mode_RefreshRate:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetModeRefreshRatePayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.RefreshRate);
+                    return await SetDisplay<DisplaySetModeRefreshRatePayload>(message, DisplayPayloadType.RefreshRate);
                 case BridgeCommand.Display_Set_Mode_Rotation:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetModeOrientationPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.Orientation);
+                    return await SetDisplay<DisplaySetModeOrientationPayload>(message, DisplayPayloadType.Orientation);
                 case BridgeCommand.Display_Set_Scaling:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetScalingPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.Scaling);
+                    return await SetDisplay<DisplaySetScalingPayload>(message, DisplayPayloadType.Scaling);
                 case BridgeCommand.Display_ColorBrightness:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetColorPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.Brightness);
+                    return await SetDisplay<DisplaySetColorPayload>(message, DisplayPayloadType.Brightness);
                 case BridgeCommand.Display_ColorContrast:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetColorPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.Contrast);
+                    return await SetDisplay<DisplaySetColorPayload>(message, DisplayPayloadType.Contrast);
                 case BridgeCommand.Display_ColorHueSaturation:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayHueSaturationPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.HueSaturation);
+                    return await SetDisplay<DisplayHueSaturationPayload>(message, DisplayPayloadType.HueSaturation);
                 case BridgeCommand.Display_ColorYCbCr:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayYCbCrPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.YCbCr);
+                    return await SetDisplay<DisplayYCbCrPayload>(message, DisplayPayloadType.YCbCr);
                 case BridgeCommand.Display_ColorAccuracy:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayColorAccuracyPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.ColorAccuracy);
+                    return await SetDisplay<DisplayColorAccuracyPayload>(message, DisplayPayloadType.ColorAccuracy);
                 case BridgeCommand.Display_ColorDepth:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayColorDepthPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.ColorDepth);
+                    return await SetDisplay<DisplayColorDepthPayload>(message, DisplayPayloadType.ColorDepth);
                 case BridgeCommand.Display_ColorFormat:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayColorFormatPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.ColorFormat);
+                    return await SetDisplay<DisplayColorFormatPayload>(message, DisplayPayloadType.ColorFormat);
                 case BridgeCommand.Display_HueSatColorGamut:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayHueSaturationColorGamutPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.HueSaturationColorGamut);
+                    return await SetDisplay<DisplayHueSaturationColorGamutPayload>(message, DisplayPayloadType.HueSaturationColorGamut);
                 case BridgeCommand.Display_Set_Adaptive_Sync:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetAdaptiveSyncPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.AdpativeSync);
+                    return await SetDisplay<DisplaySetAdaptiveSyncPayload>(message, DisplayPayloadType.AdpativeSync);
                 case BridgeCommand.Display_Set_Adaptive_Sync_HighFPS:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetAdaptiveSyncPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.AdpativeSyncHighFPS);
+                    return await SetDisplay<DisplaySetAdaptiveSyncPayload>(message, DisplayPayloadType.AdpativeSyncHighFPS);
                 case BridgeCommand.Display_Set_Adaptive_Sync_LowFPS:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetAdaptiveSyncPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.AdpativeSyncLowFPS);
+                    return await SetDisplay<DisplaySetAdaptiveSyncPayload>(message, DisplayPayloadType.AdpativeSyncLowFPS);
                 case BridgeCommand.Display_Set_Display_Processing:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetDisplayProcessingPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.DisplayProcessing);
+                    return await SetDisplay<DisplaySetDisplayProcessingPayload>(message, DisplayPayloadType.DisplayProcessing);
                 case BridgeCommand.Display_Set_Quantization_Range:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetQuantizationRangePayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.QuantizationRange);
+                    return await SetDisplay<DisplaySetQuantizationRangePayload>(message, DisplayPayloadType.QuantizationRange);
                 case BridgeCommand.Display_Set_Aspect_Ratio:
-                    return await SetDisplay<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetAspectRatioPayload>(message, IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayloadType.AspectRatio);
+                    return await SetDisplay<DisplaySetAspectRatioPayload>(message, DisplayPayloadType.AspectRatio);
 
                 case BridgeCommand.Display_Get_Custom_Scaling:
-                    return Display.DisplayManager.GetCustomScaling(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayload>(message)?.DeviceId);
+                    return Display.DisplayManager.GetCustomScaling(GetRequestPayload<DisplayPayload>(message)?.DeviceId);
                 case BridgeCommand.Display_Set_Custom_Scaling:
-                    var customScaling = GetRequestPayload<IXROREL.CommonLibrary.Model.Display.CustomScaling>(message);
+                    var customScaling = GetRequestPayload<CustomScaling>(message);
                     var customStatus = Display.DisplayManager.SetCustomScaling(customScaling?.displayID.ToString(), customScaling?.customScalingX ?? 0, customScaling?.customScalingY ?? 0);
-                    return new IXROREL.CommonLibrary.Model.Bridge.Display.DisplayResultPayload { Result = (int)customStatus, Success = customStatus == NativeMethods.NTStatus.Success };
+                    return new DisplayResultPayload { Result = (int)customStatus, Success = customStatus == NativeMethods.NTStatus.Success };
 
                 case BridgeCommand.Display_CollageMode:
-                    return Display.DisplayCollageMode.SetCollageModeLegacy(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.CollageModePayload>(message));
+                    return Display.DisplayCollageMode.SetCollageModeLegacy(GetRequestPayload<CollageModePayload>(message));
                 case BridgeCommand.Display_CollageModeYangra:
-                    return Display.DisplayCollageMode.SetCollageModeYangra(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.CollageMonitorDeviceNamePayload>(message));
+                    return Display.DisplayCollageMode.SetCollageModeYangra(GetRequestPayload<CollageMonitorDeviceNamePayload>(message));
                 case BridgeCommand.Display_SetCollageBezelLegacy:
-                    return Display.DisplayCollageMode.Display_SetCollageBezelLegacy(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.CollageModePayload>(message));
+                    return Display.DisplayCollageMode.Display_SetCollageBezelLegacy(GetRequestPayload<CollageModePayload>(message));
                 case BridgeCommand.Display_GetCollageBezelYangra:
                     return Display.DisplayCollageMode.GetBezelValuesFromRegistry();
                 case BridgeCommand.Display_SetCollageBezelYangra:
-                    return Display.DisplayCollageMode.Display_SetCollageBezelYangra(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.CollageModePayload>(message));
+                    return Display.DisplayCollageMode.Display_SetCollageBezelYangra(GetRequestPayload<CollageModePayload>(message));
 
                 case BridgeCommand.Identify_Monitors:
-                    return IdentifyMonitors.ShowMonitorAsync(GetRequestPayload<System.Collections.Generic.List<IXROREL.CommonLibrary.Model.Bridge.Display.IdentifyDisplaysItem>>(message));
+                    return IdentifyMonitors.ShowMonitorAsync(GetRequestPayload<List<IdentifyDisplaysItem>>(message));
                 case BridgeCommand.Display_Detect:
                     return Display.DisplayManager.DetectDisplays();
                 case BridgeCommand.Display_Make_Primary:
-                    return Display.DisplayManager.SetPrimaryDisplay(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayload>(message)?.DeviceId);
+                    return Display.DisplayManager.SetPrimaryDisplay(GetRequestPayload<DisplayPayload>(message)?.DeviceId);
                 case BridgeCommand.Display_Mirror_Primary:
-                    return Display.DisplayManager.CloneDisplays(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayload>(message)?.DeviceId);
+                    return Display.DisplayManager.CloneDisplays(GetRequestPayload<DisplayPayload>(message)?.DeviceId);
                 case BridgeCommand.Display_Extend_Primary:
-                    return Display.DisplayManager.ExtendDisplay(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayload>(message)?.DeviceId);
+                    return Display.DisplayManager.ExtendDisplay(GetRequestPayload<DisplayPayload>(message)?.DeviceId);
                 case BridgeCommand.Display_Toggle_Active_InActive:
-                    return Display.DisplayManager.ToggleDisplayPower(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.DisplayPayload>(message)?.DeviceId);
+                    return Display.DisplayManager.ToggleDisplayPower(GetRequestPayload<DisplayPayload>(message)?.DeviceId);
                 case BridgeCommand.Display_Apply_New_Display_Positions:
-                    return await new DisplayHandler().DisplayApplyPositionsAsync(GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.DisplaySetNewPositionPayload>(message));
+                    return await new DisplayHandler().DisplayApplyPositionsAsync(GetRequestPayload<DisplaySetNewPositionPayload>(message));
 
                 case BridgeCommand.Add_Basic_Custom_Settings:
                     var basicMode = GetRequestPayload<Display.DisplayBasicCustomPayload>(message);
@@ -268,7 +275,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                     var advancedMode = GetRequestPayload<Display.DisplayAdvancedCustomPayload>(message);
                     return await Display.DisplayCustomMode.AddDetailCustomResolution(advancedMode?.DisplayUID, advancedMode?.AdvancedModeParams ?? default(Display.Gen9AdvancedCustomMode));
                 case BridgeCommand.Delete_Custom_Settings:
-                    var deleteMode = GetRequestPayload<IXROREL.CommonLibrary.Model.Bridge.Display.DeletePayLoad>(message);
+                    var deleteMode = GetRequestPayload<DeletePayLoad>(message);
                     return await Display.DisplayCustomMode.RemoveCustomResolution(deleteMode?.DeviceId, (ushort)(deleteMode?.Width ?? 0), (ushort)(deleteMode?.Height ?? 0));
 
                 default:
@@ -281,11 +288,11 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
         /// Without a request payload a setter fails; the feature queries list the plans of the
         /// requested power source.
         /// </summary>
-        private static object GetPowerResponse(BridgeCommand command, IXROREL.CommonLibrary.Model.Power.PowerRequestPayload r)
+        private static object GetPowerResponse(BridgeCommand command, PowerRequestPayload r)
         {
             if (r == null)
             {
-                return new IXROREL.CommonLibrary.Model.Power.PowerResultPayload();
+                return new PowerResultPayload();
             }
             switch (command)
             {
@@ -302,7 +309,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
             }
             EscapeCall escape = EscapeCall.GetEscapeInterface();
             var features = escape == null ? null : command == BridgeCommand.Power_Get_Supported_Features ? escape.GetSupportedFeatures(r.PowerCharge) : escape.GetEnabledFeatures(r.PowerCharge);
-            return features?.Select(f => new IXROREL.CommonLibrary.Model.Power.PowerPlanFeatures { PowerCharge = f.Key.Item1, PowerPlanTypes = f.Key.Item2, Features = f.Value }).ToList();
+            return features?.Select(f => new PowerPlanFeatures { PowerCharge = f.Key.Item1, PowerPlanTypes = f.Key.Item2, Features = f.Value }).ToList();
         }
     }
 }

@@ -136,7 +136,7 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Power
         {
             return Change(powerPlan, (EscapeCallGen9 gen9, ref COM_ESC_POWER_CONSERVATION_ARGS args) =>
             {
-                int bit = 2 << (int)feature;
+                int bit = gen9.SetBitPowerFeatures(new PowerFeatures(), true, feature);
                 if (enable && (args.OpParameters.FeatureSettingsParam.Policy.Supported.PowerFeatures & bit) == 0)
                 {
                     return false;
