@@ -9,7 +9,9 @@ using AGS.Core.Common;
 using AGS.Core.Data.Database.Models;
 using AGS.Core.Protection;
 using Detection;
+using IXROREL.CommonLibrary.Constants;
 using Microsoft.Data.Sqlite;
+using static Detection.Common;
 
 namespace AGS.Core.Data.Database
 {
@@ -20,7 +22,6 @@ namespace AGS.Core.Data.Database
    /// </summary>
    public class AGSDatabase : IDisposable
    {
-      private const string DbFileName = "MIVOVEXApp.db";
       private readonly SqliteConnection connection;
 
       public IntPtr ConnectionStatus { get; }
@@ -36,7 +37,7 @@ namespace AGS.Core.Data.Database
          Games = new GamesRepository(this);
          try
          {
-            var file = Path.Combine(credentialManager.DbLocation, DbFileName);
+            var file = Path.Combine(credentialManager.DbLocation, DBConstants.SQLLiteDBName);
             connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = file, Mode = SqliteOpenMode.ReadWrite }.ToString());
             connection.Open();
             ConnectionStatus = VerifySchema();
@@ -44,7 +45,7 @@ namespace AGS.Core.Data.Database
          catch (Exception e)
          {
             Logger.Error($"Cannot open database: {e.Message}");
-            ConnectionStatus = (IntPtr) (int) ReturnCode.ERR_LOCAL_DATABASE_SCHEME_AGS_GAME_INFO;
+            ConnectionStatus = Exit(ReturnCode.ERR_LOCAL_DATABASE_SCHEME_AGS_GAME_INFO);
          }
       }
 
@@ -66,7 +67,7 @@ namespace AGS.Core.Data.Database
             else if (table.mandatoryColumns.Any(c => !columns.Contains(c.name, StringComparer.OrdinalIgnoreCase)))
             {
                Logger.Error($"Table {table.name} has a wrong structure");
-               return (IntPtr) (int) table.returnCode;
+               return Exit(table.returnCode);
             }
          }
 
@@ -120,14 +121,14 @@ namespace AGS.Core.Data.Database
                if (!reader.Read())
                {
                   Logger.Error($"Title {titleId} is not in the database");
-                  return (IntPtr) (int) ReturnCode.InvalidInput;
+                  return Exit(ReturnCode.InvalidInput);
                }
                name = reader.GetString(0);
                json = reader.GetString(1);
             }
 
             if (!Detector.DeserializeTitle(Encryption.Decrypt(json), out var gameJson, out var returnCode))
-               return (IntPtr) (int) returnCode;
+               return Exit(returnCode);
 
             var rc = GetAgsGameDetectionStatus(out var status, titleId);
             if (rc.IsError() && rc.IsNot(ReturnCode.CannotConfirmWithoutDetection))
@@ -146,7 +147,7 @@ namespace AGS.Core.Data.Database
          catch (Exception e)
          {
             Logger.Error($"Cannot read title {titleId}: {e.Message}");
-            return (IntPtr) (int) ReturnCode.InvalidInput;
+            return Exit(ReturnCode.InvalidInput);
          }
       }
 
@@ -170,7 +171,7 @@ namespace AGS.Core.Data.Database
          catch (Exception e)
          {
             Logger.Error($"Cannot write detection of title {game.TitleId}: {e.Message}");
-            return (IntPtr) (int) ReturnCode.ERR_LOCAL_DATABASE_SCHEME_AGS_GAME_DETECTION;
+            return Exit(ReturnCode.ERR_LOCAL_DATABASE_SCHEME_AGS_GAME_DETECTION);
          }
       }
 
@@ -187,7 +188,7 @@ namespace AGS.Core.Data.Database
          catch (Exception e)
          {
             Logger.Error($"Cannot write profile {profile.ProfileId} of title {titleId}: {e.Message}");
-            return (IntPtr) (int) ReturnCode.ERR_LOCAL_DATABASE_SCHEME_GAME_AVAILABLE_PROFILE;
+            return Exit(ReturnCode.ERR_LOCAL_DATABASE_SCHEME_GAME_AVAILABLE_PROFILE);
          }
       }
 
@@ -204,7 +205,7 @@ namespace AGS.Core.Data.Database
             using (var reader = cmd.ExecuteReader())
             {
                if (!reader.Read())
-                  return (IntPtr) (int) ReturnCode.CannotConfirmWithoutDetection;
+                  return Exit(ReturnCode.CannotConfirmWithoutDetection);
 
                status = new AgsGameDetectionStatus
                {
@@ -219,7 +220,7 @@ namespace AGS.Core.Data.Database
          catch (Exception e)
          {
             Logger.Error($"Cannot read detection of title {titleId}: {e.Message}");
-            return (IntPtr) (int) ReturnCode.ERR_LOCAL_DATABASE_SCHEME_AGS_GAME_DETECTION;
+            return Exit(ReturnCode.ERR_LOCAL_DATABASE_SCHEME_AGS_GAME_DETECTION);
          }
       }
 
