@@ -4,12 +4,14 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using Detection;
+using IXROREL.CommonLibrary.Constants;
 using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.Bridge.Game;
 using IXROREL.CommonLibrary.Model.Game;
 using MIVOVEX.ML.BackgroundSysTray;
 using Microsoft.Data.Sqlite;
 using Microsoft.Win32;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Tests
@@ -132,11 +134,34 @@ namespace Tests
         }
 
         [Fact]
-        public void CaptureSdkAnswersLoadFailureForTheAbsentDllAndStatusStaysOff()
+        public void CaptureSdkStartsAndStopsTheCaptureAndAnswersLoadFailureForTheAbsentDll()
         {
-            var result = (TitanSDKPayload)TrayRequest.Send(BridgeCommand.CaptureSDK, new TitanSDKRequestPayload { Command = CaptureSDKCommand.StartDVR, DllPath = Path.Combine(dir, "RTGrab.dll") }).Result;
-            Assert.Equal(1, result.ErrorCode); // ErrorLoadLibrary
+            var start = new TitanSDKRequestPayload { Command = CaptureSDKCommand.StartDVR, DllPath = Path.Combine(dir, "RTGrab.dll"), LocalFilePath = Path.Combine(dir, "capture.mp4"), OutWidth = 1920, OutHeight = 1080, FPS = 60 };
+            File.WriteAllText(start.DllPath, "");
+            Assert.True(((TitanSDKPayload)TrayRequest.Send(BridgeCommand.CaptureSDK, start).Result).Status);
+            Assert.True(((TitanSDKPayload)TrayRequest.Send(BridgeCommand.CaptureStatus).Result).Status);
+            Assert.Equal("Success", ((TitanSDKPayload)TrayRequest.Send(BridgeCommand.CaptureSDK, new TitanSDKRequestPayload { Command = CaptureSDKCommand.STOP_STREAMING }).Result).ErrorDescription);
             Assert.False(((TitanSDKPayload)TrayRequest.Send(BridgeCommand.CaptureStatus).Result).Status);
+
+            start.DllPath = Path.Combine(dir, "absent", "RTGrab.dll");
+            Assert.Equal(1, ((TitanSDKPayload)TrayRequest.Send(BridgeCommand.CaptureSDK, start).Result).ErrorCode); // ErrorLoadLibrary
+        }
+
+        [Fact]
+        public void Ags1ApplyAndRestoreCallTheTitlesSettingsModule()
+        {
+            var title = Path.Combine(dir, "Games", "904");
+            Directory.CreateDirectory(title);
+            File.WriteAllText(Path.Combine(title, "904.dll"), "");
+            var payload = new AGSBridgePayload { AppFolder = dir, GameID = "904", GameEXEPath = Path.Combine(dir, "g1", "game.exe"), Optimize = true };
+
+            Assert.True(((AGSBridgeReturnPayload)TrayRequest.Send(BridgeCommand.AGS_Process, payload).Result).Success);
+            Assert.Contains("\"applied\"", File.ReadAllText(Path.Combine(title, "904.state.json")));
+            payload.Optimize = false;
+            Assert.True(((AGSBridgeReturnPayload)TrayRequest.Send(BridgeCommand.AGS_Process, payload).Result).Success);
+            var state = JObject.Parse(File.ReadAllText(Path.Combine(title, "904.state.json")));
+            Assert.Equal("restored", (string)state["settings"]);
+            Assert.StartsWith("exe_name=game.exe;exe_path=" + Path.Combine(dir, "g1") + ";cache_path=" + title + ";", (string)state["arguments"]);
         }
 
         [Fact]
@@ -144,11 +169,11 @@ namespace Tests
         {
             var profile = "{\"AntiAliasing\":1,\"AntiAliasingType\":2,\"ExecutableLocation\":\"" + Path.Combine(dir, "g1", "d3dgame.exe") + "\"}";
             Assert.True(((D3DDriverPayload)TrayRequest.Send(BridgeCommand.D3D_SetGameProfile, profile).Result).Status);
-            using (var key = Registry.LocalMachine.OpenSubKey(@"Software\Intel\Display\igfxcui\3D"))
+            using (var key = Registry.LocalMachine.OpenSubKey(Constants.CUI_ROOT_REGKEY + Constants.REG_SUBKEY_D3D))
                 Assert.IsType<byte[]>(key.GetValue("d3dgame.exe"));
 
             Assert.True(((D3DDeleteDriverPayload)TrayRequest.Send(BridgeCommand.D3D_RemoveGameProfile, "d3dgame.exe").Result).Status);
-            using (var key = Registry.LocalMachine.OpenSubKey(@"Software\Intel\Display\igfxcui\3D"))
+            using (var key = Registry.LocalMachine.OpenSubKey(Constants.CUI_ROOT_REGKEY + Constants.REG_SUBKEY_D3D))
                 Assert.Null(key.GetValue("d3dgame.exe"));
         }
 

@@ -289,7 +289,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
             try
             {
                 var platInfo = new SystemInformationHandler.PlatformInformation();
-                PlatformInfo info = platInfo.GetPlatformInfo(null);
+                PlatformInfo info = platInfo.GetPlatformInfo(new PlatformPayload { AppFolder = appFolder });
                 string platID = platInfo.GetPlatformID();
                 LoggingServices.Instance.WriteLine<AGSService>($"GetGameArguments. Platform ID: {platID}");
                 string strDisplayRes = Display.DisplayManager.GetCurrentMode();

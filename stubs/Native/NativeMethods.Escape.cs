@@ -2,8 +2,8 @@
 // simulated graphics driver, SimulatedDriver.cs), setupapi SetupDi* and advapi32 Reg* for the one display
 // device of the simulated machine and its control-panel software component (a child device), whose
 // driver keys ("...\Control\Class\{class}\0000") and hardware key live in Mono's registry (HKLM under
-// MONO_REGISTRY_PATH; the installed driver's DriverStorePathForMDF is recorded on first open), and kernel32 LoadLibrary,
-// which finds no native DLL here (zero handle), so the caller's own failure path runs.
+// MONO_REGISTRY_PATH; the installed driver's DriverStorePathForMDF is recorded on first open), and kernel32
+// LoadLibrary/GetProcAddress/FreeLibrary over the native-module stand-in (NativeModules.cs).
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -283,7 +283,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
 namespace PellaRel.ZALSAREL.CoreLibrary.Driver.Native
 {
-	/// <summary>Native entry points of the core library: no native DLL can be loaded here.</summary>
+	/// <summary>Native entry points of the core library; modules are the stand-ins of NativeModules.cs.</summary>
 	public static partial class NativeMethods
 	{
 		public enum NTStatus : uint
@@ -296,17 +296,17 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Driver.Native
 
 		public static IntPtr LoadLibrary(string fileName)
 		{
-			return IntPtr.Zero;
+			return MIVOVEX.ML.BackgroundSysTray.Simulation.NativeModules.Load(fileName);
 		}
 
 		public static IntPtr GetProcAddress(IntPtr module, string procName)
 		{
-			return IntPtr.Zero;
+			return MIVOVEX.ML.BackgroundSysTray.Simulation.NativeModules.GetExport(module, procName);
 		}
 
 		public static bool FreeLibrary(IntPtr module)
 		{
-			return module != IntPtr.Zero;
+			return MIVOVEX.ML.BackgroundSysTray.Simulation.NativeModules.Free(module);
 		}
 
 		// The driver's output-format interface of later generations, answered by the simulated driver.
