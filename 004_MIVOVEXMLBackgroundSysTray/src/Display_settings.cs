@@ -636,8 +636,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 setSCC.bEnabled = false;
             }
 
-            // Runs in both branches; the four values were already written, range-checked and
-            // encoded, by the Set calls above.
+            // Runs in both branches. When enabled, the four values were already written,
+            // range-checked and encoded, by the Set calls above; when disabled, only this bit is written.
             RegistryService.WriteHKLM("MediaKeys", "ProcAmpApplyAlways", StandardColorCorrectionSupported, RegistryValueKind.DWord);
         }
 

@@ -160,10 +160,22 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 Display.ITContent content = connector.displayProcessing.CurrentITContent;
                 avifInfo.dwFlags |= CUI_ESC_INFOFRAME_FLAG.CUI_ESC_AVI_FLAG_ITCONTENT;
                 avifInfo.bITContent = (byte)(content.HasFlag(Display.ITContent.Enable) ? 1 : 0);
-                if (content.HasFlag(Display.ITContent.Game)) avifInfo.dwITContentType = CUI_ESC_AVI_IT_CONTENT.CUI_ESC_AVI_ITC_GAME;
-                else if (content.HasFlag(Display.ITContent.Cinema)) avifInfo.dwITContentType = CUI_ESC_AVI_IT_CONTENT.CUI_ESC_AVI_ITC_CINEMA;
-                else if (content.HasFlag(Display.ITContent.Photo)) avifInfo.dwITContentType = CUI_ESC_AVI_IT_CONTENT.CUI_ESC_AVI_ITC_PHOTO;
-                else if (content.HasFlag(Display.ITContent.Graphics)) avifInfo.dwITContentType = CUI_ESC_AVI_IT_CONTENT.CUI_ESC_AVI_ITC_GRAPHICS;
+                if (content.HasFlag(Display.ITContent.Game))
+                {
+                    avifInfo.dwITContentType = CUI_ESC_AVI_IT_CONTENT.CUI_ESC_AVI_ITC_GAME;
+                }
+                else if (content.HasFlag(Display.ITContent.Cinema))
+                {
+                    avifInfo.dwITContentType = CUI_ESC_AVI_IT_CONTENT.CUI_ESC_AVI_ITC_CINEMA;
+                }
+                else if (content.HasFlag(Display.ITContent.Photo))
+                {
+                    avifInfo.dwITContentType = CUI_ESC_AVI_IT_CONTENT.CUI_ESC_AVI_ITC_PHOTO;
+                }
+                else if (content.HasFlag(Display.ITContent.Graphics))
+                {
+                    avifInfo.dwITContentType = CUI_ESC_AVI_IT_CONTENT.CUI_ESC_AVI_ITC_GRAPHICS;
+                }
             }
             if (connector.quantizationRange.Supported)
             {

@@ -42,7 +42,7 @@ namespace IXROREL.CommonLibrary.Logging
         License = 0x00010000, ////License agreement
         Preferences = 0x00020000, ////Preferences
         GlobalPreferences = 0x00040000, ////GlobalPreferences
-        Console = 0x00080000, ////File operations
+        Console = 0x00080000, ////Console messages of the file operations
         ServiceBridge = 0x00100000, ////Calls through the service bridge
         Minimal = ErrorsAndStartup,
 

@@ -43,7 +43,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Customization
                     // The buffer holds exactly one DWORD, which ReadInt32 below reads in full.
                     pData = Marshal.AllocHGlobal(dataCount);
                     // This local shadows the RegistryService class for the rest of the block.
-                    NativeMethods.WinError RegistryService = (NativeMethods.WinError)NativeMethods.RegQueryValueEx(primaryAdapter, "PSRDisableInAC", 0, ref length, pData, ref dataCount);
+                    NativeMethods.WinError RegistryService = NativeMethods.RegQueryValueEx(primaryAdapter, "PSRDisableInAC", 0, ref length, pData, ref dataCount);
                     if (RegistryService == NativeMethods.WinError.ERROR_SUCCESS && pData != IntPtr.Zero)
                     {
                         try

@@ -156,7 +156,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                         {
                             DisplaySetModeOrientationPayload payload = iMode as DisplaySetModeOrientationPayload;
                             LoggingServices.Instance.WriteLine<DisplayHandler>("Orientation. Setting orientation: Device: " + payload.DeviceId + " Orientation: " + payload.Orientation.ToString(), LogLevel.Debug);
-                            // The bool from the driver is mapped to the Ok/Fail codes. The Success
+                            // The driver's DispModeError is mapped to the Ok/Fail codes. The Success
                             // test below compares with zero, so it is true only when Result.Ok is
                             // 0.
                             result.Result = DisplayManager.SetDisplayOrientation(payload.DeviceId,
@@ -353,8 +353,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                         try
                         {
                             DisplaySetDisplayProcessingPayload payload = iMode as DisplaySetDisplayProcessingPayload;
-                            // Enable true maps to the force-back processing setting, and false
-                            // maps to the normal setting. No third state is sent.
+                            // Enable true maps to ITContent.Enable, and false to ITContent.Disable.
+                            // No third state is sent.
                             result.Result = (int)DisplayManager.SetDisplayProcessing(payload.DeviceId, payload.Enable ? ITContent.Enable : ITContent.Disable);
                             result.Success = result.Result == 0;
                         }
@@ -477,7 +477,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                 Contrast = contrastcolorValue,
             };
 
-            // Both triplets are sent as one JSON object, so DisplayColor receives brightness and
+            // Both triplets are passed together, so DisplayColor receives brightness and
             // contrast in a single call for this device.
             DisplayColor.SetBrightnessContrast(deviceName, display.Brightness, display.Contrast);
 

@@ -14,12 +14,6 @@ namespace IXROREL.CommonLibrary.Model.Bridge.Display
         Success = Ok
     }
 
-    public enum DisplayProcessingSetting
-    {
-        NORMAL_DISPLAY_PROCESSING_USAGE,
-        FORCE_BACK_DISPLAY_PROCESSING_USAGE
-    }
-
     /// <summary>
     /// Rotation of a display, numbered as the display configuration rotation (1 = none).
     /// </summary>

@@ -1,8 +1,8 @@
 using System;
 using System.Globalization;
-using System.IO;
 using AGS.CommonLib;
 using AGS.Core.Protection;
+using Windows.Storage;
 
 namespace AGS.Core.Common
 {
@@ -15,13 +15,11 @@ namespace AGS.Core.Common
       public CredentialManager CredentialManager { get; }
 
       /// <param name="dbLocation">Folder of the database and the game caches; without it, the
-      /// app's local folder (IGCC_LOCAL_FOLDER, else LocalApplicationData\IGCC\LocalState).</param>
+      /// app's local folder.</param>
       public AgsConfiguration(AGSEnvironment environment, string dbLocation = null)
       {
          if (string.IsNullOrEmpty(dbLocation))
-            dbLocation = Environment.GetEnvironmentVariable("IGCC_LOCAL_FOLDER");
-         if (string.IsNullOrEmpty(dbLocation))
-            dbLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "IGCC", "LocalState");
+            dbLocation = ApplicationData.Current.LocalFolder.Path;
          CredentialManager = new CredentialManager(dbLocation);
       }
    }

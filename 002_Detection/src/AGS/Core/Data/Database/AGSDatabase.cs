@@ -12,6 +12,7 @@ using Detection;
 using IXROREL.CommonLibrary.Constants;
 using Microsoft.Data.Sqlite;
 using static Detection.Common;
+using static Detection.DetectionTablesDefinition;
 
 namespace AGS.Core.Data.Database
 {
@@ -115,7 +116,7 @@ namespace AGS.Core.Data.Database
          try
          {
             string name, json;
-            using (var cmd = db.Command("SELECT Name, GameJSON FROM AgsGameInfo WHERE TitleID = @id", ("@id", titleId)))
+            using (var cmd = db.Command($"SELECT Name, GameJSON FROM {GAME_INFO_TABLE_NAME} WHERE TitleID = @id", ("@id", titleId)))
             using (var reader = cmd.ExecuteReader())
             {
                if (!reader.Read())
@@ -158,10 +159,10 @@ namespace AGS.Core.Data.Database
       {
          try
          {
-            db.Execute("DELETE FROM AgsGameDetection WHERE TitleID = @id", ("@id", game.TitleId));
+            db.Execute($"DELETE FROM {GAME_DETECTION_TABLE_NAME} WHERE TitleID = @id", ("@id", game.TitleId));
             var status = game.AgsGameDetectionStatus;
             if (status != null)
-               db.Execute("INSERT INTO AgsGameDetection (TitleID, DetectionStatus, ActionID, ActionArguments, ExecutableLocation, StartupParameters) " +
+               db.Execute($"INSERT INTO {GAME_DETECTION_TABLE_NAME} (TitleID, DetectionStatus, ActionID, ActionArguments, ExecutableLocation, StartupParameters) " +
                           "VALUES (@id, @state, @action, @args, @exe, @startup)",
                   ("@id", game.TitleId), ("@state", status.State), ("@action", status.DetectedByAction?.ActionId),
                   ("@args", status.DetectedByAction?.Arguments ?? ""), ("@exe", status.ExecutableLocation),
@@ -179,9 +180,9 @@ namespace AGS.Core.Data.Database
       {
          try
          {
-            db.Execute("DELETE FROM AgsGameAvailableProfile WHERE TitleID = @id AND ProfileID = @profile",
+            db.Execute($"DELETE FROM {GAME_AVAILABLE_PROFILE_TABLE_NAME} WHERE TitleID = @id AND ProfileID = @profile",
                ("@id", titleId), ("@profile", profile.ProfileId));
-            db.Execute("INSERT INTO AgsGameAvailableProfile (TitleID, ProfileID, LocationPath) VALUES (@id, @profile, @path)",
+            db.Execute($"INSERT INTO {GAME_AVAILABLE_PROFILE_TABLE_NAME} (TitleID, ProfileID, LocationPath) VALUES (@id, @profile, @path)",
                ("@id", titleId), ("@profile", profile.ProfileId), ("@path", profile.LocationPath));
             return IntPtr.Zero;
          }
@@ -201,7 +202,7 @@ namespace AGS.Core.Data.Database
          try
          {
             using (var cmd = db.Command("SELECT DetectionStatus, ActionID, ActionArguments, ExecutableLocation, StartupParameters " +
-                                        "FROM AgsGameDetection WHERE TitleID = @id", ("@id", titleId)))
+                                        $"FROM {GAME_DETECTION_TABLE_NAME} WHERE TitleID = @id", ("@id", titleId)))
             using (var reader = cmd.ExecuteReader())
             {
                if (!reader.Read())

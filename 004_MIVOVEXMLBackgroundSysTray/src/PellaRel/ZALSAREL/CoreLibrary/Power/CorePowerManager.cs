@@ -99,7 +99,7 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Power
         }
 
         /// <summary>
-        /// Supported and enabled features of every plan, both power sources, for each Intel adapter.
+        /// Supported and enabled features of every plan, both power sources, for each adapter of the driver.
         /// </summary>
         public static string GetAllInitializationFeatures()
         {
