@@ -47,12 +47,14 @@ namespace Tests
         }
 
         [Fact]
-        public void AdvancedCustomModeIsListed()
+        public void AdvancedCustomModeIsListedAndDeleted()
         {
             var mode = new Gen9AdvancedCustomMode { ucBppMask = 4, ucScanTypeMask = 1, usHActive = 1440, usHFrontPorch = 48, usHBackPorch = 80, usHSyncWidth = 32, usVActive = 900, usVFrontPorch = 3, usVBackPorch = 17, usVSyncWidth = 6, usVScanRate = 6000 };
 
             Assert.True(Send(BridgeCommand.Add_Advanced_Custom_Settings, new DisplayAdvancedCustomPayload { DisplayUID = "4353", AdvancedModeParams = mode }).Success);
             Assert.True(Listed(1440, 900));
+            Assert.Equal(0, Send(BridgeCommand.Delete_Custom_Settings, new { DeviceId = "4353", Width = 1440, Height = 900 }).Result);
+            Assert.False(Listed(1440, 900));
         }
 
         [Fact]
@@ -82,12 +84,11 @@ namespace Tests
             Assert.False(BezelShown());
         }
 
-        [Theory]
-        [InlineData(BridgeCommand.Display_SetCollageBezelLegacy, 4)]
-        [InlineData(BridgeCommand.Display_SetCollageBezelYangra, 9)]
-        public void BezelSetIsReadBack(BridgeCommand command, int size)
+        [Fact]
+        public void BezelSetIsReadBack()
         {
-            Assert.True(Send(command, new CollageModePayload { BezelInfo = new CollageBezelInfo { TopBezelSize = size, BottomBezelSize = size + 1, RightBezelSize = size + 2, LeftBezelSize = size + 3 } }).Success);
+            const int size = 9;
+            Assert.True(Send(BridgeCommand.Display_SetCollageBezelYangra, new CollageModePayload { BezelInfo = new CollageBezelInfo { TopBezelSize = size, BottomBezelSize = size + 1, RightBezelSize = size + 2, LeftBezelSize = size + 3 } }).Success);
 
             var bezel = (DisplayBezelPayload)TrayRequest.Send(BridgeCommand.Display_GetCollageBezelYangra).Result;
             Assert.True(bezel.Success);

@@ -9,6 +9,7 @@ using AGS.Core.AGS.Detection;
 using AGS.Core.Common;
 using AGS.Core.Protection;
 using Detection;
+using IXROREL.CommonLibrary.Constants;
 using Microsoft.Data.Sqlite;
 using Xunit;
 
@@ -113,6 +114,7 @@ namespace Tests
             Assert.Equal(IntPtr.Zero, detector.ConfirmGameDetection(1));
             File.Delete(Exe);
             Assert.Equal((IntPtr)(int)ReturnCode.NotDetected, detector.ConfirmGameDetection(1));
+            Assert.Equal((IntPtr)(int)ReturnCode.NotDetected, detector.DetectGame(1));
         }
 
         [Fact]
@@ -151,7 +153,7 @@ namespace Tests
             var now = DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss", CultureInfo.InvariantCulture);
             var reply = (string)type.GetMethod("Handshake").Invoke(detector, new object[] { Encryption.Encrypt("AGSVALUE_" + now) });
             Assert.StartsWith("GCPVALUE_", Encryption.Decrypt(reply));
-            Assert.Equal(IntPtr.Zero, type.GetMethod("SetConfigurationParameters").Invoke(detector, new object[] { $"AGS_DB_Loc={dir};AGS_DB_Key=Intel" }));
+            Assert.Equal(IntPtr.Zero, type.GetMethod("SetConfigurationParameters").Invoke(detector, new object[] { $"AGS_DB_Loc={dir};AGS_DB_Key={Constants.IntelPath}" }));
             Assert.Equal(IntPtr.Zero, type.GetMethod("DetectGame").Invoke(detector, new object[] { 1 }));
         }
 

@@ -91,6 +91,7 @@ namespace Tests
         {
             Assert.True(Send(BridgeCommand.Display_Set_Mode_RefreshRate, new DisplaySetModeRefreshRatePayload { DeviceIds = new[] { "4353" }, RefreshRate = 50 }).Success);
             Assert.True(Send(BridgeCommand.Display_Set_Mode_Rotation, new DisplaySetModeOrientationPayload { DeviceId = "4160", Orientation = DisplayOrientation.Portrait }).Success);
+            Assert.False(Send(BridgeCommand.Display_Set_Mode_Rotation, new DisplaySetModeOrientationPayload { DeviceId = "4160", Orientation = (DisplayOrientation)9 }).Success);
 
             Assert.Equal(50, Display("4353").CurrentMode.RefreshRate);
             Assert.Equal((int)DisplayOrientation.Portrait, Display("4160").CurrentMode.Orientation);

@@ -62,6 +62,7 @@ namespace Tests
                 Assert.Equal("2," + exe, cmd.ExecuteScalar());
             }
             Assert.True(((AGSBridgeReturnPayload)TrayRequest.Send(BridgeCommand.AGS_Process, Ags("StartGame", "901")).Result).Success);
+            Assert.False(((AGSBridgeReturnPayload)TrayRequest.Send(BridgeCommand.AGS_Process, Ags("StartGame", "x")).Result).Success);
             Assert.True(SpinWait.SpinUntil(() => File.Exists(Path.Combine(dir, "g1", "started.txt")), 5000));
         }
 

@@ -31,8 +31,8 @@ namespace Tests
 
         private void Toggle(bool on) => Assert.Equal(true, (bool)ui.Response("HotKey_Toggle", new HotKeyTogglePayload { Enable = on })["Success"]);
 
-        private bool Set(HotKeyDownEnum modifier, Keys key) => (bool)ui.Response("HotKey_SetKeys",
-            new HotKeyPayload { HotKeyAction = HotKeyActionID.HKAID_Open_MIVOVEX, HotKeyEnum = modifier, HotKeyIntValue = (int)key })["Success"];
+        private bool Set(HotKeyDownEnum modifier, Keys key, HotKeyActionID action = HotKeyActionID.HKAID_Open_MIVOVEX) => (bool)ui.Response("HotKey_SetKeys",
+            new HotKeyPayload { HotKeyAction = action, HotKeyEnum = modifier, HotKeyIntValue = (int)key })["Success"];
 
         // HotKeyEnum holds MOD_* bits: alt 1, ctrl 2, shift 4.
         private static string Combination(JToken payload) =>
@@ -76,11 +76,12 @@ namespace Tests
         }
 
         [Fact]
-        public void H3_SetKeysReplacesTheCombinationAndRefusesNoKey()
+        public void H3_SetKeysReplacesTheCombinationAndRefusesNoKeyOrAnUnhandledAction()
         {
             var old = Current();
             var key = old == "ctrl+shift+F5" ? Keys.F6 : Keys.F5;
             Assert.True(Set(HotKeyDownEnum.CTRL_SHIFT, key));
+            Assert.False(Set(HotKeyDownEnum.CTRL_SHIFT, Keys.F8, HotKeyActionID.RotateDisplayHotkey270Degree));
             Assert.Equal("ctrl+shift+" + key, Current());
             Assert.True(Press("ctrl+shift+" + key));
             Assert.False(Press(old));

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
+using IXROREL.CommonLibrary.Constants;
 using MIVOVEX.ML.BackgroundSysTray;
 using Xunit;
 using static Tests.TrayFixture;
@@ -89,7 +90,7 @@ namespace Tests
         {
             var version = Guid.NewGuid().ToString();
             Assert.Equal("OK", (string)tray.Send("Log_IGCC_Version", new { Info = version })["Status"]);
-            var logs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Intel", "GCC");
+            var logs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Constants.IntelPath, Constants.GCCPath);
             Assert.Contains(Directory.GetFiles(logs, "gcc_log_information_*.txt"), file =>
                 new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)).ReadToEnd().Contains("IGCC Version: " + version));
         }

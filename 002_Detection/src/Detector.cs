@@ -176,8 +176,8 @@ namespace Detection
       /// <returns></returns>
       internal IntPtr DetectGame(Game game)
       {
-         // Zero means an earlier detection still holds or its stale entry was just cleared; either
-         // way it is returned at once and no new detection runs.
+         // Zero means an earlier detection still holds; it is returned at once and no new
+         // detection runs.
          var rc = VerifyDetection(game);
 
          if (rc.IsError())
@@ -248,8 +248,8 @@ namespace Detection
       }
 
       /// <summary>
-      /// Returns zero when the game is already detected, whether confirmation succeeds or its stale
-      /// entry is cleared. Returns NotDetected when it was never detected, or a database error
+      /// Returns zero when the game is already detected and confirmation succeeds. Returns
+      /// NotDetected when it was never detected or its stale entry is cleared, or a database error
       /// code.
       /// </summary>
       private IntPtr VerifyDetection(Game game)
@@ -281,9 +281,8 @@ namespace Detection
                }
 
                Logger.Verbose("DB entry deleted");
-               // Clearing the entry also returns zero, so the caller does not start a fresh
-               // detection here.
-               return IntPtr.Zero;
+               // The caller then runs a fresh detection.
+               return (IntPtr) (int) ReturnCode.NotDetected;
             }
          }
 

@@ -357,9 +357,14 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
             public void Set(Gen9BasicCustomMode mode)
             {
-                usXRes = mode.usXRes; usYRes = mode.usYRes; ucRRValue = mode.ucRRValue; ucBppMask = mode.ucBppMask;
-                ucScanTypeMask = mode.ucScanTypeMask; ucUnderScanPerct = mode.ucUnderScanPerct;
-                eTimingStd = (CUI_ESC_CUSTOM_MODE_TIMING_STD)mode.eTimingStd; bInterlaced = mode.bInterlaced;
+                usXRes = mode.usXRes;
+                usYRes = mode.usYRes;
+                ucRRValue = mode.ucRRValue;
+                ucBppMask = mode.ucBppMask;
+                ucScanTypeMask = mode.ucScanTypeMask;
+                ucUnderScanPerct = mode.ucUnderScanPerct;
+                eTimingStd = (CUI_ESC_CUSTOM_MODE_TIMING_STD)mode.eTimingStd;
+                bInterlaced = mode.bInterlaced;
             }
 
             public Gen9BasicCustomMode Get()
@@ -381,10 +386,22 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
             public void Set(Gen9AdvancedCustomMode m)
             {
-                ucBppMask = m.ucBppMask; ucPolarityMask = m.ucPolarityMask; bHSyncPolarity = m.bHSyncPolarity; bVSyncPolarity = m.bVSyncPolarity;
-                ucScanTypeMask = m.ucScanTypeMask; bInterlaced = m.bInterlaced;
-                usHActive = m.usHActive; usHFrontPorch = m.usHFrontPorch; usHBackPorch = m.usHBackPorch; usHSyncWidth = m.usHSyncWidth; usHScanRate = m.usHScanRate;
-                usVActive = m.usVActive; usVFrontPorch = m.usVFrontPorch; usVBackPorch = m.usVBackPorch; usVSyncWidth = m.usVSyncWidth; usVScanRate = m.usVScanRate;
+                ucBppMask = m.ucBppMask;
+                ucPolarityMask = m.ucPolarityMask;
+                bHSyncPolarity = m.bHSyncPolarity;
+                bVSyncPolarity = m.bVSyncPolarity;
+                ucScanTypeMask = m.ucScanTypeMask;
+                bInterlaced = m.bInterlaced;
+                usHActive = m.usHActive;
+                usHFrontPorch = m.usHFrontPorch;
+                usHBackPorch = m.usHBackPorch;
+                usHSyncWidth = m.usHSyncWidth;
+                usHScanRate = m.usHScanRate;
+                usVActive = m.usVActive;
+                usVFrontPorch = m.usVFrontPorch;
+                usVBackPorch = m.usVBackPorch;
+                usVSyncWidth = m.usVSyncWidth;
+                usVScanRate = m.usVScanRate;
             }
 
             public Gen9AdvancedCustomMode Get()
@@ -410,12 +427,13 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
             public CUI_ESC_STANDARD_CUSTOM_MODE GetStandardMode() => DriverInterface<CUI_ESC_STANDARD_CUSTOM_MODE>.GetStructure(modeData ?? new byte[ModeDataSize]);
             public CUI_ESC_DETAILED_CUSTOM_MODE GetDetailedMode() => DriverInterface<CUI_ESC_DETAILED_CUSTOM_MODE>.GetStructure(modeData ?? new byte[ModeDataSize]);
-            public void SetStandardMode(CUI_ESC_STANDARD_CUSTOM_MODE mode) => SetData(DriverInterface<CUI_ESC_STANDARD_CUSTOM_MODE>.GetByteArray(mode));
-            public void SetDetailedMode(CUI_ESC_DETAILED_CUSTOM_MODE mode) => SetData(DriverInterface<CUI_ESC_DETAILED_CUSTOM_MODE>.GetByteArray(mode));
+            public void SetStandardMode(CUI_ESC_STANDARD_CUSTOM_MODE mode) => SetData(CUI_ESC_CUSTOM_MODE_TYPE.CUI_ESC_STANDARD_CUSTOM_MODE_TYPE, DriverInterface<CUI_ESC_STANDARD_CUSTOM_MODE>.GetByteArray(mode));
+            public void SetDetailedMode(CUI_ESC_DETAILED_CUSTOM_MODE mode) => SetData(CUI_ESC_CUSTOM_MODE_TYPE.CUI_ESC_DETAILED_CUSTOM_MODE_TYPE, DriverInterface<CUI_ESC_DETAILED_CUSTOM_MODE>.GetByteArray(mode));
             public void Clear() => modeData = new byte[ModeDataSize];
 
-            private void SetData(byte[] data)
+            private void SetData(CUI_ESC_CUSTOM_MODE_TYPE type, byte[] data)
             {
+                eCustomModeType = type;
                 modeData = new byte[ModeDataSize];
                 Array.Copy(data, modeData, Math.Min(data.Length, ModeDataSize));
             }

@@ -76,7 +76,9 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 return true;
             }
 
-            NamedPipeClientSendOptions("reconnectAppService");
+            // Under Mono the probe's connection was already the ping.
+            if (!IsMono)
+                NamedPipeClientSendOptions("reconnectAppService");
             return false;
         }
 

@@ -209,10 +209,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 {
                     var disableToggle = false;
                     HotKeyManager.CreateOrUpdateHotKeyManager(Handle, disableToggle, true);
-                    // The result of SetHotKey is overwritten on the next line; only
-                    // IsRegisterSuccess decides _success.
                     this._success = HotKeyManager.Instance.SetHotKey(_hotKeyActionID, GetKeyboardModifier(_hotKeyDownEnum), (Keys)_hotKeyDownIntVal);
-                    this._success = HotKeyManager.Instance.IsRegisterSuccess();
                 }
                 else if(m.Msg == WM_HOTKEY_CUSTOM_MESSAGE_TOGGLE)
                 {

@@ -222,9 +222,10 @@ namespace MIVOVEX.ML.BackgroundSysTray
 						refreshRate = signal.vSyncFreq.GetHz();
 						interlaced = signal.ScanLineOrdering == DCScanLineOrdering.Interlaced;
 					}
-					if (path.targetInfo.rotation >= DCRotation.Identity && path.targetInfo.rotation <= DCRotation.Rotate270)
-						m.Rotation = (Int32)path.targetInfo.rotation;
-					if (path.targetInfo.scaling != DCScaling.Unspecified && path.targetInfo.scaling != DCScaling.Preferred)
+					if (path.targetInfo.rotation < DCRotation.Identity || path.targetInfo.rotation > DCRotation.Rotate270 || path.targetInfo.scaling == DCScaling.Unspecified)
+						return WinError.InvalidParameter;
+					m.Rotation = (Int32)path.targetInfo.rotation;
+					if (path.targetInfo.scaling != DCScaling.Preferred)
 						m.Scaling = (Int32)path.targetInfo.scaling;
 					members.Add(Tuple.Create(m, sourceKey, refreshRate, interlaced));
 				}

@@ -172,7 +172,7 @@ namespace MIVOVEX.ML.AGSLoader.Service
 						result = dbLocationSetter.Invoke(classInstance, new object[] { $"AGS_DB_Loc=" + dBFullPath + ";AGS_DB_Key=Intel" }) as IntPtr?;
 					}
 					// Set only when the configuration call did not throw; its return value is
-					// overwritten by the requested method's result.
+					// cleared before the requested method runs.
 					iscorrect = true;
 				}
 				catch (Exception e)
@@ -186,6 +186,7 @@ namespace MIVOVEX.ML.AGSLoader.Service
 
 				if (iscorrect)
 				{
+					result = null;
 					if (inputArgs != null && inputArgs.Count > 0)
 					{
 						// If argument preparation returns null, the method is invoked with no
