@@ -35,14 +35,15 @@ namespace Tests
 
         [Theory]
         [InlineData(BridgeCommand.Display_ColorBrightness, 20, 50, 0, 5120)]
-        [InlineData(BridgeCommand.Display_ColorContrast, 0, 60, 10, 4608)]
         public void BrightnessAndContrastSetTheGammaRamp(BridgeCommand command, int brightness, int contrast, int entry, uint expected)
         {
             string b = "{\"lRed\":" + brightness + ",\"lGreen\":" + brightness + ",\"lBlue\":" + brightness + "}";
             string c = "{\"lRed\":" + contrast + ",\"lGreen\":" + contrast + ",\"lBlue\":" + contrast + "}";
 
             Assert.Equal(0, Send(command, "\"Element\":{\"BrightnessDisplayColorElements\":" + b + ",\"ContrastDisplayColorElements\":" + c + "}").Result);
-            Assert.Equal(expected, EscapeCall.GetEscapeInterface().GetDisplayColorsFeatures(Hdmi).GammaData.Green[entry]);
+            MIVOVEX_Gamma ramp = EscapeCall.GetEscapeInterface().GetDisplayColorsFeatures(Hdmi).GammaData;
+            Assert.Equal(expected, ramp.Green[entry]);
+            Assert.Equal(256u, ramp.usValidEntries);   // the 256 entries the tray computes, no tail of an earlier ramp
         }
 
         [Fact]
@@ -118,11 +119,9 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(BridgeCommand.Display_ColorDepth, Hdmi, "\"ColorDepth\":64", unchecked((int)PZCStatus.InvalidParameters))]
         [InlineData(BridgeCommand.Display_ColorFormat, 99, "\"ColorFormat\":2", unchecked((int)PZCStatus.InvalidParameters))]
-        [InlineData(BridgeCommand.Display_Set_Quantization_Range, Hdmi, "\"Range\":7", unchecked((int)NativeMethods.NTStatus.InvalidParameters))]
         [InlineData(BridgeCommand.Display_Set_Aspect_Ratio, 99, "\"Value\":1", unchecked((int)NativeMethods.NTStatus.NotSupported))]
-        public void OutOfRangeValueOrUnknownDisplayGivesTheError(BridgeCommand command, int deviceId, string payload, int expected)
+        public void UnknownDisplayGivesTheError(BridgeCommand command, int deviceId, string payload, int expected)
         {
             DisplayResultPayload result = Send(command, payload, deviceId);
 

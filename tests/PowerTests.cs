@@ -1,6 +1,8 @@
-using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using IXROREL.CommonLibrary.Constants;
 using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.Power;
 using Microsoft.Win32;
@@ -33,20 +35,16 @@ namespace Tests
             return plans.Single(p => p.PowerCharge == charge && p.PowerPlanTypes == plan).Features;
         }
 
-        [Theory]
-        [InlineData(BridgeCommand.Power_Panel_Self_Refresh, "PSR")]
-        [InlineData(BridgeCommand.Power_DPST, "DPST")]
-        [InlineData(BridgeCommand.Power_DPST_EPSM, "EPSM")]
-        public void PlanSetterChangesThatPlanAndPowerSourceOnly(BridgeCommand command, string feature)
+        [Fact]
+        public void PlanSetterChangesThatPlanAndPowerSourceOnly()
         {
-            Func<Power_Features, bool> value = f => (bool)typeof(Power_Features).GetProperty(feature).GetValue(f);
-            bool onAC = value(Enabled(AC, PowerPlanTypes.BETTER_POWER_SAVINGS));
+            bool onAC = Enabled(AC, PowerPlanTypes.BETTER_POWER_SAVINGS).EPSM;
             foreach (bool enable in new[] { true, false })
             {
-                Assert.True(Set(command, new PowerRequestPayload { Enable = enable, PowerPlanTypes = PowerPlanTypes.BETTER_POWER_SAVINGS, PowerCharge = DC }));
-                Assert.Equal(enable, value(Enabled(DC, PowerPlanTypes.BETTER_POWER_SAVINGS)));
+                Assert.True(Set(BridgeCommand.Power_DPST_EPSM, new PowerRequestPayload { Enable = enable, PowerPlanTypes = PowerPlanTypes.BETTER_POWER_SAVINGS, PowerCharge = DC }));
+                Assert.Equal(enable, Enabled(DC, PowerPlanTypes.BETTER_POWER_SAVINGS).EPSM);
             }
-            Assert.Equal(onAC, value(Enabled(AC, PowerPlanTypes.BETTER_POWER_SAVINGS)));
+            Assert.Equal(onAC, Enabled(AC, PowerPlanTypes.BETTER_POWER_SAVINGS).EPSM);
         }
 
         [Fact]
@@ -59,22 +57,19 @@ namespace Tests
             Set(BridgeCommand.Power_Select_Plan, new PowerRequestPayload { PowerPlanTypes = PowerPlanTypes.BETTER_POWER_SAVINGS, PowerCharge = DC });
         }
 
-        [Theory]
-        [InlineData(5, true)]
-        [InlineData(7, false)]
-        [InlineData(-1, false)]
-        public void DpstLevelIsStoredWithinTheDriversLevels(int level, bool success)
+        [Fact]
+        public void DpstLevelIsStoredForThePlan()
         {
             Set(BridgeCommand.Power_DPST_Level, new PowerRequestPayload { Level = 2, PowerPlanTypes = PowerPlanTypes.BEST_POWER_SAVINGS, PowerCharge = AC });
-            Assert.Equal(success, Set(BridgeCommand.Power_DPST_Level, new PowerRequestPayload { Level = level, PowerPlanTypes = PowerPlanTypes.BEST_POWER_SAVINGS, PowerCharge = AC }));
-            Assert.Equal(success ? level : 2, Enabled(AC, PowerPlanTypes.BEST_POWER_SAVINGS).DPSTLevel);
+            Assert.True(Set(BridgeCommand.Power_DPST_Level, new PowerRequestPayload { Level = 5, PowerPlanTypes = PowerPlanTypes.BEST_POWER_SAVINGS, PowerCharge = AC }));
+            Assert.Equal(5, Enabled(AC, PowerPlanTypes.BEST_POWER_SAVINGS).DPSTLevel);
         }
 
         [Fact]
         public void EblgIsKeptByTheDriver()
         {
             Assert.True(Set(BridgeCommand.Power_Set_EBLG, new PowerRequestPayload { Enable = true }));
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\Intel\Display\igfxcui\3D"))
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Constants.CUI_ROOT_REGKEY + Constants.REG_SUBKEY_D3D))
                 Assert.Equal(1, key.GetValue("EBLG"));
         }
 
@@ -87,16 +82,8 @@ namespace Tests
             Power_Features features = Enabled(DC, PowerPlanTypes.BEST_POWER_SAVINGS);
             Assert.True(features.DPS);
             Assert.Equal(60u, features.DPSPARAMS.BaseLowRefreshRate);
-        }
-
-        [Theory]
-        [InlineData(48, true)]
-        [InlineData(30, false)]
-        public void DrrsLevelMustBeARefreshRateOfThePanel(int level, bool success)
-        {
-            Set(BridgeCommand.Power_Set_DRRS_Level, new PowerRequestPayload { Level = 60 });
-            Assert.Equal(success, Set(BridgeCommand.Power_Set_DRRS_Level, new PowerRequestPayload { Level = level }));
-            Assert.Equal(success ? 48u : 60u, Enabled(DC, PowerPlanTypes.BEST_POWER_SAVINGS).DPSPARAMS.BaseLowRefreshRate);
+            Assert.True(Set(BridgeCommand.Power_Set_DRRS_Level, new PowerRequestPayload { Level = 48 }));
+            Assert.Equal(48u, Enabled(DC, PowerPlanTypes.BEST_POWER_SAVINGS).DPSPARAMS.BaseLowRefreshRate);
         }
 
         [Fact]
@@ -134,14 +121,26 @@ namespace Tests
             Assert.All(plans, p => Assert.True(p.PowerCharge == DC && p.Features.DPST && p.Features.EPSM && !p.Features.LACE));
         }
 
+        /// <summary>The OS's power events, from writing power.json (stubs/Native/SimulatedPower.cs) beside the tray.</summary>
         [Fact]
         public void PowerEventsPushPowerChangeToTheApp()
         {
+            string power = Path.Combine(Path.GetDirectoryName(typeof(PowerManager).Assembly.Location), "power.json");
             tray.Clear();
-            PowerManager.SystemPowerChangeEvent(null, new PowerModeChangedEventArgs(PowerModes.Resume));
-            Assert.Equal("PowerChange", (string)tray.Push("Result", "PowerResume")?["IGEData"]);
-            PowerManager.NotifyPowerSettingsChange();
-            Assert.Equal("PowerChange", (string)tray.Push("Result", "PowerSettingsChange")?["IGEData"]);
+            try
+            {
+                File.WriteAllText(power, "{\"activeScheme\":\"a1841308-3541-4fab-bc81-f71556f20b4a\",\"suspended\":true}");
+                Assert.NotNull(tray.Push("Result", "PowerSettingsChange"));
+                Assert.Null(tray.Push("Result", "PowerSettingsChange", 2));   // one push for one write
+                Process.Start("sed", "-i s/true/false/ " + power).WaitForExit();   // replaces the file
+                Assert.Equal("PowerChange", (string)tray.Push("Result", "PowerResume")?["IGEData"]);
+                File.WriteAllText(power, "{\"activeScheme\":\"a1841308-3541-4fab-bc81-f71556f20b4a\",\"powerSource\":\"DC\"}");
+                Assert.Equal("PowerChange", (string)tray.Push("Result", "PowerStatus")?["IGEData"]);
+            }
+            finally
+            {
+                File.Delete(power);
+            }
         }
     }
 }

@@ -7,6 +7,7 @@ using IXROREL.CommonLibrary.Model.ControlCenter;
 using IXROREL.CommonLibrary.Model.Support;
 using IXROREL.CommonLibrary.Model.System;
 using Microsoft.Win32;
+using MIVOVEX.ML.BackgroundSysTray.Simulation;
 using Windows.Storage;
 using Xunit;
 
@@ -66,12 +67,17 @@ namespace Tests
         }
 
         [Fact]
-        public void PlatformIdIsTheDriversProductFamily()
+        public void PlatformIdIsTheMachinesProductFamily()
         {
-            string family = new MIVOVEX.ML.BackgroundSysTray.EscapeCall().GetGraphicsAdapters(true).Single().ProductFamily.ToString();
+            string machine = Path.Combine(Path.GetDirectoryName(typeof(SimulatedMachine).Assembly.Location), "stubs", "Native", "machine.json");
+            string tigerLake = Path.Combine(Path.GetTempPath(), "machine-tgl.json");
+            File.WriteAllText(tigerLake, File.ReadAllText(machine).Replace("IGFX_JASPERLAKE", "IGFX_TIGERLAKE_LP"));
 
-            Assert.NotEqual("IGFX_UNKNOWN", family);
-            Assert.Equal(family, Send<string>(BridgeCommand.System_GetPlatformId));
+            SimulatedMachine.Load(tigerLake);
+            string id = Send<string>(BridgeCommand.System_GetPlatformId);
+            TrayRequest.ResetMachine();
+
+            Assert.Equal("IGFX_TIGERLAKE_LP", id);
         }
 
         [Fact]
@@ -82,6 +88,8 @@ namespace Tests
             GraphicsPayloadInfo adapter = info.GraphicsInfo.Values.Single();
             Assert.Equal("30.0.101.1191", adapter.GfxDriverVersion);
             Assert.Equal("9A49", adapter.GfxDeviceID);
+            Assert.Equal(new[] { "2 GB", "128 MB" }, new[] { adapter.SharedMemorySize, adapter.DedicatedMemorySize });
+            Assert.Equal(CoreFamily.GEN11, info.CoreFamily);
             Assert.Contains("DELL P2419H", info.DispMonitor);
         }
 

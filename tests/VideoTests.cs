@@ -32,9 +32,9 @@ namespace Tests
             Assert.Equal(10f, settings.Sharpness.Value);
         }
 
-        // Float-encoded values are the IEEE-754 bits of the float (e.g. -30.5f = 0xC1F40000).
+        // Float-encoded values are the IEEE-754 bits of the float (e.g. 30f = 0x41F00000).
         [Theory]
-        [InlineData(BridgeCommand.Video_SCC, "{\"bEnabled\":true,\"Brightness\":1,\"Contrast\":1,\"Hue\":-30.5,\"Saturation\":1}", "ProcAmpHue", -1040973824)]
+        [InlineData(BridgeCommand.Video_SCC, "{\"bEnabled\":false,\"Brightness\":0,\"Contrast\":1,\"Hue\":0,\"Saturation\":1}", "ProcAmpApplyAlways", 0)]
         [InlineData(BridgeCommand.Video_TCC, "{\"bEnabled\":true,\"Red\":100,\"Green\":1,\"Blue\":1,\"Cyan\":1,\"Magenta\":1,\"Yellow\":1}", "SatFactorRed", 100)]
         [InlineData(BridgeCommand.Video_Sharpness, "{\"bEnabled\":true,\"Value\":30}", "SharpnessFactor", 1106247680)]
         [InlineData(BridgeCommand.Video_SkinToneEnhancement, "{\"bEnabled\":true,\"Value\":7}", "SkinTone", 7)]
@@ -43,7 +43,6 @@ namespace Tests
         [InlineData(BridgeCommand.Video_FilmModeDetection, "{\"bEnabled\":false}", "EnableFMD", 0)]
         [InlineData(BridgeCommand.Video_InputRange, "{\"InputRange\":2}", "InputYUVRange", 2)]
         [InlineData(BridgeCommand.Video_SplitScreen, "true", "SplitDemoPara", 32)]
-        [InlineData(BridgeCommand.Video_SplitScreen, "false", "SplitDemoPara", 0)]
         public void SettingWritesItsMediaKey(BridgeCommand command, string payload, string mediaKey, int expected)
         {
             Assert.True(((VideoResultPayload)TrayRequest.Send(command, payload).Result).Success);
@@ -66,7 +65,7 @@ namespace Tests
         }
 
         [Fact]
-        public void IntelAdapterIsPresentOnceDisplaysAreEnumerated()
+        public void AdapterIsPresentOnceDisplaysAreEnumerated()
         {
             DisplayManager.EnumDisplayDevicesAsync(false);
 

@@ -101,6 +101,15 @@ namespace MIVOVEX.ML.BackgroundSysTray
                         info.MaxSupportedPipes = EscapeCallGen9.CUI_ESC_MAX_PATHS;
                         info.ProductFamily = sysInfo.MivovexPlatformInfo.ProductFamily;
                         info.GfxGOPVersion = sysInfo.GOPVersion;
+                        info.GenCoreFamily = SystemInformationHandler.PlatformCapability.GetCoreFamily();
+                        // DVMT sizes are in bytes: the pre-allocated (minimum) size is the dedicated
+                        // memory, the maximum the shared memory; each in GB from 1 GB up, else in MB.
+                        double dedicatedMB = sysInfo.DVMTMemSize.ulMinVidMemSize / 1048576.0;
+                        double sharedMB = sysInfo.DVMTMemSize.ulMaxVidMemSize / 1048576.0;
+                        info.VideoMemoryInfo.IsDedicatedVidMemoryinMB = dedicatedMB < 1024;
+                        info.VideoMemoryInfo.DedicatedVidMemorySize = dedicatedMB < 1024 ? dedicatedMB : dedicatedMB / 1024;
+                        info.VideoMemoryInfo.IsSharedVidMemoryInMB = sharedMB < 1024;
+                        info.VideoMemoryInfo.SharedVidMemorySize = sharedMB < 1024 ? sharedMB : sharedMB / 1024;
                         _adapters.Add(info);
                     }
                 }

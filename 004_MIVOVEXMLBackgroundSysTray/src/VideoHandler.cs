@@ -46,14 +46,38 @@ namespace MIVOVEX.ML.BackgroundSysTray
             {
                 AllVideoSettings settings = JsonConvert.DeserializeObject<AllVideoSettings>(allSettingsJson);
                 success = settings != null;
-                if (settings?.SCC != null) success &= SetSCC(settings.SCC).Success;
-                if (settings?.TCC != null) success &= SetTCC(settings.TCC).Success;
-                if (settings?.ContrastEnhancement != null) success &= SetContrastEnhancement(settings.ContrastEnhancement).Success;
-                if (settings?.Sharpness != null) success &= SetSharpness(settings.Sharpness).Success;
-                if (settings?.SkinTone != null) success &= SetSkinToneEnhancement(settings.SkinTone).Success;
-                if (settings?.NoiseReduction != null) success &= SetNoiseReduction(settings.NoiseReduction).Success;
-                if (settings?.FilmModeDetection != null) success &= SetFilmModeDetection(settings.FilmModeDetection).Success;
-                if (settings?.InputRange != null) success &= SetInputRange(settings.InputRange).Success;
+                if (settings?.SCC != null)
+                {
+                    success &= SetSCC(settings.SCC).Success;
+                }
+                if (settings?.TCC != null)
+                {
+                    success &= SetTCC(settings.TCC).Success;
+                }
+                if (settings?.ContrastEnhancement != null)
+                {
+                    success &= SetContrastEnhancement(settings.ContrastEnhancement).Success;
+                }
+                if (settings?.Sharpness != null)
+                {
+                    success &= SetSharpness(settings.Sharpness).Success;
+                }
+                if (settings?.SkinTone != null)
+                {
+                    success &= SetSkinToneEnhancement(settings.SkinTone).Success;
+                }
+                if (settings?.NoiseReduction != null)
+                {
+                    success &= SetNoiseReduction(settings.NoiseReduction).Success;
+                }
+                if (settings?.FilmModeDetection != null)
+                {
+                    success &= SetFilmModeDetection(settings.FilmModeDetection).Success;
+                }
+                if (settings?.InputRange != null)
+                {
+                    success &= SetInputRange(settings.InputRange).Success;
+                }
             }
             catch (Exception ex)
             {
@@ -65,21 +89,32 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
         public static VideoResultPayload SetSCC(VideoStandardColorCorrectionPayload payload)
         {
-            if (payload == null) return Result(false);
+            if (payload == null)
+            {
+                return Result(false);
+            }
             VideoInterface video = new VideoInterface();
+            video.StandardColorCorrectionSupported = payload.bEnabled;
             video.SetSCC(payload);
             return Result(!payload.bEnabled || (video.Brightness == payload.Brightness && video.Contrast == payload.Contrast && video.Hue == payload.Hue && video.Saturation == payload.Saturation));
         }
 
         public static VideoResultPayload SetTCC(VideoTotalColorCorrectionPayload payload)
         {
-            if (payload == null) return Result(false);
+            if (payload == null)
+            {
+                return Result(false);
+            }
             VideoInterface video = new VideoInterface();
             video.TotalColorCorrectionSupported = payload.bEnabled;
             if (payload.bEnabled)
             {
-                video.Red = payload.Red; video.Green = payload.Green; video.Blue = payload.Blue;
-                video.Cyan = payload.Cyan; video.Magenta = payload.Magenta; video.Yellow = payload.Yellow;
+                video.Red = payload.Red;
+                video.Green = payload.Green;
+                video.Blue = payload.Blue;
+                video.Cyan = payload.Cyan;
+                video.Magenta = payload.Magenta;
+                video.Yellow = payload.Yellow;
                 return Result(video.Red == payload.Red && video.Green == payload.Green && video.Blue == payload.Blue
                     && video.Cyan == payload.Cyan && video.Magenta == payload.Magenta && video.Yellow == payload.Yellow);
             }
@@ -88,50 +123,80 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
         public static VideoResultPayload SetContrastEnhancement(VideoValuePayload payload)
         {
-            if (payload == null) return Result(false);
+            if (payload == null)
+            {
+                return Result(false);
+            }
             VideoInterface video = new VideoInterface();
             video.ContrastEnhancementSupported = payload.bEnabled;
-            if (payload.bEnabled) video.ContrastEnhancement = payload.Value;
+            if (payload.bEnabled)
+            {
+                video.ContrastEnhancement = payload.Value;
+            }
             return Result(!payload.bEnabled || video.ContrastEnhancement == payload.Value);
         }
 
         public static VideoResultPayload SetSharpness(VideoValuePayload payload)
         {
-            if (payload == null) return Result(false);
+            if (payload == null)
+            {
+                return Result(false);
+            }
             VideoInterface video = new VideoInterface();
             video.SharpnessSupported = payload.bEnabled;
-            if (payload.bEnabled) video.Sharpness = payload.Value;
+            if (payload.bEnabled)
+            {
+                video.Sharpness = payload.Value;
+            }
             return Result(!payload.bEnabled || video.Sharpness == payload.Value);
         }
 
         public static VideoResultPayload SetSkinToneEnhancement(VideoValuePayload payload)
         {
-            if (payload == null) return Result(false);
+            if (payload == null)
+            {
+                return Result(false);
+            }
             VideoInterface video = new VideoInterface();
             video.SkinToneEnhancementSupported = payload.bEnabled;
-            if (payload.bEnabled) video.SkinToneEnhancement = payload.Value;
+            if (payload.bEnabled)
+            {
+                video.SkinToneEnhancement = payload.Value;
+            }
             return Result(!payload.bEnabled || video.SkinToneEnhancement == payload.Value);
         }
 
         public static VideoResultPayload SetNoiseReduction(VideoValuePayload payload)
         {
-            if (payload == null) return Result(false);
+            if (payload == null)
+            {
+                return Result(false);
+            }
             VideoInterface video = new VideoInterface();
             video.NoiseReductionSupported = payload.bEnabled;
-            if (payload.bEnabled) video.NoiseReduction = payload.Value;
+            if (payload.bEnabled)
+            {
+                video.NoiseReduction = payload.Value;
+            }
             return Result(!payload.bEnabled || video.NoiseReduction == payload.Value);
         }
 
         public static VideoResultPayload SetFilmModeDetection(VideoFilmModeDetectionPayload payload)
         {
-            if (payload == null) return Result(false);
+            if (payload == null)
+            {
+                return Result(false);
+            }
             new VideoInterface().FilmModeDetectionSupported = payload.bEnabled;
             return Result(true);
         }
 
         public static VideoResultPayload SetInputRange(VideoInputRangePayload payload)
         {
-            if (payload == null) return Result(false);
+            if (payload == null)
+            {
+                return Result(false);
+            }
             VideoInterface video = new VideoInterface();
             video.InputRangeValue = payload.InputRange;
             return Result(video.InputRangeValue == payload.InputRange);

@@ -14,13 +14,14 @@ using G9 = MIVOVEX.ML.BackgroundSysTray.EscapeCallGen9;
 using Status = MIVOVEX.ML.BackgroundSysTray.NativeMethods.NTStatus;
 using PZCStatus = PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods.NTStatus;
 using PZC = PellaRel.ZALSAREL.CoreLibrary;
+using IXROREL.CommonLibrary.Constants;
 using IXROREL.CommonLibrary.Model.Bridge.Display;
 
 namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 {
 	public static class SimulatedDriver
 	{
-		private const int GammaEntries = 1024;
+		private const int GammaEntries = 256;
 		private const uint GET_REG_VALUE = 0x1, SET_REG_VALUE = 0x10;   // registry escape actions
 		private const uint CustomScalingMin = 50, CustomScalingMax = 100;
 		// Power feature bits as the driver reports them (EscapeCallGen9.ParsePowerFeatures): DPST, FBC, DPS, PSR, ADT.
@@ -131,7 +132,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			byte[] gop = new byte[32];
 			Encoding.ASCII.GetBytes("1055").CopyTo(gop, 0);
 			var args = new G9.CUI_ESC_GET_SYSTEM_INFO_ARGS();
-			args.dvmtMemSize = new G9.CUI_ESC_DVMT_MEM_SIZE { ulMinVidMemSize = 128, ulMaxVidMemSize = 4096, ulInUseVidMemSize = 512, ulSystemMemTotal = 16384 };
+			// Video memory sizes in bytes, as the tray reads them (PlatformCapability.GetGfxMaxMemorySize).
+			args.dvmtMemSize = new G9.CUI_ESC_DVMT_MEM_SIZE { ulMinVidMemSize = 128u << 20, ulMaxVidMemSize = 2048u << 20, ulInUseVidMemSize = 512u << 20, ulSystemMemTotal = 16384 };
 			args.ulskuFeatureList = (uint)(MEDIA_FEATURE_SUPPORTED.VIDEO_CVT | MEDIA_FEATURE_SUPPORTED.VIDEO_FMD | MEDIA_FEATURE_SUPPORTED.VIDEO_NOISE
 				| MEDIA_FEATURE_SUPPORTED.VIDEO_PROCAMP | MEDIA_FEATURE_SUPPORTED.VIDEO_SHARPNESS | MEDIA_FEATURE_SUPPORTED.VIDEO_TCC
 				| MEDIA_FEATURE_SUPPORTED.VIDEO_STE | MEDIA_FEATURE_SUPPORTED.VIDEO_ACE | MEDIA_FEATURE_SUPPORTED.VIDEO_IS);
@@ -139,8 +141,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			args.stBiosGopInfo = new G9.CUI_ESC_BIOS_GOP_INFO { versionType = G9.BIOS_GOP_INFO_VERSION_TYPES.BIOS_GOP_INFO_VERSION_TYPE_VBT, ucBuildNum = gop };
 			args.stChipSetInfo = new G9.CUI_ESC_CHIPSET_INFO
 			{
-				// DEV_9A49 is one of the tray's TGL device ids, which it names from sysman data for the JSL/EHL family (0x1F).
-				eChipsetFamily = G9.CUI_ESC_PRODUCT_FAMILY.IGFX_JASPERLAKE,
+				// The adapter's product family from machine.json, numbered as the tray's GFX_PRODUCT_FAMILY.
+				eChipsetFamily = (G9.CUI_ESC_PRODUCT_FAMILY)(uint)(GFX_PRODUCT_FAMILY)Enum.Parse(typeof(GFX_PRODUCT_FAMILY), SimulatedMachine.AdapterProductFamily),
 				ePlatformType = SimulatedMachine.Connected.Any(m => m.Internal) ? G9.CUI_ESC_PLATFORM_TYPE.PLATFORM_MOBILE : G9.CUI_ESC_PLATFORM_TYPE.PLATFORM_DESKTOP
 			};
 			args.stCPUInfo = new G9.CUI_ESC_CPU_INFO { eCPU_ID = G9.CUI_ESC_CPU_ID.CUI_ESC_CPU_CORE_I7, wcAdpterType = SimulatedMachine.AdapterName };
@@ -372,7 +374,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 				return Status.Success;
 			}
 			bool last = function == G9.CUI_COM_FUNCTIONS.COM_ESC_GET_LAST_APPLIED_GAMMA && state.Red != null;
-			ushort[] ramp = Enumerable.Range(0, GammaEntries).Select(i => (ushort)(i * 64)).ToArray();   // linear default ramp
+			// Linear default ramp of GammaEntries entries, in the 1024-entry tables of the escape.
+			ushort[] ramp = Enumerable.Range(0, 1024).Select(i => (ushort)(i < GammaEntries ? i * 256 : 0)).ToArray();
 			args.GammaData.Red = last ? state.Red : ramp;
 			args.GammaData.Green = last ? state.Green : ramp;
 			args.GammaData.Blue = last ? state.Blue : ramp;
@@ -596,8 +599,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 		{
 			switch (location)
 			{
-				case G9.CUI_ESC_REG_LOC.CUI_ESC_D3D: return Registry.LocalMachine.CreateSubKey(@"Software\Intel\Display\igfxcui\3D");
-				case G9.CUI_ESC_REG_LOC.CUI_ESC_MEDIA: return Registry.LocalMachine.CreateSubKey(@"Software\Intel\Display\igfxcui\MediaKeys");
+				case G9.CUI_ESC_REG_LOC.CUI_ESC_D3D: return Registry.LocalMachine.CreateSubKey(Constants.CUI_ROOT_REGKEY + Constants.REG_SUBKEY_D3D);
+				case G9.CUI_ESC_REG_LOC.CUI_ESC_MEDIA: return Registry.LocalMachine.CreateSubKey(Constants.REG_SUBKEY_MEDIAKEYS);
 				default: return Registry.LocalMachine.CreateSubKey(NativeMethods.DisplayDriverKey);
 			}
 		}

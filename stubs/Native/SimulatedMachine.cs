@@ -3,7 +3,8 @@
 // their EDID bytes and mode lists). The display entry points of NativeMethods (NativeMethods.Display.cs)
 // and the simulated driver's escapes read and change this state. A change raises the display-change
 // event the OS would (Mono never raises SystemEvents.DisplaySettingsChanged). Editing machine.json while
-// the tray runs reloads it and raises the change too (a hot-plug). SIM_MACHINE_JSON names another file.
+// the tray runs (in place or by replacing it) reloads it and raises the change too (a hot-plug).
+// SIM_MACHINE_JSON names another file.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -76,7 +77,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 		public static readonly object Sync = new object();
 		public static uint AdapterLuidLow;
 		public static uint AdapterLuidHigh;
-		public static string AdapterName, AdapterDevicePath;
+		public static string AdapterName, AdapterDevicePath, AdapterProductFamily;
 		public static List<SimMonitor> Monitors = new List<SimMonitor>();
 
 		private static FileSystemWatcher watcher;
@@ -96,7 +97,10 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			try
 			{
 				watcher = new FileSystemWatcher(Path.GetDirectoryName(Path.GetFullPath(path)), Path.GetFileName(path));
-				watcher.Changed += (s, e) => { System.Threading.Thread.Sleep(200); Load(loadedPath); RaiseDisplayChanged(); };
+				FileSystemEventHandler changed = (s, e) => { System.Threading.Thread.Sleep(200); Load(loadedPath); RaiseDisplayChanged(); };
+				watcher.Changed += changed;
+				// An editor that replaces the file (sed -i) renames a new file onto it.
+				watcher.Renamed += (s, e) => changed(s, e);
 				watcher.EnableRaisingEvents = true;
 			}
 			catch (Exception) { }
@@ -114,6 +118,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 				AdapterLuidHigh = (uint)adapter["luidHigh"];
 				AdapterName = (string)adapter["name"];
 				AdapterDevicePath = (string)adapter["devicePath"];
+				// A GFX_PRODUCT_FAMILY name. By default JSL/EHL (0x1F): the tray names DEV_9A49, one of its TGL device ids, from sysman data for that family.
+				AdapterProductFamily = (string)adapter["productFamily"] ?? "IGFX_JASPERLAKE";
 				var monitors = new List<SimMonitor>();
 				foreach (JToken m in root["monitors"])
 				{

@@ -1,15 +1,18 @@
-// Stand-in for the OS power manager under the tray (powrprof's active scheme and the power-setting
-// notifications of RegisterPowerSettingNotification). The active power scheme of this machine is kept in
-// power.json beside the tray (SIM_POWER_JSON names another file), e.g.
-//   {"activeScheme": "a1841308-3541-4fab-bc81-f71556f20b4a"}
-// without the file the balanced scheme is active. Writing the file while the tray runs switches the
-// scheme: each window registered for GUID_POWERSCHEME_PERSONALITY gets WM_POWERBROADCAST /
-// PBT_POWERSETTINGCHANGE with the new scheme, as Windows sends it (Mono never raises
-// SystemEvents.PowerModeChanged).
+// Stand-in for the OS power manager under the tray (powrprof's active scheme, the power-setting
+// notifications of RegisterPowerSettingNotification and the power mode events). The power state of this
+// machine is kept in power.json beside the tray (SIM_POWER_JSON names another file), e.g.
+//   {"activeScheme": "a1841308-3541-4fab-bc81-f71556f20b4a", "powerSource": "DC", "suspended": false}
+// without the file or a field: the balanced scheme, "AC", not suspended. Writing the file while the tray
+// runs (in place or by replacing it) changes the state as Windows announces it: a new scheme goes to each
+// window registered for GUID_POWERSCHEME_PERSONALITY as WM_POWERBROADCAST / PBT_POWERSETTINGCHANGE; a new
+// power source raises the power mode event StatusChange, "suspended": true Suspend and false again Resume.
+// Mono's SystemEvents drops PowerModeChanged handlers (its add accessor is empty), so the handler the tray
+// subscribes there, PowerManager.SystemPowerChangeEvent, is called, as SimulatedMachine calls the display change.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
+using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 
 namespace MIVOVEX.ML.BackgroundSysTray.Simulation
@@ -21,7 +24,10 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 		private static readonly Guid Personality = new Guid("245D8541-3943-4422-B025-13A784F679B7");
 		private static readonly List<IntPtr> windows = new List<IntPtr>();
 		private static readonly string path;
+		private static readonly object sync = new object();
 		private static FileSystemWatcher watcher;
+		private static string powerSource = "AC";
+		private static bool suspended;
 
 		public static Guid ActiveScheme { get; private set; }
 
@@ -30,12 +36,14 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			path = Environment.GetEnvironmentVariable("SIM_POWER_JSON");
 			if (String.IsNullOrEmpty(path))
 				path = Path.Combine(Path.GetDirectoryName(typeof(SimulatedPower).Assembly.Location), "power.json");
-			ActiveScheme = Read(Balanced);
+			ActiveScheme = Balanced;
+			Read(false);
 			try
 			{
 				watcher = new FileSystemWatcher(Path.GetDirectoryName(Path.GetFullPath(path)), Path.GetFileName(path));
-				watcher.Changed += (s, e) => SchemeFileChanged();
-				watcher.Created += (s, e) => SchemeFileChanged();
+				watcher.Changed += (s, e) => FileChanged();
+				watcher.Created += (s, e) => FileChanged();
+				watcher.Renamed += (s, e) => FileChanged();
 				watcher.EnableRaisingEvents = true;
 			}
 			catch (Exception) { }
@@ -49,25 +57,48 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 					windows.Add(window);
 		}
 
-		private static Guid Read(Guid current)
+		private static void FileChanged()
 		{
-			try
+			System.Threading.Thread.Sleep(200);
+			Read(true);
+		}
+
+		/// <summary>Takes the state of the file (a file being written is read at its next event); announces
+		/// each change when told to. Locked: the watcher raises Created and Changed of one write at once.</summary>
+		private static void Read(bool announce)
+		{
+			lock (sync)
 			{
-				return File.Exists(path) ? Guid.Parse((string)JObject.Parse(File.ReadAllText(path))["activeScheme"]) : Balanced;
-			}
-			catch (Exception)
-			{
-				return current;
+				Guid scheme;
+				string source;
+				bool suspend;
+				try
+				{
+					JObject root = File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : new JObject();
+					scheme = root["activeScheme"] != null ? Guid.Parse((string)root["activeScheme"]) : Balanced;
+					source = (string)root["powerSource"] ?? "AC";
+					suspend = (bool?)root["suspended"] ?? false;
+				}
+				catch (Exception)
+				{
+					return;
+				}
+				if (announce && source != powerSource)
+					PowerManager.SystemPowerChangeEvent(null, new PowerModeChangedEventArgs(PowerModes.StatusChange));
+				if (announce && suspend != suspended)
+					PowerManager.SystemPowerChangeEvent(null, new PowerModeChangedEventArgs(suspend ? PowerModes.Suspend : PowerModes.Resume));
+				powerSource = source;
+				suspended = suspend;
+				if (scheme == ActiveScheme)
+					return;
+				ActiveScheme = scheme;
+				if (announce)
+					SendScheme(scheme);
 			}
 		}
 
-		private static void SchemeFileChanged()
+		private static void SendScheme(Guid scheme)
 		{
-			System.Threading.Thread.Sleep(200);
-			Guid scheme = Read(ActiveScheme);
-			if (scheme == ActiveScheme)
-				return;
-			ActiveScheme = scheme;
 			// POWERBROADCAST_SETTING: the setting GUID, the data length, then the data (the scheme GUID).
 			IntPtr setting = Marshal.AllocHGlobal(36);
 			try
