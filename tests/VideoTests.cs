@@ -72,14 +72,14 @@ namespace Tests
             Assert.True((bool)TrayRequest.Send(BridgeCommand.Video_IntelAdapterStatus).Result);
         }
 
-        [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void AutoProcessingFollowsTheUserVideoSetting(bool enabled)
+        [Fact]
+        public void AutoProcessingFollowsTheUserVideoSetting()
         {
-            RegistryService.EnableAutoEnhancePlayback(enabled);
-
-            Assert.Equal(enabled, (bool)TrayRequest.Send(BridgeCommand.Video_IsAutoProcessingEnabled).Result);
+            foreach (bool enabled in new[] { true, false })
+            {
+                RegistryService.EnableAutoEnhancePlayback(enabled);
+                Assert.Equal(enabled, (bool)TrayRequest.Send(BridgeCommand.Video_IsAutoProcessingEnabled).Result);
+            }
         }
     }
 }
