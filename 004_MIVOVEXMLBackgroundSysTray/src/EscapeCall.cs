@@ -1,7 +1,7 @@
 /*
  * Base of the driver escape interfaces. GetEscapeInterface() probes the driver once with the Gen9
  * escape version query and caches the interface that answered; callers get null when no driver
- * answers. Members a generation does not override answer NotSupported (or false / empty), which is
+ * answers. Most members a generation does not override answer NotSupported (or false / empty), which is
  * what the callers treat as "feature absent". Also holds the colour matrices and AVI infoframe
  * constants shared by the generations, and the adapter list used by the PZC-style callers.
  */
@@ -39,10 +39,6 @@ namespace MIVOVEX.ML.BackgroundSysTray
         protected readonly float[,] YUV_To_RGB_601 = { { 1f, 0f, 1.402f }, { 1f, -0.344136f, -0.714136f }, { 1f, 1.772f, 0f } };
         protected readonly float[,] XYZ_709SOURCEGAMUT = { { 0.4124f, 0.3576f, 0.1805f }, { 0.2126f, 0.7152f, 0.0722f }, { 0.0193f, 0.1192f, 0.9505f } };
 
-        public EscapeCall()
-        {
-        }
-
         /// <summary>
         /// The escape interface of the installed driver, or null when no driver answers the version
         /// query. Only a successful probe is cached.
@@ -54,7 +50,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 if (_escapeInterface == null)
                 {
                     EscapeCallGen9 gen9 = new EscapeCallGen9();
-                    if (gen9.DetectHardware() == NativeMethods.NTStatus.Success && gen9.m_escapeVersion.EscapeVersion == 2)
+                    if (gen9.DetectHardware() == NativeMethods.NTStatus.Success && gen9.m_escapeVersion.EscapeVersion == EscapeCallGen9.CUI_ESCAPE_VERSION)
                     {
                         _escapeInterface = gen9;
                     }

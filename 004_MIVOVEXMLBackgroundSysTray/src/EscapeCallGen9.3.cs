@@ -288,8 +288,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
             float[] fArray = new float[9];
             if (colorData.ColorFeatures.WideGamutSuported)
             {
-                CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG wGamutMatrix = new CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG { ulDisplayID = colorData.DisplayID };
-                ntStatus = GetWideGamutMatrix(ref wGamutMatrix);
+                CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG wGamutMatrix = new CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG();
+                ntStatus = GetWideGamut(colorData.DisplayID, ref wGamutMatrix);
                 // Clearing comes before the CSC and lookup steps, so a display without gamut
                 // expansion is sent a zeroed table.
                 ClearLUTCoeffs(wGamutMatrix);

@@ -41,7 +41,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
         /// Version pair stamped into every header by GetDisplayHeader; DetectHardware also compares
         /// the driver's reported pair against these two values.
         /// </summary>
-        private const UInt16 CUI_ESCAPE_VERSION = 0x02;
+        internal const UInt16 CUI_ESCAPE_VERSION = 0x02;
         private const UInt16 CUI_ESCAPE_FILE_VERSION = 0x01;
         private const int CUI_ESC_ERROR_VRR_NO_ERROR = 0x1;
 

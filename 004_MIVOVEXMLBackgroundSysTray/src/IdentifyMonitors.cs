@@ -116,7 +116,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                     {
                         // A result of -1 means the target ID does not map to a known display
                         // adapter, and that item is skipped.
-                        int displayAdapterIndex = Display.DisplayManager.IsDisplayIDValid(Convert.ToString(data.TargetID, CultureInfo.InvariantCulture));
+                        int displayAdapterIndex = Display.DisplayManager.IsDisplayIDValid(data.TargetID);
 
                         if (displayAdapterIndex != -1)
                         {
@@ -194,8 +194,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
                     form.ShowInTaskbar = false;
                     form.TopLevel = true;
                     form.BringToFront();
-                    // Show is called without a message loop on this thread, so the forms get no
-                    // input processing while the thread sleeps.
+                    // Show is called without a message loop on this thread; the wait below pumps
+                    // its messages.
                     form.Show();
                     form.BringToFront();
                     form.TopMost = true;

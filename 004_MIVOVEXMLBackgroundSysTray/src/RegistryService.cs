@@ -544,8 +544,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
             return retValue;
         }
         /// <summary>
-        /// Reads a DWORD (or string) value from the display driver's key found by GetHKRHandle;
-        /// -1 converted to T when the key or value is missing or the read fails.
+        /// Reads a DWORD value from the display driver's key found by GetHKRHandle (the callers pass
+        /// RegistryValueKind.DWord); -1 converted to T when the key or value is missing or the read fails.
         /// </summary>
         public static T GetRegDriverInfo<T>(string keyName, RegistryValueKind kind)
         {
@@ -557,14 +557,10 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 {
                     int type = 0;
                     int size = 2048;
-                    StringBuilder data = new StringBuilder(2048);
                     IntPtr buffer = Marshal.AllocHGlobal(size);
-                    NativeMethods.WinError winError = kind == RegistryValueKind.DWord
-                        ? (NativeMethods.WinError)NativeMethods.RegQueryValueEx(hRegKey, keyName, 0, ref type, buffer, ref size)
-                        : (NativeMethods.WinError)NativeMethods.RegQueryValueEx(hRegKey, keyName, 0, ref type, data, ref size);
-                    if (winError == NativeMethods.WinError.ERROR_SUCCESS)
+                    if (NativeMethods.RegQueryValueEx(hRegKey, keyName, 0, ref type, buffer, ref size) == NativeMethods.WinError.ERROR_SUCCESS)
                     {
-                        value = kind == RegistryValueKind.DWord ? (object)Marshal.ReadInt32(buffer) : data.ToString();
+                        value = Marshal.ReadInt32(buffer);
                     }
                     Marshal.FreeHGlobal(buffer);
                 }
@@ -856,7 +852,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
         }
         /// <summary>
         /// Reads keyName under the MIVOVEX root, or under the igfxcui root when cuiRoot is true, in the
-        /// current user hive. The path is always composed because bFullPath is passed as false. A
+        /// current user hive; with bFullPath true, subFolder is a complete path from the hive root. A
         /// null result means the key or value is absent or the read failed.
         /// </summary>
         public static object ReadHKCU(string subFolder, string keyName, bool cuiRoot = false, bool bFullPath = false)

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge;
-using IXROREL.CommonLibrary.Model.Settings;
 using MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler;
 using Newtonsoft.Json;
 

@@ -1,3 +1,5 @@
+using IXROREL.CommonLibrary.Model.Capture;
+
 namespace IXROREL.CommonLibrary.Util
 {
     /// <summary>
@@ -13,8 +15,8 @@ namespace IXROREL.CommonLibrary.Util
         public static BitrateValues GetBitrateValues(uint width, uint height, uint fps)
         {
             ulong pixels = (ulong)width * height;
-            uint bitrate = pixels > 1920UL * 1080 ? 20000u : pixels > 1280UL * 720 ? 8000u : pixels > 854UL * 480 ? 5000u : 2500u;
-            if (fps > 30)
+            uint bitrate = pixels > 1920UL * 1080 ? CaptureConstants.Bitrate_20 : pixels > 1280UL * 720 ? CaptureConstants.Bitrate_8 : pixels > 854UL * 480 ? CaptureConstants.Bitrate_5 : 2500u;
+            if (fps > CaptureConstants.FPS30)
             {
                 bitrate = bitrate * 3 / 2;
             }

@@ -75,11 +75,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 		Identity = 1,
 		Rotate90 = 2,
 		Rotate180 = 3,
-		Rotate270 = 4,
-		Landscape = Identity,
-		Rotate90Degree = Rotate90,
-		Rotate180Degree = Rotate180,
-		Rotate270Degree = Rotate270
+		Rotate270 = 4
 	}
 
 	public enum DCScaling : uint

@@ -18,7 +18,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
             try
             {
                 EscapeCustomMode[] modes = null;
-                customMode.numberOfModes = EscapeCall.GetEscapeInterface().GetCustomModes(displayID, ref modes);
+                EscapeCall.GetEscapeInterface().GetCustomModes(displayID, ref modes);
                 customMode.customModes = modes ?? new EscapeCustomMode[0];
             }
             catch (Exception ex)
@@ -38,20 +38,16 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
         }
 
         /// <summary>
-        /// Marks the listed modes that are custom, and adds the custom modes the OS list lacks.
+        /// Adds the custom modes the OS list lacks; ValidResolution has marked the listed ones.
         /// </summary>
         public static void AddCustomModeToModeTable(string deviceName, int displayUID, DriverModeTable driverModes, ref List<DisplayMode> modes)
         {
             foreach (var custom in CustomModes(driverModes))
             {
-                int index = modes.FindIndex(m => m.Width == custom.Item1 && m.Height == custom.Item2 && (custom.Item3 == 0 || m.RefreshRate == custom.Item3));
-                if (index >= 0)
-                {
-                    DisplayMode mode = modes[index];
-                    mode.IsCustom = true;
-                    modes[index] = mode;
-                }
-                else if (custom.Item3 != 0)
+                // Portrait modes are listed with swapped sizes; they are compared as ValidResolution does.
+                bool listed = modes.Any(m => (m.PortraitMode ? m.Height : m.Width) == custom.Item1 && (m.PortraitMode ? m.Width : m.Height) == custom.Item2
+                    && (custom.Item3 == 0 || m.RefreshRate == custom.Item3));
+                if (!listed && custom.Item3 != 0)
                 {
                     modes.Add(new DisplayMode
                     {
@@ -65,20 +61,25 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 
         private static IEnumerable<Tuple<int, int, int>> CustomModes(DriverModeTable driverModes)
         {
-            foreach (EscapeCustomMode mode in driverModes.customModes.customModes ?? new EscapeCustomMode[0])
+            return (driverModes.customModes.customModes ?? new EscapeCustomMode[0]).Select(Size).Where(size => size != null);
+        }
+
+        /// <summary>
+        /// Width, height and refresh rate of a custom mode (a standard custom mode carries no rate:
+        /// 0); null for another mode type.
+        /// </summary>
+        internal static Tuple<int, int, int> Size(EscapeCustomMode mode)
+        {
+            switch (mode.modeType)
             {
-                switch (mode.modeType)
-                {
-                    case CustomModeType.Gen9_BasicCustomMode:
-                        yield return Tuple.Create((int)mode.gen9BasicMode.usXRes, (int)mode.gen9BasicMode.usYRes, (int)mode.gen9BasicMode.ucRRValue);
-                        break;
-                    case CustomModeType.Gen9_AdvanceCustomMode:
-                        yield return Tuple.Create((int)mode.gen9AdvancedMode.usHActive, (int)mode.gen9AdvancedMode.usVActive, mode.gen9AdvancedMode.usVScanRate / 100);
-                        break;
-                    case CustomModeType.Gen11_StandardCustomMode:
-                        yield return Tuple.Create((int)mode.gen11StandardMode.usXRes, (int)mode.gen11StandardMode.usYRes, 0);
-                        break;
-                }
+                case CustomModeType.Gen9_BasicCustomMode:
+                    return Tuple.Create((int)mode.gen9BasicMode.usXRes, (int)mode.gen9BasicMode.usYRes, (int)mode.gen9BasicMode.ucRRValue);
+                case CustomModeType.Gen9_AdvanceCustomMode:
+                    return Tuple.Create((int)mode.gen9AdvancedMode.usHActive, (int)mode.gen9AdvancedMode.usVActive, mode.gen9AdvancedMode.usVScanRate / 100);
+                case CustomModeType.Gen11_StandardCustomMode:
+                    return Tuple.Create((int)mode.gen11StandardMode.usXRes, (int)mode.gen11StandardMode.usYRes, 0);
+                default:
+                    return null;
             }
         }
     }

@@ -87,7 +87,6 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 	/// </summary>
 	public struct MIVOVEXCustomMode
 	{
-		public UInt32 numberOfModes;
 		public EscapeCustomMode[] customModes;
 	}
 

@@ -93,14 +93,14 @@ namespace MIVOVEX.ML.BackgroundSysTray.HotKey
 
             try
             {
-                DataAccessLibrary.Model.HotKeyTable hotKeyTable = await SystrayAppContext.Database.GetHotKeySettingAsync(_actionID.ToString()).ConfigureAwait(false);
+                DataAccessLibrary.Model.HotKeyTable hotKeyTable = await SystrayAppContext.Database.GetHotKeySettingAsync(_actionID.ToString());
                 // An Id of zero or less means there is no stored row for this action, so a new one
                 // is inserted.
                 if (hotKeyTable.Id <= 0)
                 {
                     HotKeyTable newRows = new HotKeyTable { Name = _actionID.ToString(),
                         KeyboardModifier = (int)_keyModifier, IntValue = (int)_keyValue, StrValue = _keyValue.ToString()};
-                    await SystrayAppContext.Database.SaveHotKeyAsync(newRows).ConfigureAwait(false);
+                    await SystrayAppContext.Database.SaveHotKeyAsync(newRows);
                 }
                 else
                 {
@@ -108,7 +108,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.HotKey
                     hotKeyTable.KeyboardModifier = (int)_keyModifier;
                     hotKeyTable.IntValue = (int)_keyValue;
                     hotKeyTable.StrValue = _keyValue.ToString();
-                    await SystrayAppContext.Database.SaveHotKeyAsync(hotKeyTable).ConfigureAwait(false);
+                    await SystrayAppContext.Database.SaveHotKeyAsync(hotKeyTable);
                 }
             }
             catch (Exception e)

@@ -37,14 +37,12 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
 
         public async Task<DisplayResultPayload> DisplayApplyPositionsAsync(DisplaySetNewPositionPayload payload)
         {
-            // This default instance is what the caller receives if serialization or the apply call
-            // throws, so the return value is never null.
+            // This default instance is what the caller receives if the apply call throws, so the
+            // return value is never null.
             DisplayResultPayload result = new DisplayResultPayload();
-            string json, jsonResult;
 
             try
             {
-                json = JsonConvert.SerializeObject(payload);
                 result = DisplayManager.ApplyNewPositions(payload.NewPositions);
             }
             catch (Exception msg)
@@ -385,7 +383,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                         try
                         {
                             DisplaySetAspectRatioPayload payload = iMode as DisplaySetAspectRatioPayload;
-                            // The aspect ratio enum is cast to int for the driver, so its
+                            // The aspect ratio enum is cast by number to the driver's flags, so its
                             // numbering must match the driver's values.
                             result.Result = (int)DisplayManager.SetAspectRatio(payload.DeviceId, (AspectRatioFlags)payload.Value);
                             result.Success = result.Result == 0;

@@ -12,6 +12,7 @@ using IXROREL.CommonLibrary.Model.ControlCenter;
 using IXROREL.CommonLibrary.Model.Power;
 using CustomScaling = IXROREL.CommonLibrary.Model.Display.CustomScaling;
 using Newtonsoft.Json;
+using PellaRel.ZALSAREL.CoreLibrary.Power;
 using Windows.Foundation.Collections;
 using Windows.Storage;
 
@@ -308,8 +309,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                 case BridgeCommand.Power_Set_Lace: return PowerManager.SetLace(r.Enable, r.DisplayId);
             }
             EscapeCall escape = EscapeCall.GetEscapeInterface();
-            var features = escape == null ? null : command == BridgeCommand.Power_Get_Supported_Features ? escape.GetSupportedFeatures(r.PowerCharge) : escape.GetEnabledFeatures(r.PowerCharge);
-            return features?.Select(f => new PowerPlanFeatures { PowerCharge = f.Key.Item1, PowerPlanTypes = f.Key.Item2, Features = f.Value }).ToList();
+            return escape == null ? null : CorePowerManager.GetPowerFeatures(escape, r.PowerCharge, command != BridgeCommand.Power_Get_Supported_Features);
         }
     }
 }

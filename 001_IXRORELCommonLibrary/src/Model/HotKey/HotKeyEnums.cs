@@ -21,7 +21,6 @@ namespace IXROREL.CommonLibrary.Model.HotKey
         ControlAlt = CtrlAltKey,
         Alt_Ctrl = CtrlAltKey,
         ShiftKey = 4,
-        MOD_SHIFT = ShiftKey,
         Shift = ShiftKey,
         Alt_Shift = AltKey | ShiftKey,
         CtrlShiftKey = CtrlKey | ShiftKey,

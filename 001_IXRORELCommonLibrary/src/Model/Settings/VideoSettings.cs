@@ -2,7 +2,7 @@ namespace IXROREL.CommonLibrary.Model.Settings
 {
     /// <summary>
     /// Bits of the driver's supported media feature word (system information escape),
-    /// the same bits as the tray's MEDIA_FEATURE_SUPPORTED; bit 7 (TCC) has no constant here.
+    /// the same bits as the tray's MEDIA_FEATURE_SUPPORTED; bits 5 (NLAS) and 7 (TCC) have no constant here.
     /// </summary>
     public static class VideoSettings
     {

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using AGS.CommonLib;
 using AGS.Core.Protection;
 using Windows.Storage;
@@ -7,8 +6,7 @@ using Windows.Storage;
 namespace AGS.Core.Common
 {
    /// <summary>
-   /// Settings of one detection session: the environment and where the database and the game
-   /// caches are.
+   /// Settings of one detection session: where the database and the game caches are.
    /// </summary>
    public class AgsConfiguration
    {
@@ -35,7 +33,7 @@ namespace AGS.Core.Common
       /// A fresh encrypted handshake message, as the client app sends it.
       /// </summary>
       public string HandshakeToken =>
-         Encryption.Encrypt("AGSVALUE_" + DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss", CultureInfo.InvariantCulture));
+         Encryption.Encrypt($"{Detection.Detector.ExpectedTokenValue}_{DateTime.Now:yyyy-MM-dd HH-mm-ss}");
 
       public CredentialManager(string dbLocation)
       {

@@ -3,7 +3,6 @@ using IXROREL.CommonLibrary.Model.Bridge.Display;
 using MIVOVEX.ML.BackgroundSysTray.Display;
 using MIVOVEX.ML.BackgroundSysTray.Display.EDID;
 using Newtonsoft.Json;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

@@ -105,22 +105,37 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Power
         {
             var payload = new PowerFeatureSettingsPayload { PowerFeatureSettings = new List<PowerFeatureSettings>() };
             EscapeCall escape = EscapeCall.GetEscapeInterface();
-            foreach (var adapter in new EscapeCall().GetGraphicsAdapters(false).Where(a => a.bIntelAdapter))
+            List<PowerPlanFeatures> supported = new List<PowerPlanFeatures>();
+            List<PowerPlanFeatures> enabled = new List<PowerPlanFeatures>();
+            var adapters = new EscapeCall().GetGraphicsAdapters(false).Where(a => a.bIntelAdapter).ToList();
+            // The escape interface is the driver's, the same for each of its adapters: its lists are read once.
+            if (adapters.Count > 0)
             {
-                var settings = new PowerFeatureSettings
-                {
-                    _adapterId = new LUIDPayload { LowPart = adapter.AdapterID.LowPart, HighPart = adapter.AdapterID.HighPart },
-                    _supportedFeatures = new List<PowerPlanFeatures>(),
-                    _enabledFeatures = new List<PowerPlanFeatures>(),
-                };
                 foreach (PowerCharge charge in new[] { PowerCharge.AC, PowerCharge.batteryPower })
                 {
-                    settings._supportedFeatures.AddRange(escape.GetSupportedFeatures(charge).Select(f => new PowerPlanFeatures { PowerCharge = charge, PowerPlanTypes = f.Key.Item2, Features = f.Value }));
-                    settings._enabledFeatures.AddRange(escape.GetEnabledFeatures(charge).Select(f => new PowerPlanFeatures { PowerCharge = charge, PowerPlanTypes = f.Key.Item2, Features = f.Value }));
+                    supported.AddRange(GetPowerFeatures(escape, charge, false));
+                    enabled.AddRange(GetPowerFeatures(escape, charge, true));
                 }
-                payload.PowerFeatureSettings.Add(settings);
+            }
+            foreach (var adapter in adapters)
+            {
+                payload.PowerFeatureSettings.Add(new PowerFeatureSettings
+                {
+                    _adapterId = new LUIDPayload { LowPart = adapter.AdapterID.LowPart, HighPart = adapter.AdapterID.HighPart },
+                    _supportedFeatures = supported,
+                    _enabledFeatures = enabled,
+                });
             }
             return JsonConvert.SerializeObject(payload);
+        }
+
+        /// <summary>
+        /// The driver's supported (or enabled) features of each plan on one power source.
+        /// </summary>
+        public static List<PowerPlanFeatures> GetPowerFeatures(EscapeCall escape, PowerCharge charge, bool enabled)
+        {
+            var features = enabled ? escape.GetEnabledFeatures(charge) : escape.GetSupportedFeatures(charge);
+            return features?.Select(f => new PowerPlanFeatures { PowerCharge = f.Key.Item1, PowerPlanTypes = f.Key.Item2, Features = f.Value }).ToList();
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using IXROREL.CommonLibrary.Model.Bridge.Display;
 using MIVOVEX.ML.BackgroundSysTray;
 using Newtonsoft.Json;
-using System;
 using System.Runtime.InteropServices;
 
 namespace PellaRel.ZALSAREL.CoreLibrary.Display.Collage

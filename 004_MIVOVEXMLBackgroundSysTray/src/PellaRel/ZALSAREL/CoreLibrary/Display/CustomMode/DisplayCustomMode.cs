@@ -28,34 +28,35 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Display.CustomMode
         {
             var payload = JsonConvert.DeserializeObject<DisplayBasicCustomPayload>(json);
             var mode = payload.BasicModeParams;
-            return Add(payload.DisplayUID, new EscapeCustomMode { modeType = CustomModeType.Gen9_BasicCustomMode, gen9BasicMode = mode }, mode.usXRes, mode.usYRes, mode.ucRRValue);
+            return Add(payload.DisplayUID, new EscapeCustomMode { modeType = CustomModeType.Gen9_BasicCustomMode, gen9BasicMode = mode });
         }
 
         public static Task<string> AddDetailCustomResolutionAsync(string json)
         {
             var payload = JsonConvert.DeserializeObject<DisplayAdvancedCustomPayload>(json);
             var mode = payload.AdvancedModeParams;
-            return Add(payload.DisplayUID, new EscapeCustomMode { modeType = CustomModeType.Gen9_AdvanceCustomMode, gen9AdvancedMode = mode }, mode.usHActive, mode.usVActive, (ushort)(mode.usVScanRate / 100));
+            return Add(payload.DisplayUID, new EscapeCustomMode { modeType = CustomModeType.Gen9_AdvanceCustomMode, gen9AdvancedMode = mode });
         }
 
         public static Task<string> AddStandardCustomResolutionAsync(string json)
         {
             var payload = JsonConvert.DeserializeObject<DisplayStandardCustomPayload>(json);
             var mode = payload.StandardModeParams;
-            return Add(payload.DisplayUID, new EscapeCustomMode { modeType = CustomModeType.Gen11_StandardCustomMode, gen11StandardMode = mode }, mode.usXRes, mode.usYRes, 0);
+            return Add(payload.DisplayUID, new EscapeCustomMode { modeType = CustomModeType.Gen11_StandardCustomMode, gen11StandardMode = mode });
         }
 
         /// <summary>
         /// The size and rate are checked as DisplayManager checks custom modes (a standard mode has
         /// no rate) before the driver is asked.
         /// </summary>
-        private static Task<string> Add(string displayUID, EscapeCustomMode mode, ushort width, ushort height, ushort refreshRate)
+        private static Task<string> Add(string displayUID, EscapeCustomMode mode)
         {
             return Task.Run(() =>
             {
+                var size = MIVOVEX.ML.BackgroundSysTray.Display.DisplayCustomMode.Size(mode);
                 mode.displayID = DisplayManager.IsDisplayIDValid(displayUID);
                 DispModeError check = mode.displayID == DisplayManager.InvalidDisplayID ? DispModeError.BadParam :
-                    DisplayManager.CheckCustomModeParameters(mode.displayID, width, height, refreshRate);
+                    DisplayManager.CheckCustomModeParameters(mode.displayID, (ushort)size.Item1, (ushort)size.Item2, (ushort)size.Item3);
                 return Answer(check != DispModeError.Success ? check : EscapeCall.GetEscapeInterface().AddCustomResolution(mode));
             });
         }
