@@ -33,16 +33,15 @@ namespace Tests
             return args;
         }
 
-        [Theory]
-        [InlineData(BridgeCommand.Display_ColorBrightness, 20, 50, 0, 5120)]
-        public void BrightnessAndContrastSetTheGammaRamp(BridgeCommand command, int brightness, int contrast, int entry, uint expected)
+        [Fact]
+        public void BrightnessAndContrastSetTheGammaRamp()
         {
-            string b = "{\"lRed\":" + brightness + ",\"lGreen\":" + brightness + ",\"lBlue\":" + brightness + "}";
-            string c = "{\"lRed\":" + contrast + ",\"lGreen\":" + contrast + ",\"lBlue\":" + contrast + "}";
+            string b = "{\"lRed\":20,\"lGreen\":20,\"lBlue\":20}";
+            string c = "{\"lRed\":50,\"lGreen\":50,\"lBlue\":50}";
 
-            Assert.Equal(0, Send(command, "\"Element\":{\"BrightnessDisplayColorElements\":" + b + ",\"ContrastDisplayColorElements\":" + c + "}").Result);
+            Assert.Equal(0, Send(BridgeCommand.Display_ColorBrightness, "\"Element\":{\"BrightnessDisplayColorElements\":" + b + ",\"ContrastDisplayColorElements\":" + c + "}").Result);
             MIVOVEX_Gamma ramp = EscapeCall.GetEscapeInterface().GetDisplayColorsFeatures(Hdmi).GammaData;
-            Assert.Equal(expected, ramp.Green[entry]);
+            Assert.Equal(5120u, ramp.Green[0]);
             Assert.Equal(256u, ramp.usValidEntries);   // the 256 entries the tray computes, no tail of an earlier ramp
         }
 

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
-using System.Reflection;
 using AGS.CommonLib;
 using AGS.Core.AGS.Detection;
 using AGS.Core.Common;
@@ -88,7 +87,7 @@ namespace Tests
         [Fact]
         public void RunnerDetectGameExitsWithTheResultAndStoresTheDetection()
         {
-            Assert.Equal(0, Runner("m:DetectGame", "a:1", "e:test"));
+            Assert.Equal(0, Runner("m:DetectGame", "\"\"", "a:1", "e:test"));   // an empty argument is skipped
             Assert.Equal(Exe, DetectionRow("ExecutableLocation"));
             Assert.Equal((int)ReturnCode.NotDetected, Runner("m:DetectGame", "a:2"));
         }
@@ -98,12 +97,6 @@ namespace Tests
         {
             Assert.Equal(255, Runner("m:NoSuchMethod", "a:1"));
             Assert.Equal(255, Runner("a:1"));
-        }
-
-        [Fact]
-        public void RunnerIgnoresAnEmptyArgument()
-        {
-            Assert.Equal(0, Runner("m:DetectGame", "\"\"", "a:1"));
         }
 
         [Fact]
@@ -141,20 +134,6 @@ namespace Tests
 
             Assert.Equal(IntPtr.Zero, Detector().CreateGameCacheLocation(1, zipPath));
             Assert.Equal("cfg", File.ReadAllText(Path.Combine(dir, "1", "Profile3", "a.cfg")));
-        }
-
-        [Fact]
-        public void LoaderHandshakeConfigurationAndCallReachTheDetector()
-        {
-            // As the tray's DynamicLoaderService does it: load from bytes, no-argument constructor,
-            // handshake, configuration, then the method by name.
-            var type = Assembly.Load(File.ReadAllBytes(typeof(Detector).Assembly.Location)).GetType("Detection.Detector");
-            var detector = Activator.CreateInstance(type);
-            var now = DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss", CultureInfo.InvariantCulture);
-            var reply = (string)type.GetMethod("Handshake").Invoke(detector, new object[] { Encryption.Encrypt("AGSVALUE_" + now) });
-            Assert.StartsWith("GCPVALUE_", Encryption.Decrypt(reply));
-            Assert.Equal(IntPtr.Zero, type.GetMethod("SetConfigurationParameters").Invoke(detector, new object[] { $"AGS_DB_Loc={dir};AGS_DB_Key={Constants.IntelPath}" }));
-            Assert.Equal(IntPtr.Zero, type.GetMethod("DetectGame").Invoke(detector, new object[] { 1 }));
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Threading;
+using AGS.Core.AGS.Detection;
 using Detection;
 using IXROREL.CommonLibrary.Constants;
 using IXROREL.CommonLibrary.Model.Bridge;
@@ -27,7 +28,6 @@ namespace Tests
         public GameTests()
         {
             Directory.CreateDirectory(Path.Combine(dir, "g1", "bin"));
-            Directory.CreateDirectory(localFolder);
             _ = SystrayAppContext.Instance; // opens the tray's database
         }
 
@@ -36,7 +36,7 @@ namespace Tests
         private static DetectionGameItem Title(int id, string exe) => new DetectionGameItem
         {
             TitleId = id, Name = "Game " + id, AGSStatus = 1, StartupArguments = "[{\"StarterId\":1,\"Arguments\":\"-fast\"}]",
-            GameDetectionActions = new List<GameDetectionActions> { new GameDetectionActions { ActionId = 11, TitleId = id, Arguments = exe, Priority = 1 } }
+            GameDetectionActions = new List<GameDetectionActions> { new GameDetectionActions { ActionId = (int)ActionNames.TDefaultInstallPath, TitleId = id, Arguments = exe, Priority = 1 } }
         };
 
         private AGSBridgePayload Ags(string method, params string[] args) => new AGSBridgePayload

@@ -62,17 +62,9 @@ namespace Tests
             Assert.True(Press(keys));
             Toggle(false);
             Assert.False(Press(keys));
+            Assert.Equal(keys, Current()); // GetKeys shows the working combination also while off
             Toggle(true);
             Assert.True(Press(keys));
-        }
-
-        [Fact]
-        public void H2_GetKeysShowsTheWorkingCombinationAlsoWhileOff()
-        {
-            var keys = Current();
-            Assert.True(Press(keys));
-            Toggle(false);
-            Assert.Equal(keys, Current());
         }
 
         [Fact]

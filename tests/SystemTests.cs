@@ -7,6 +7,7 @@ using IXROREL.CommonLibrary.Model.ControlCenter;
 using IXROREL.CommonLibrary.Model.Support;
 using IXROREL.CommonLibrary.Model.System;
 using Microsoft.Win32;
+using MIVOVEX.ML.BackgroundSysTray;
 using MIVOVEX.ML.BackgroundSysTray.Simulation;
 using Windows.Storage;
 using Xunit;
@@ -19,8 +20,8 @@ namespace Tests
     /// </summary>
     public class SystemTests
     {
-        private const string DisplayKey = @"SYSTEM\CurrentControlSet\Control\Class\{4d36e968-e325-11ce-bfc1-08002be10318}\0000";
-        private const string ComponentKey = @"SYSTEM\CurrentControlSet\Control\Class\{5c4c3332-344d-483c-8739-259e934c9cc8}\0000";
+        private const string DisplayKey = NativeMethods.DisplayDriverKey;
+        private const string ComponentKey = NativeMethods.ComponentDriverKey;
 
         private static void SetHKLM(string key, string name, object value)
         {
@@ -69,9 +70,8 @@ namespace Tests
         [Fact]
         public void PlatformIdIsTheMachinesProductFamily()
         {
-            string machine = Path.Combine(Path.GetDirectoryName(typeof(SimulatedMachine).Assembly.Location), "stubs", "Native", "machine.json");
             string tigerLake = Path.Combine(Path.GetTempPath(), "machine-tgl.json");
-            File.WriteAllText(tigerLake, File.ReadAllText(machine).Replace("IGFX_JASPERLAKE", "IGFX_TIGERLAKE_LP"));
+            File.WriteAllText(tigerLake, File.ReadAllText(TrayRequest.MachineJson).Replace("IGFX_JASPERLAKE", "IGFX_TIGERLAKE_LP"));
 
             SimulatedMachine.Load(tigerLake);
             string id = Send<string>(BridgeCommand.System_GetPlatformId);

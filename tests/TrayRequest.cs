@@ -34,10 +34,13 @@ namespace Tests
             return new RequestHandler().GetResponse(command, message);
         }
 
+        /// <summary>The simulated machine's file beside the tray.</summary>
+        public static readonly string MachineJson = Path.Combine(Path.GetDirectoryName(typeof(SimulatedMachine).Assembly.Location), "stubs", "Native", "machine.json");
+
         /// <summary>Puts the simulated machine back as machine.json describes it (tests share it) and has the tray read it.</summary>
         public static void ResetMachine()
         {
-            SimulatedMachine.Load(Path.Combine(Path.GetDirectoryName(typeof(SimulatedMachine).Assembly.Location), "stubs", "Native", "machine.json"));
+            SimulatedMachine.Load(MachineJson);
             Send(BridgeCommand.Display_Info).Wait();
         }
 

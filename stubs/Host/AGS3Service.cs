@@ -1,8 +1,8 @@
 // Stand-in for the game-settings engine (AGS 3) of the host core library,
 // PellaRel.ZALSAREL.CoreLibrary.Game.AGS3Service. It answers each AGS_IGLOO_BridgeType of an
-// IGLOORequestPayload (JSON in, IGLOOBridgeReturnPayload JSON out): per-game optimization and the
-// generic in-game toggle are kept in memory, detection checks the executable named in Data, start
-// and run start it; the asset update has no asset server here and fails.
+// IGLOORequestPayload (JSON in, IGLOOBridgeReturnPayload JSON out): per-game optimization is kept in
+// memory, the generic in-game toggle answers its new state, detection checks the executable named in
+// Data, start and run start it; the asset update and the other requests have no asset server here and fail.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -17,7 +17,6 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Game
 	public class AGS3Service
 	{
 		private static readonly HashSet<string> _optimized = new HashSet<string>();
-		private static bool _genericIGT;
 
 		public Task<string> Invoke(string request)
 		{
@@ -47,8 +46,7 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Game
 					break;
 				case AGS_IGLOO_BridgeType.GenericIGTEnable:
 				case AGS_IGLOO_BridgeType.GenericIGTDisable:
-					_genericIGT = payload.BridgeType == AGS_IGLOO_BridgeType.GenericIGTEnable;
-					result.Data = _genericIGT.ToString();
+					result.Data = (payload.BridgeType == AGS_IGLOO_BridgeType.GenericIGTEnable).ToString();
 					break;
 				default:
 					result.Success = false;

@@ -25,11 +25,8 @@ namespace PellaRel.ZALSAREL.CoreLibrary.SystemInformation
 
     public class WindowsManagementObject
     {
-        private readonly string _deviceId;
-
         public WindowsManagementObject(string deviceId)
         {
-            _deviceId = deviceId;
         }
 
         public string GetManagementObjectString(string objClass, string propName)

@@ -71,7 +71,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 		private static readonly Dictionary<long, object> handles = new Dictionary<long, object>();
 		private static long nextHandle = 0x1000;
 
-		private static IntPtr AddHandle(object item)
+		internal static IntPtr AddHandle(object item)
 		{
 			lock (handleSync)
 			{
@@ -80,7 +80,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 			}
 		}
 
-		private static T GetHandle<T>(IntPtr handle) where T : class
+		internal static T GetHandle<T>(IntPtr handle) where T : class
 		{
 			lock (handleSync)
 			{
@@ -89,7 +89,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 			}
 		}
 
-		private static object RemoveHandle(IntPtr handle)
+		internal static object RemoveHandle(IntPtr handle)
 		{
 			lock (handleSync)
 			{
@@ -115,13 +115,12 @@ namespace MIVOVEX.ML.BackgroundSysTray
 		#region SetupDi: one present display-class device
 		private class DeviceList
 		{
-			public Guid ClassGuid;
 			public readonly List<uint> Devices = new List<uint>();
 		}
 
 		public static IntPtr SetupDiGetClassDevs(ref Guid classGuid, uint enumerator, IntPtr hwndParent, uint flags)
 		{
-			DeviceList list = new DeviceList { ClassGuid = classGuid };
+			DeviceList list = new DeviceList();
 			if (classGuid == classGUIDDisplay && SimulatedMachine.AdapterName != null)
 				list.Devices.Add(DisplayDevInst);
 			else if (classGuid == classGUIDSWC && SimulatedMachine.AdapterName != null)
@@ -131,7 +130,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
 		public static IntPtr SetupDiCreateDeviceInfoList(Guid classGuid, IntPtr hwndParent)
 		{
-			return AddHandle(new DeviceList { ClassGuid = classGuid });
+			return AddHandle(new DeviceList());
 		}
 
 		public static bool SetupDiEnumDeviceInfo(IntPtr deviceInfoSet, uint memberIndex, ref SP_DEVINFO_DATA deviceInfoData)

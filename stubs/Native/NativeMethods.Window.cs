@@ -16,7 +16,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
     partial class NativeMethods
     {
         private const int WM_HOTKEY = 0x0312;
-        private const uint ERROR_INVALID_PARAMETER = 87, ERROR_INVALID_WINDOW_HANDLE = 1400;
+        private const uint ERROR_INVALID_WINDOW_HANDLE = 1400;
         private const uint ERROR_HOTKEY_ALREADY_REGISTERED = 1409, ERROR_HOTKEY_NOT_REGISTERED = 1419;
 
         [ThreadStatic]
@@ -72,7 +72,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 _x11 = _x11 ?? X11HotKeys.Open();
                 if (_x11 == null || !_x11.Grab(hotKey, true))
                 {
-                    _lastError = ERROR_INVALID_PARAMETER;
+                    _lastError = (uint)WinError.InvalidParameter;
                     return false;
                 }
                 _hotKeys.Add(hotKey);

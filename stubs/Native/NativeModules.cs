@@ -20,9 +20,6 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 		// TitanSDK's TitanReturnStatus values that the capture module answers.
 		private const int ErrorSuccess = 0, ErrorNotInitialized = 3, ErrorUndefinedBehavior = 5;
 
-		private static readonly Dictionary<long, Module> modules = new Dictionary<long, Module>();
-		private static long nextHandle = 0x10000000;
-
 		private class Module
 		{
 			private readonly string stateFile;
@@ -88,31 +85,21 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 
 		public static IntPtr Load(string fileName)
 		{
-			if (!File.Exists(fileName))
-				return IntPtr.Zero;
-			lock (modules)
-			{
-				modules[++nextHandle] = new Module(Path.GetFullPath(fileName));
-				return new IntPtr(nextHandle);
-			}
+			return File.Exists(fileName) ? NativeMethods.AddHandle(new Module(Path.GetFullPath(fileName))) : IntPtr.Zero;
 		}
 
 		public static IntPtr GetExport(IntPtr handle, string name)
 		{
-			lock (modules)
-			{
-				Module module;
-				Delegate export;
-				if (!modules.TryGetValue(handle.ToInt64(), out module) || name == null || !module.Exports.TryGetValue(name, out export))
-					return IntPtr.Zero;
-				return Marshal.GetFunctionPointerForDelegate(export);
-			}
+			Module module = NativeMethods.GetHandle<Module>(handle);
+			Delegate export;
+			if (module == null || name == null || !module.Exports.TryGetValue(name, out export))
+				return IntPtr.Zero;
+			return Marshal.GetFunctionPointerForDelegate(export);
 		}
 
 		public static bool Free(IntPtr handle)
 		{
-			lock (modules)
-				return modules.Remove(handle.ToInt64());
+			return NativeMethods.RemoveHandle(handle) is Module;
 		}
 	}
 }

@@ -16,16 +16,18 @@ using PZCStatus = PellaRel.ZALSAREL.CoreLibrary.Driver.Native.NativeMethods.NTSt
 using PZC = PellaRel.ZALSAREL.CoreLibrary;
 using IXROREL.CommonLibrary.Constants;
 using IXROREL.CommonLibrary.Model.Bridge.Display;
+using IXROREL.CommonLibrary.Model.Power;
 
 namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 {
 	public static class SimulatedDriver
 	{
 		private const int GammaEntries = 256;
-		private const uint GET_REG_VALUE = 0x1, SET_REG_VALUE = 0x10;   // registry escape actions
+		private const uint SET_REG_VALUE = 0x10;   // registry escape action (any other reads)
 		private const uint CustomScalingMin = 50, CustomScalingMax = 100;
-		// Power feature bits as the driver reports them (EscapeCallGen9.ParsePowerFeatures): DPST, FBC, DPS, PSR, ADT.
-		private const uint PwrDPST = 0x2, PwrFBC = 0x10, PwrDPS = 0x40, PwrPSR = 0x100, PwrADT = 0x1000;
+		// Power feature bits as the driver reports them, taken from the tray's own table (EscapeCallGen9.SetBitPowerFeatures).
+		private static readonly uint PwrDPST = PowerBit(PowerFeatureTypes.DPST), PwrFBC = PowerBit(PowerFeatureTypes.FBC),
+			PwrDPS = PowerBit(PowerFeatureTypes.DPS), PwrPSR = PowerBit(PowerFeatureTypes.PSR), PwrADT = PowerBit(PowerFeatureTypes.ADT);
 		private const uint DpstLevels = 6;
 
 		private class DisplayState
@@ -119,11 +121,6 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 				displays[uid] = state = new DisplayState();
 			return state;
 		}
-
-		private static SimMonitor Monitor(long uid)
-		{
-			return SimulatedMachine.ByUid(uid);
-		}
 		#endregion
 
 		#region System, detection, display details, EDID
@@ -168,7 +165,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			G9.CUI_ESC_QUERY_DISPLAY_DETAILS_ARGS args;
 			if (!Read(data, size, out args))
 				return Status.InvalidParameters;
-			SimMonitor monitor = Monitor(args.ulDisplayUID);
+			SimMonitor monitor = SimulatedMachine.ByUid(args.ulDisplayUID);
 			if (monitor == null)
 				return Status.InvalidParameters;
 			bool hdmi = monitor.Connector == 5;
@@ -191,7 +188,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			G9.CUI_ESC_GET_EDID_ARGS args;
 			if (!Read(data, size, out args))
 				return Status.InvalidParameters;
-			SimMonitor monitor = Monitor(args.ulDisplayUID);
+			SimMonitor monitor = SimulatedMachine.ByUid(args.ulDisplayUID);
 			if (monitor == null || monitor.Edid == null || (args.ulEdidBlockNum + 1) * 128 > monitor.Edid.Length)
 				return Status.InvalidParameters;
 			args.EdidData = new byte[128];
@@ -257,7 +254,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 				return Status.InvalidParameters;
 			for (int i = 0; i < args.stTopology.ulNumOfPaths; i++)
 			{
-				SimMonitor monitor = Monitor(args.stTopology.stPathInfo[i].ulTargetId);
+				SimMonitor monitor = SimulatedMachine.ByUid(args.stTopology.stPathInfo[i].ulTargetId);
 				if (monitor == null)
 					return Status.InvalidParameters;
 				args.stTopology.stPathInfo[i].stModeInfo.stCurrentCompensation = CurrentCompensation(monitor);
@@ -276,7 +273,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 				G9.CUI_ESC_MODE_INFO_TYPE type = args.stCuiTopology.stPathInfo[i].eModeInfoType;
 				if (type != G9.CUI_ESC_MODE_INFO_TYPE.MODE_LIST_NUM_ONLY_QUERIED && type != G9.CUI_ESC_MODE_INFO_TYPE.MODE_LIST_DETAILS_QUERIED)
 					continue;
-				SimMonitor monitor = Monitor(args.stCuiTopology.stPathInfo[i].ulTargetId);
+				SimMonitor monitor = SimulatedMachine.ByUid(args.stCuiTopology.stPathInfo[i].ulTargetId);
 				if (monitor == null)
 					return Status.InvalidParameters;
 				List<SimMode> modes = DriverModes(monitor);
@@ -309,7 +306,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			args.stRR_RationalInfo = new G9.CUI_ESC_RR_RATIONAL_INFO[8];
 			for (int i = 0; i < args.stTopology.ulNumOfPaths; i++)
 			{
-				SimMonitor monitor = Monitor(args.stTopology.stPathInfo[i].ulTargetId);
+				SimMonitor monitor = SimulatedMachine.ByUid(args.stTopology.stPathInfo[i].ulTargetId);
 				G9.CUI_ESC_PATH_MODE_INFO mode = args.stTopology.stPathInfo[i].stModeInfo;
 				SimMode known = monitor == null ? null : DriverModes(monitor).FirstOrDefault(m => m.Width == mode.usSourceX && m.Height == mode.usSourceY && m.RefreshRate == mode.usRefreshRate);
 				if (known == null)
@@ -330,7 +327,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			G9.CUI_ESC_SET_CUSTOM_SCALING_ARGS args;
 			if (!Read(data, size, out args))
 				return Status.InvalidParameters;
-			SimMonitor monitor = Monitor(args.ulDisplayUID);
+			SimMonitor monitor = SimulatedMachine.ByUid(args.ulDisplayUID);
 			if (monitor == null)
 				return Status.InvalidParameters;
 			switch (args.eCustomScalingOpType)
@@ -359,7 +356,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 		private static Status Gamma(G9.CUI_COM_FUNCTIONS function, IntPtr data, int size)
 		{
 			G9.CUI_ESC_SET_GAMMA_ARGS args;
-			if (!Read(data, size, out args) || Monitor(args.ulDeviceUID) == null)
+			if (!Read(data, size, out args) || SimulatedMachine.ByUid(args.ulDeviceUID) == null)
 				return Status.InvalidParameters;
 			DisplayState state = State(args.ulDeviceUID);
 			if (function == G9.CUI_COM_FUNCTIONS.COM_ESC_SET_GAMMA)
@@ -412,7 +409,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			int uid = (int)Marshal.ReadInt64(data);
 			var operation = (G9.CUI_ESC_CSC_OPERATION_TYPE)(uint)Marshal.ReadInt32(data, 8);
 			var matrixType = (G9.CUI_ESC_CSC_MATRIX_TYPE_EN)(uint)Marshal.ReadInt32(data, 12);
-			SimMonitor monitor = Monitor(uid);
+			SimMonitor monitor = SimulatedMachine.ByUid(uid);
 			if (monitor == null)
 				return Status.InvalidParameters;
 			DisplayState state = State(uid);
@@ -470,7 +467,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			G9.CUI_ESC_GET_SET_COLORSPACE args;
 			if (!Read(data, size, out args))
 				return Status.InvalidParameters;
-			SimMonitor monitor = Monitor(args.ulDisplayUID);
+			SimMonitor monitor = SimulatedMachine.ByUid(args.ulDisplayUID);
 			if (monitor == null)
 				return Status.InvalidParameters;
 			DisplayState state = State(args.ulDisplayUID);
@@ -493,7 +490,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			G9.CUI_ESC_GET_SET_DISPLAY_PARAM_ARGS args;
 			if (!Read(data, size, out args))
 				return Status.InvalidParameters;
-			SimMonitor monitor = Monitor(args.ulDisplayUID);
+			SimMonitor monitor = SimulatedMachine.ByUid(args.ulDisplayUID);
 			if (monitor == null)
 				return Status.InvalidParameters;
 			G9.CUI_ESC_AVI_INFOFRAME_CUSTOM avi = args.AVIInfoFrame();
@@ -547,7 +544,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 		{
 			lock (SimulatedMachine.Sync)
 			{
-				SimMonitor monitor = Monitor(displayUID);
+				SimMonitor monitor = SimulatedMachine.ByUid(displayUID);
 				if (monitor == null)
 					return PZCStatus.InvalidParameters;
 				PZC.Display.Model.OverrideOutputFormatPayload current;
@@ -562,7 +559,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 		{
 			lock (SimulatedMachine.Sync)
 			{
-				SimMonitor monitor = Monitor(displayUID);
+				SimMonitor monitor = SimulatedMachine.ByUid(displayUID);
 				if (monitor == null)
 					return PZCStatus.InvalidParameters;
 				PZC.Display.Model.OverrideOutputFormatPayload caps = OutputFormatCaps(monitor);
@@ -583,7 +580,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			G9.CUI_ESC_LOCK_DISPLAY_CONFIG_ARGS args;
 			if (!Read(data, size, out args) || args.ulOperation > 1)
 				return Status.InvalidParameters;
-			bool supported = SimulatedMachine.Monitors.Any(m => m.Connected && m.Internal);
+			bool supported = SimulatedMachine.Connected.Any(m => m.Internal);
 			if (args.ulOperation == 1 && supported)
 				lockDisplay = args.bEnabled != 0;
 			args.bSupported = (byte)(supported ? 1 : 0);
@@ -664,6 +661,11 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 				power[key] = state = new PowerState { Enabled = enabled, BaseLowRefreshRate = lowestRefreshRate };
 			}
 			return state;
+		}
+
+		private static uint PowerBit(PowerFeatureTypes feature)
+		{
+			return new G9().SetBitPowerFeatures(new G9.PowerFeatures(), true, feature);
 		}
 
 		private static Status PowerConservation(IntPtr data, int size)
@@ -747,7 +749,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			G9.CUI_ESC_ADD_CUSTOM_MODE_ARGS args;
 			if (!Read(data, size, out args))
 				return Status.InvalidParameters;
-			SimMonitor monitor = Monitor(args.ulDisplayID);
+			SimMonitor monitor = SimulatedMachine.ByUid(args.ulDisplayID);
 			SimMode mode = ModeOf(args.stCustomMode);
 			DisplayState state = State(args.ulDisplayID);
 			List<SimMode> custom = state.CustomModes.Select(ModeOf).ToList();
@@ -778,7 +780,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			G9.CUI_ESC_GET_CUSTOM_MODES_ARGS args;
 			if (!Read(data, size, out args))
 				return Status.InvalidParameters;
-			if (Monitor(args.ulDisplayID) == null)
+			if (SimulatedMachine.ByUid(args.ulDisplayID) == null)
 			{
 				args.eReturnValue = G9.CUI_ESC_CUSTOMMODE_ERRORCODES.CUI_ESC_CUSTOMMODE_INVALID_PARAMETER;
 				return Reply(data, size, args);
@@ -802,7 +804,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 			if (!Read(data, size, out args))
 				return Status.InvalidParameters;
 			int fixedSize = Marshal.SizeOf(typeof(G9.CUI_ESC_GET_CUSTOM_MODES_ARGS)), modeSize = Marshal.SizeOf(typeof(G9.CUI_ESC_CUSTOM_MODE));
-			SimMonitor monitor = Monitor(args.ulDisplayID);
+			SimMonitor monitor = SimulatedMachine.ByUid(args.ulDisplayID);
 			if (monitor == null || size < fixedSize + modeSize * args.ulNumberOfCustomModes)
 				return Status.InvalidParameters;
 			DisplayState state = State(args.ulDisplayID);

@@ -30,8 +30,6 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 		{
 			return other != null && Width == other.Width && Height == other.Height && RefreshRate == other.RefreshRate && Interlaced == other.Interlaced;
 		}
-
-		public override string ToString() { return Width + "x" + Height + "@" + RefreshRate + (Interlaced ? "i" : ""); }
 	}
 
 	public class SimMonitor

@@ -53,9 +53,6 @@ namespace UIApp
                     Console.WriteLine($"not JSON: {e.Message}");
                     continue;
                 }
-                var message = new JObject();
-                foreach (var pair in request)
-                    message[pair.Key] = pair.Value is JValue ? pair.Value : pair.Value.ToString(Formatting.None);
                 var name = (string)request["request"];
                 if (name == "UI_SUSPENDED" || name == "UI_RESUMED")
                     ApplicationData.Current.LocalSettings.Values["AppSuspendedKey"] = name == "UI_SUSPENDED";
@@ -65,7 +62,7 @@ namespace UIApp
                         Monitor.Wait(sync);
                     var id = ++lastId;
                     pending[id] = Tuple.Create(name, tray.BaseStream);
-                    Send(new JObject { ["id"] = id, ["message"] = message });
+                    Send(new JObject { ["id"] = id, ["message"] = request });   // nested values reach the tray as JSON strings
                 }
             }
             for (int i = 0; i < 300 && !pending.IsEmpty; i++)

@@ -67,14 +67,14 @@ namespace Windows.ApplicationModel.AppService
             return AppServiceConnectionStatus.Success;
         }
 
-        /// <summary>Sends a message and waits for the peer's response; Failure when not open or closed meanwhile.</summary>
+        /// <summary>Sends a message; the task ends with the peer's response, at once when not open, or when the connection closes.</summary>
         public IAsyncOperation<AppServiceResponse> SendMessageAsync(ValueSet message)
         {
             var id = Interlocked.Increment(ref lastId);
             var reply = new TaskCompletionSource<AppServiceResponse>(TaskCreationOptions.RunContinuationsAsynchronously);
             pending[id] = reply;
             if (!Write(new JObject { ["id"] = id, ["message"] = ToJson(message) }) && pending.TryRemove(id, out reply))
-                reply.TrySetResult(new AppServiceResponse(AppServiceResponseStatus.Failure, null));
+                reply.TrySetResult(new AppServiceResponse());
             return new AsyncOperation<AppServiceResponse>(reply.Task);
         }
 
@@ -112,9 +112,7 @@ namespace Windows.ApplicationModel.AppService
                     }
                     else if (pending.TryRemove(id, out var reply))
                     {
-                        var ok = (string)line["status"] == nameof(AppServiceResponseStatus.Success);
-                        reply.TrySetResult(new AppServiceResponse(ok ? AppServiceResponseStatus.Success : AppServiceResponseStatus.Failure,
-                            line["response"] is JObject response ? FromJson(response) : null));
+                        reply.TrySetResult(new AppServiceResponse());
                     }
                 }
             }
@@ -133,7 +131,7 @@ namespace Windows.ApplicationModel.AppService
             client?.Close();
             foreach (var id in pending.Keys)
                 if (pending.TryRemove(id, out var reply))
-                    reply.TrySetResult(new AppServiceResponse(AppServiceResponseStatus.Failure, null));
+                    reply.TrySetResult(new AppServiceResponse());
         }
 
         public void Dispose()
@@ -210,17 +208,9 @@ namespace Windows.ApplicationModel.AppService
         }
     }
 
+    /// <summary>The peer's response; the tray only waits for it.</summary>
     public sealed class AppServiceResponse
     {
-        public AppServiceResponseStatus Status { get; }
-
-        public ValueSet Message { get; }
-
-        internal AppServiceResponse(AppServiceResponseStatus status, ValueSet message)
-        {
-            Status = status;
-            Message = message;
-        }
     }
 
     public sealed class AppServiceClosedEventArgs
