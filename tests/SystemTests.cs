@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -81,9 +82,14 @@ namespace Tests
         }
 
         [Fact]
-        public void PlatformInfoListsAdapterDriverAndMonitors()
+        public void PlatformInfoListsSystemAdapterDriverAndMonitors()
         {
             var info = Send<PlatformInfo>(BridgeCommand.System_GetPlatformInfo, Localized);
+
+            Assert.Equal(new[] { "Microsoft Windows 11 Pro", "10.0.22621", "15.81 GB DDR4" }, new[] { info.OSName, info.OSVersion, info.SysMemory });
+            Assert.Equal(new[] { "4", "2803 MHz", "SIM-PC01" }, new[] { info.SysProcessorCoreCount, info.SysProcessorSpeed, info.SysProcessorMfgr });
+            Assert.Equal(new[] { "Contoso Ltd.", "BSN0123456789", "Desktop" }, new[] { info.BoardManufacturer, info.BoardSerialNumber, info.SysType });
+            Assert.Equal("1: NVMe SSD 476 GB" + Environment.NewLine + "2: SATA HDD 931 GB", info.SysHardDisk);
 
             GraphicsPayloadInfo adapter = info.GraphicsInfo.Values.Single();
             Assert.Equal("30.0.101.1191", adapter.GfxDriverVersion);

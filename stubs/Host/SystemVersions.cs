@@ -12,14 +12,20 @@ namespace PellaRel.ZALSAREL.CoreLibrary.SystemInformation
 {
     internal static class SystemVersions
     {
-        public static string Get(string name)
+        /// <summary>system.json beside this file, or the file SIM_SYSTEM_JSON names; null when there is none.</summary>
+        public static JObject Load()
         {
             string path = Environment.GetEnvironmentVariable("SIM_SYSTEM_JSON");
             if (String.IsNullOrEmpty(path))
             {
                 path = Path.Combine(Path.GetDirectoryName(typeof(SystemVersions).Assembly.Location), "stubs", "Host", "system.json");
             }
-            return File.Exists(path) ? (string)JObject.Parse(File.ReadAllText(path))["system"]?[name] ?? string.Empty : string.Empty;
+            return File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : null;
+        }
+
+        public static string Get(string name)
+        {
+            return (string)Load()?["system"]?[name] ?? string.Empty;
         }
     }
 
