@@ -26,10 +26,9 @@ namespace Detection.Detectors
 		{
 			Logger.Info("Detection started");
 			Logger.Info("Checking executable (" + ExePath + ")");
-			if (File.Exists(ExePath))
+			if (File.Exists(ExePath) && !ExecutableLocations.Contains(ExePath))
 			{
-				// Each call adds ExePath again when it exists, so repeated calls grow the list
-				// with duplicates.
+				// ExePath is added once when it exists; repeated calls do not add it again.
 				ExecutableLocations.Add(ExePath);
 			}
 			return ExecutableLocations.Any();
