@@ -74,18 +74,22 @@ namespace Detection.Detectors
 			Logger.Verbose($"Getting install location for {keyToFind} in {registryView}");
 			try
 			{
-				var foundKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, registryView);
-				var baseKey = foundKey.OpenSubKey(RegBaseKey);
-				Logger.Verbose($"Looking in: {baseKey}");
-				var subKey = baseKey?.OpenSubKey(keyToFind);
-				if (subKey == null)
+				using (var foundKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, registryView))
+				using (var baseKey = foundKey.OpenSubKey(RegBaseKey))
 				{
-					Logger.Warning($"Unable to find key in {registryView}");
-					return null;
+					Logger.Verbose($"Looking in: {baseKey}");
+					using (var subKey = baseKey?.OpenSubKey(keyToFind))
+					{
+						if (subKey == null)
+						{
+							Logger.Warning($"Unable to find key in {registryView}");
+							return null;
+						}
+						// A missing InstallLocation value makes ToString throw, which the catch turns into
+						// null.
+						return subKey.GetValue("InstallLocation").ToString();
+					}
 				}
-				// A missing InstallLocation value makes ToString throw, which the catch turns into
-				// null.
-				return subKey.GetValue("InstallLocation").ToString();
 			}
 			catch (Exception ex)
 			{
