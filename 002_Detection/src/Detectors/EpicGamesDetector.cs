@@ -77,10 +77,10 @@ namespace Detection.Detectors
 						Logger.Verbose(item.AppName + $" install directory found in {item.InstallLocation}");
 						var exeLocation = Path.Combine(item.InstallLocation, ExePath);
 						Logger.Info("Checking executable (" + exeLocation + ")");
-						if (File.Exists(exeLocation) && !ExecutableLocations.Contains(exeLocation))
+						if (File.Exists(exeLocation) && !ExecutableLocations.Contains(Path.GetFullPath(exeLocation)))
 						{
-							// The stored path is normalised, while the Contains check above uses
-							// the raw combined path.
+							// The stored path is normalised, and the Contains check above uses
+							// the same normalised form.
 							ExecutableLocations.Add(Path.GetFullPath(exeLocation));
 							Logger.Info("Executable found and added (" + exeLocation + ")");
 							// Stops at the first matching entry that has the executable.
