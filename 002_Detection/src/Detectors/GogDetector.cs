@@ -26,7 +26,8 @@ namespace Detection.Detectors
 			Logger.Verbose("Checking entry " + ProductID);
 			// The WOW6432Node path is hard-coded, so only the 32-bit registry branch is read
 			// whatever the view.
-			var key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default).OpenSubKey($@"SOFTWARE\WOW6432Node\GOG.com\Games\{ProductID}");
+			using (var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default))
+			using (var key = baseKey.OpenSubKey($@"SOFTWARE\WOW6432Node\GOG.com\Games\{ProductID}"))
 			if (key != null)
 			{
 				Logger.Verbose("Game with ProductID " + ProductID + " found, getting exe path");
