@@ -93,7 +93,10 @@ namespace Detection.Detectors
 					Logger.Info("Checking executable (" + exeLocation + ")");
 					if (File.Exists(exeLocation))
 					{
-						ExecutableLocations.Add(exeLocation);
+						if (!ExecutableLocations.Contains(exeLocation, StringComparer.OrdinalIgnoreCase))
+						{
+							ExecutableLocations.Add(exeLocation);
+						}
 						Logger.Info("Executable found and added (" + exeLocation + ")");
 					}
 					else
