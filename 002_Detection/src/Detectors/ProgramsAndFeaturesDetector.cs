@@ -73,14 +73,16 @@ namespace Detection.Detectors
 		private String GetInstallLocation(String keyToFind, RegistryView registryView)
 		{
 			Logger.Verbose($"Getting install location for {keyToFind} in {registryView}");
+			RegistryKey foundKey = null, uninstallKey = null, subKey = null;
 			try
 			{
-				var foundKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView);
-				var uninstallKey = foundKey.OpenSubKey(UninstallKey);
+				foundKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView);
+				uninstallKey = foundKey.OpenSubKey(UninstallKey);
 				Logger.Verbose($"Looking in: {uninstallKey}");
-				var subKey = uninstallKey?.OpenSubKey(keyToFind);
+				subKey = uninstallKey?.OpenSubKey(keyToFind);
 				if (subKey == null)
 				{
+					uninstallKey?.Dispose();
 					uninstallKey = foundKey.OpenSubKey(UninstallKey64);
 					Logger.Verbose($"Key not found, looking in: {uninstallKey}");
 					subKey = uninstallKey?.OpenSubKey(keyToFind);
@@ -99,6 +101,12 @@ namespace Detection.Detectors
 				Logger.Error("Unknown error in ProgramsAndFeaturesDetector.GetInstallLocation");
 				Logger.Error(ex.Message);
 				return null;
+			}
+			finally
+			{
+				subKey?.Dispose();
+				uninstallKey?.Dispose();
+				foundKey?.Dispose();
 			}
 		}
 
