@@ -114,8 +114,14 @@ namespace Detection.Detectors
             Logger.Verbose($"Determining correct key in registry for {baseKey}");
             // The native uninstall key is tried first; the WOW6432Node key is read only when the
             // first yields no match or cannot be opened.
-            return SearchForInstallLocation(baseKey.OpenSubKey(UninstallKey)) ??
-                   SearchForInstallLocation(baseKey.OpenSubKey(UninstallKeyMixMode));
+            using (var uninstallKey = baseKey.OpenSubKey(UninstallKey))
+            {
+                var location = SearchForInstallLocation(uninstallKey);
+                if (location != null)
+                    return location;
+            }
+            using (var uninstallKeyMixMode = baseKey.OpenSubKey(UninstallKeyMixMode))
+                return SearchForInstallLocation(uninstallKeyMixMode);
         }
         
         /// <summary>
@@ -132,7 +138,7 @@ namespace Detection.Detectors
             // InstallLocation wins; later matches in the same parent key are ignored.
             foreach (var subKeyName in parentKey.GetSubKeyNames())
             {
-                var subKey = parentKey.OpenSubKey(subKeyName);
+                using (var subKey = parentKey.OpenSubKey(subKeyName))
                 // Both sides lose every character other than letters, digits, spaces and hyphens
                 // before comparison, and the match is a case-insensitive prefix test, so "Acme"
                 // also matches "Acme Games".
