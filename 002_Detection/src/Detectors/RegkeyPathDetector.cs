@@ -82,7 +82,7 @@ namespace Detection.Detectors
                 {
                     Logger.Warning("Executable not found (" + fullExePath + ")");
                 }
-                else
+                else if (!ExecutableLocations.Contains(fullExePath))
                 {
                     ExecutableLocations.Add(fullExePath);
                     Logger.Info("Executable found and added (" + fullExePath + ")");
