@@ -76,11 +76,12 @@ namespace Detection.Detectors
                         continue;
                     }
                     
-                    // A manifest without an installdir entry gives null, which Path.Combine skips,
-                    // so the steamapps\common folder itself is checked for the executable.
+                    // A manifest without an installdir entry gives null, which is passed on as an
+                    // empty name that Path.Combine skips, so the steamapps\common folder itself is
+                    // checked for the executable.
                     var installFolderName = ReadAppManifestFile(appManifestFile);
 
-                    var installDirPath = Path.Combine(lib, "steamapps", "common", installFolderName);
+                    var installDirPath = Path.Combine(lib, "steamapps", "common", installFolderName ?? string.Empty);
                     Logger.Verbose("Checking game install path " + installDirPath);
                     if (!Directory.Exists(Path.Combine(installDirPath)))
                     {
