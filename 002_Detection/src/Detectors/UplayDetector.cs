@@ -47,7 +47,10 @@ namespace Detection.Detectors
             Logger.Info("Detection started");
             // A missing Installs or app subkey, or an InstallDir value that is not a string, all
             // give null and therefore false.
-            var installDirFromRegistry = UplayRegistryKey.OpenSubKey($"Installs")?.OpenSubKey(RegistryAppId)?.GetValue("InstallDir") as string;
+            string installDirFromRegistry;
+            using (var installsKey = UplayRegistryKey.OpenSubKey($"Installs"))
+            using (var appKey = installsKey?.OpenSubKey(RegistryAppId))
+                installDirFromRegistry = appKey?.GetValue("InstallDir") as string;
             Logger.Verbose($"Validating game installation path ({installDirFromRegistry})");
             if (string.IsNullOrWhiteSpace(installDirFromRegistry))
             {
@@ -63,7 +66,7 @@ namespace Detection.Detectors
             
             var fullExePath = Path.Combine(installDirFromRegistry, ExePath);
             Logger.Info($"Checking executable ({fullExePath})");
-            if (File.Exists(fullExePath))
+            if (File.Exists(fullExePath) && !ExecutableLocations.Contains(fullExePath))
             {
                 ExecutableLocations.Add(fullExePath);
                 Logger.Info("Executable found and added (" + fullExePath + ")");
