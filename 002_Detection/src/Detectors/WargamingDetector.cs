@@ -81,7 +81,8 @@ namespace Detection.Detectors
                 {
                     // The full path is stored so that a relative path in the cache file is
                     // resolved against the current directory.
-                    ExecutableLocations.Add(Path.GetFullPath(fullExePath));
+                    if (!ExecutableLocations.Contains(Path.GetFullPath(fullExePath)))
+                        ExecutableLocations.Add(Path.GetFullPath(fullExePath));
                     Logger.Info("Executable found and added (" + fullExePath + ")");
                 }
                 else
