@@ -30,40 +30,45 @@ namespace Detection.Detectors
         public bool Detect()
         {
             Logger.Info("Detection started");
-            RegistryKey gameModeChildren = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default).OpenSubKey("System\\GameConfigStore\\Children\\");
-            if (gameModeChildren == null)
-                return false;
-            foreach (var child in gameModeChildren.GetSubKeyNames())
+            using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default))
+            using (RegistryKey gameModeChildren = baseKey.OpenSubKey("System\\GameConfigStore\\Children\\"))
             {
-                Logger.Verbose("Checking entry " + child);
-                var subKey = gameModeChildren.OpenSubKey(child);
-                var guidVal = subKey?.GetValue("GameDVR_GameGUID");
-                // Equals on a string is false for a value that is missing or not a string, so
-                // those entries are skipped; the comparison is case-sensitive.
-                if (GameGUID.Equals(guidVal))
+                if (gameModeChildren == null)
+                    return false;
+                foreach (var child in gameModeChildren.GetSubKeyNames())
                 {
-                    Logger.Verbose("Game with GUID " + GameGUID + " found in " + child + ", getting exe path");
-                    var fullPath = subKey?.GetValue("MatchedExeFullPath")?.ToString();
-                    if (fullPath != null)
+                    Logger.Verbose("Checking entry " + child);
+                    using (var subKey = gameModeChildren.OpenSubKey(child))
                     {
-                        // Several entries may point to the same executable; only the first is
-                        // checked and added.
-                        if (!ExecutableLocations.Contains(fullPath))
+                        var guidVal = subKey?.GetValue("GameDVR_GameGUID");
+                        // Equals on a string is false for a value that is missing or not a string, so
+                        // those entries are skipped; the comparison is case-sensitive.
+                        if (GameGUID.Equals(guidVal))
                         {
-                            Logger.Info("Checking executable (" + fullPath + ")");
-                            if (File.Exists(fullPath))
+                            Logger.Verbose("Game with GUID " + GameGUID + " found in " + child + ", getting exe path");
+                            var fullPath = subKey?.GetValue("MatchedExeFullPath")?.ToString();
+                            if (fullPath != null)
                             {
-                                ExecutableLocations.Add(fullPath);
-                                Logger.Info("Executable found and added (" + fullPath + ")");
+                                // Several entries may point to the same executable; only the first is
+                                // checked and added.
+                                if (!ExecutableLocations.Contains(fullPath))
+                                {
+                                    Logger.Info("Checking executable (" + fullPath + ")");
+                                    if (File.Exists(fullPath))
+                                    {
+                                        ExecutableLocations.Add(fullPath);
+                                        Logger.Info("Executable found and added (" + fullPath + ")");
+                                    }
+                                    else
+                                    {
+                                        Logger.Warning("Executable not found (" + fullPath + ")");
+                                    }
+                                }
+                                else
+                                {
+                                    Logger.Warning("No executable in registry key " + child + " for GUID: " + GameGUID);
+                                }
                             }
-                            else
-                            {
-                                Logger.Warning("Executable not found (" + fullPath + ")");
-                            }
-                        }
-                        else
-                        {
-                            Logger.Warning("No executable in registry key " + child + " for GUID: " + GameGUID);
                         }
                     }
                 }
