@@ -21,9 +21,9 @@ namespace Detection.Starters
 
             var proc = Process.Start(psi);
 
-            // Reading ExitCode on a process that is still running throws, and that lands in the
-            // catch below.
-            return proc == null || proc.ExitCode > 0 ? Exit(ReturnCode.ProcessExecutionError) : Exit(ReturnCode.Ok);
+            // Reading ExitCode on a process that is still running throws, so it is only read
+            // once the process has exited.
+            return proc == null || (proc.HasExited && proc.ExitCode > 0) ? Exit(ReturnCode.ProcessExecutionError) : Exit(ReturnCode.Ok);
          }
          catch (Exception)
          {
