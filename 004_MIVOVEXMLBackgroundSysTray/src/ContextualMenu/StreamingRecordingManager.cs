@@ -78,9 +78,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.ContextualMenu
                                 Command = CaptureSDKCommand.START
                             };
 
-                            // The path check in CheckIfTitanCanStart also runs on the stream URL,
-                            // so a URL whose last segment is longer than 20 characters blocks a
-                            // stream start.
+                            // The path check in CheckIfTitanCanStart applies the file name rules
+                            // only to local file paths, not to a stream URL.
                             bool result = CheckIfTitanCanStart(payload);
                             if (result)
                             {
@@ -147,9 +146,10 @@ namespace MIVOVEX.ML.BackgroundSysTray.ContextualMenu
 
             // Validate save file name
             string fileName = System.IO.Path.GetFileName(payload.LocalFilePath);
+            bool isStreamUrl = System.Uri.TryCreate(payload.LocalFilePath, System.UriKind.Absolute, out System.Uri streamUri) && !streamUri.IsFile;
             // File names longer than 20 characters, counting the extension, are rejected. For
             // example, a 16-character name plus ".mp4" is the longest accepted.
-            if (string.IsNullOrEmpty(fileName) || (fileName.Length > 20))
+            if (!isStreamUrl && (string.IsNullOrEmpty(fileName) || (fileName.Length > 20)))
             {
                 return false;
             }
