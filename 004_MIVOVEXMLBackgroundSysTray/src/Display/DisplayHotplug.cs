@@ -3,6 +3,7 @@ using PellaRel.ZALSAREL.CoreLibrary.Driver;
 using IXROREL.CommonLibrary.Logging;
 using Microsoft.Win32;
 using System;
+using System.Runtime.CompilerServices;
 using System.Security.Principal;
 using System.Threading.Tasks;
 using System.Timers;
@@ -49,6 +50,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
         /// <summary>
         /// Function to update display change timer to discover new display
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private static void UpdateDisplayChangeTimer(bool bEnable)
         {
             try
@@ -67,6 +69,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                         DisplayChangeEventTimer.Stop();
                     }
                     DisplayChangeEventTimer.Interval = DisplayEventTimerInterval;
+                    DisplayChangeEventTimer.Elapsed -= DisplayChangeTimerEvent;
                     DisplayChangeEventTimer.Elapsed += DisplayChangeTimerEvent;
                     // One shot only: after firing once, the timer waits for the next event before
                     // it runs again.
