@@ -64,6 +64,12 @@ namespace Tests
             Assert.Equal("7C6J4T2", hdmi.SerialNo.Trim());
             Assert.Equal(20.87, hdmi.HorizontalSize);
             Assert.Contains(hdmi.SupportedModes, m => m.Width == 1920 && m.Height == 1080 && m.RefreshRate == 50);
+
+            // An unused first standard-timing slot (01 01) is passed over: the next slot, 81 80, is 1280x1024 at 60 Hz.
+            SimulatedMachine.Monitors.Single(m => m.Uid == 4353).Edid[38] = 1;
+            SimulatedMachine.Monitors.Single(m => m.Uid == 4353).Edid[39] = 1;
+            info = ((DisplayEDIDPayload.DisplayEDIDPayloadCollection)TrayRequest.Send(BridgeCommand.Display_GeneralInfo, new DisplayEDIDPayload.DisplayEDIDRequestPayload()).Result).DisplayEDIDPayloads;
+            Assert.Contains(info.Single(i => i.DisplayId == 4353).SupportedModes, m => m.Width == 1280 && m.Height == 1024 && m.RefreshRate == 60);
         }
 
         [Fact]

@@ -561,8 +561,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display.EDID
                                 AddSupportedMode(supported_mode);
                                 ModeCount++;
                             }
-                            s += NEXTRATEOFFSET;
                         }
+                        s += NEXTRATEOFFSET;
 
                         // Detailed descriptors are 18 bytes each; descriptor i is considered only
                         // when its first byte lies inside ucEDID_DetailedRates.
@@ -906,6 +906,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display.EDID
                                     }
                                 }
                             }
+                            i -= 1;
                         }
                         // Moves past this block's header and payload to the next header.
                         dCount -= (dLength + 1);
