@@ -275,7 +275,12 @@ namespace MIVOVEX.ML.BackgroundSysTray
             // The driver's code is mapped through GetDisplayError; for example,
             // STANDARD_CUSTOM_MODE_EXISTS becomes ALREADY_ENABLED, and only NO_ERROR gives
             // success.
-            if (addCustomMode.eReturnValue != CUI_ESC_CUSTOMMODE_ERRORCODES.CUI_ESC_CUSTOMMODE_NO_ERROR)
+            if (st != NativeMethods.NTStatus.Success)
+            {
+                LoggingServices.Instance.WriteLine<SystrayAppContext>("AddCustomResolution. Escape status = " + st, LogLevel.DEBUG);
+                result = DispModeError.GENERAL_ERR;
+            } //// if
+            else if (addCustomMode.eReturnValue != CUI_ESC_CUSTOMMODE_ERRORCODES.CUI_ESC_CUSTOMMODE_NO_ERROR)
             {
                 LoggingServices.Instance.WriteLine<SystrayAppContext>("AddCustomResolution. Error Code = " + addCustomMode.eReturnValue, LogLevel.DEBUG);
                 result = GetDisplayError(addCustomMode.eReturnValue);
@@ -432,7 +437,12 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
                 // A driver code other than NO_ERROR is logged and mapped through GetDisplayError,
                 // in the same way as when adding a mode.
-                if (getCustomModesret.eReturnValue != CUI_ESC_CUSTOMMODE_ERRORCODES.CUI_ESC_CUSTOMMODE_NO_ERROR)
+                if (st != NativeMethods.NTStatus.Success)
+                {
+                    LoggingServices.Instance.WriteLine<SystrayAppContext>("RemoveCustomResolution. Escape status = " + st, LogLevel.DEBUG);
+                    result = DispModeError.GENERAL_ERR;
+                } //// if
+                else if (getCustomModesret.eReturnValue != CUI_ESC_CUSTOMMODE_ERRORCODES.CUI_ESC_CUSTOMMODE_NO_ERROR)
                 {
                     LoggingServices.Instance.WriteLine<SystrayAppContext>("RemoveCustomResolution. Error Code = " + getCustomModesret.eReturnValue, LogLevel.DEBUG);
                     result = GetDisplayError(getCustomModesret.eReturnValue);
