@@ -369,8 +369,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
         /// <summary>
         /// Read-modify-write of the DC feature policy: a GET fills the whole block, the DPS bit is
         /// replaced by value, and the block goes back as a SET. Example: an enabled word of 258
-        /// with value true becomes 258 + 64 = 322. The AC policy is not touched, and only the SET's
-        /// status is returned.
+        /// with value true becomes 258 + 64 = 322. The AC policy is not touched. If the GET fails
+        /// its status is returned and no SET is sent; otherwise the SET's status is returned.
         /// </summary>
         public override NativeMethods.NTStatus SetDRRS(bool value)
         {
@@ -381,7 +381,11 @@ namespace MIVOVEX.ML.BackgroundSysTray
             pwrParams.Operation = PWRCONS_OPERATION.PWRCONS_OP_FEATURE_SETTINGS;
             pwrParams.OpType = PWRCONS_OPERATION_TYPE.PWRCONS_OPTYPE_GET;
             pwrParams.PwrSrcType = PWR_SRC_FLAG.PWR_DC;
-            GetPowerConservationData(ref pwrParams);
+            var getCode = GetPowerConservationData(ref pwrParams);
+            if (getCode != NativeMethods.NTStatus.Success)
+            {
+                return getCode;
+            }
             // Unpacking and repacking keeps the bits from 2 to 32768 as read; the value 1 and bits
             // above 32768 of the enabled word are not carried over.
             var features = ParsePowerFeatures((int)pwrParams.OpParameters.FeatureSettingsParam.Policy.Enabled.PowerFeatures);
@@ -428,7 +432,11 @@ namespace MIVOVEX.ML.BackgroundSysTray
             pwrParams.Operation = PWRCONS_OPERATION.PWRCONS_OP_FEATURE_SETTINGS;
             pwrParams.OpType = PWRCONS_OPERATION_TYPE.PWRCONS_OPTYPE_GET;
             pwrParams.PwrSrcType = PWR_SRC_FLAG.PWR_DC;
-            GetPowerConservationData(ref pwrParams);
+            var getCode = GetPowerConservationData(ref pwrParams);
+            if (getCode != NativeMethods.NTStatus.Success)
+            {
+                return getCode;
+            }
             pwrParams.OpParameters.FeatureSettingsParam.DpsParams.BaseLowRefreshRate = value;
             pwrParams.OpType = PWRCONS_OPERATION_TYPE.PWRCONS_OPTYPE_SET;
             var retCode = SetPowerConservationData(ref pwrParams );
