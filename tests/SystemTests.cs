@@ -183,9 +183,11 @@ namespace Tests
 
             Assert.True(Run(FileOperations.Copy, "FileName", "a.txt", "FileDir", src, "TargetName", "b.txt", "TargetDir", dst));
             Assert.True(Run(FileOperations.Move, "FileName", "b.txt", "FileDir", dst, "TargetName", "c.txt", "TargetDir", src));
+            Assert.True(Run(FileOperations.Extract, "FileName", "z.zip", "FileDir", src));   // no target: the archive's own folder, the archive kept
+            Assert.True(File.Exists(Path.Combine(src, "z.zip")));
             Assert.True(Run(FileOperations.Extract, "FileName", "z.zip", "FileDir", src, "TargetDir", dst, "DeleteSourceFile", "true"));
             Assert.True(Run(FileOperations.DeleteFile, "FileName", "a.txt", "FileDir", src));
-            Assert.Equal(new[] { "c.txt" }, Directory.GetFiles(src).Select(Path.GetFileName));
+            Assert.Equal(new[] { "c.txt", "inner.txt" }, Directory.GetFiles(src).Select(Path.GetFileName).OrderBy(n => n));
             Assert.Equal("z", File.ReadAllText(Path.Combine(dst, "inner.txt")));
             Assert.False(Run(FileOperations.Copy, "FileName", "missing.txt", "FileDir", src, "TargetName", "x.txt", "TargetDir", dst));
             Assert.True(Run(FileOperations.DeleteFolder, "FileDir", dir));

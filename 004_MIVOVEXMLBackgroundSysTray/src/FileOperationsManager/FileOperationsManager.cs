@@ -148,8 +148,9 @@ namespace MIVOVEX.ML.BackgroundSysTray.FileOperationsManager
                 string targetName = payload.FileInfo["TargetName"];
                 string targetDir = payload.FileInfo["TargetDir"];
 
-                // if target file already exists, must delete target file first
-                if (File.Exists(Path.Combine(targetDir, targetName)))
+                // if target file already exists and is not the source file, must delete target file first
+                if (File.Exists(Path.Combine(targetDir, targetName)) &&
+                    !string.Equals(Path.GetFullPath(Path.Combine(targetDir, targetName)), Path.GetFullPath(Path.Combine(fileDir, fileName)), StringComparison.OrdinalIgnoreCase))
                 {
                     FileOperationsPayload deletePayload = new FileOperationsPayload(FileOperations.DeleteFile).Add("FileName", targetName).Add("FileDir", targetDir);
 
