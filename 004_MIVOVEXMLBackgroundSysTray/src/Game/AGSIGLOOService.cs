@@ -85,7 +85,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Game
                 {
                     return await Task.FromResult(false);
                 }
-                return await Task.FromResult(false);
+                return await Task.FromResult(bSvcCallNeeded);
             }
             catch (Exception e)
             {
