@@ -78,6 +78,7 @@ namespace Tests
             Assert.True(Press("ctrl+shift+" + key));
             Assert.False(Press(old));
             Assert.False(Set(HotKeyDownEnum.CTRL_SHIFT, Keys.None));
+            Assert.True(Press("ctrl+shift+" + key));   // the refused set leaves the key in force
         }
 
         [Fact]

@@ -73,8 +73,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.HotKey
                 _keyValue = keyVal;
 
                 bool bRet = false;
-                // The id must be free before RegisterHotKey can reuse it. The result is ignored,
-                // since with registration off at start there may be nothing to remove.
+                // The id must be free before RegisterHotKey can reuse it. The result only decides
+                // whether the old key is put back on failure, since there may be nothing to remove.
                 bool bUnRegisterRet = NativeMethodManager.UnregisterHotKey(_trayWindowHandle, (int)_actionID);
 
                 bRet = NativeMethodManager.RegisterHotKey(_trayWindowHandle, (int)_actionID, (int)_keyModifier, _keyValue);
@@ -87,6 +87,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.HotKey
                         " Error Code: " + err.ToString() + " " + uError.ToString());
                     _keyModifier = keyModBeforeSet;
                     _keyValue = keyBeforeSet;
+                    if (bUnRegisterRet)
+                        NativeMethodManager.RegisterHotKey(_trayWindowHandle, (int)_actionID, (int)_keyModifier, _keyValue);
                     return false;
                 
                 }
