@@ -325,9 +325,9 @@ namespace MIVOVEX.ML.BackgroundSysTray.HotKey
                     var actionID = (HotKeyActionID)i;
                     var defaultEvent = GetDefaultHotKeyEventAndKey(actionID, out hotKeyValue);
                     _hotKeyEvents[i] = new HotKeyEvent(_trayWindowHandle, actionID, defaultEvent, hotKeyValue, _bRegisterOnInitialize);
-                    // Each iteration overwrites success, so only the last event's registration
-                    // result is reported.
-                    success = _hotKeyEvents[i].IsHotKeyRegisterSuccess;
+                    // Each iteration combines with success, so a failed registration of any
+                    // event is reported.
+                    success = _hotKeyEvents[i].IsHotKeyRegisterSuccess && success;
                 }
             }
             catch (Exception e)
