@@ -65,8 +65,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.HotKey
             }
             else
             {
-                this._openMIVOVEXEvent -= new HotKeyEventHandler(ProcessOpenMIVOVEXEvent);
-                this._rotateEvent -= new HotKeyEventHandler(ProcessRotateEvent);
+                this._openMIVOVEXEvent += new HotKeyEventHandler(ProcessOpenMIVOVEXEvent);
+                this._rotateEvent += new HotKeyEventHandler(ProcessRotateEvent);
             }
 
             //Create event objects for each HotKeyID supported.
@@ -119,7 +119,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.HotKey
                         base_modKeys,
                         this._bRegisterOnInitialize, this._btoggle);
 
-                    success = _hotKeyEvents[i].IsHotkeyRegisterSuccess();
+                    success &= _hotKeyEvents[i].IsHotkeyRegisterSuccess();
                 }
             }
 
