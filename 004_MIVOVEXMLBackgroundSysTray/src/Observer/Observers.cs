@@ -142,11 +142,12 @@ namespace MIVOVEX.ML.BackgroundSysTray.Observer
         public void Status(int id, string name, SubscriberType subscriberType, SubscriberSubType subscriberSubType, OperationType operationType)
         {
             var info = new SubscriberInfo(id, name, subscriberType, subscriberSubType);
+            info.OperationType = operationType;
             if (operationType == OperationType.Add)
             {
-                // SubscriberInfo does not override Equals, so Contains compares references. A
-                // fresh instance is never found, and each Add call is stored and announced.
-                if (!_subscriberInfos.Contains(info))
+                // SubscriberInfo does not override Equals, so entries are compared field by
+                // field. An Add matching a held entry is neither stored nor announced.
+                if (!_subscriberInfos.Exists(s => s.Id == info.Id && s.Name == info.Name && s.SubscriberType == info.SubscriberType && s.SubscriberSubType == info.SubscriberSubType))
                 {
                     _subscriberInfos.Add(info);
                     foreach (var observer in _observers)
@@ -161,8 +162,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Observer
                 foreach (var subInfo in _subscriberInfos)
                 {
                     // Observers get the incoming info once per matching stored entry, so two
-                    // matches mean two notifications. The info's OperationType is never set here,
-                    // so observers see the enum's default value.
+                    // matches mean two notifications. The info carries the requested
+                    // OperationType.
                     if (info.SubscriberType == subInfo.SubscriberType && info.SubscriberSubType == subInfo.SubscriberSubType)
                     {
                         removeList.Add(subInfo);
