@@ -370,6 +370,8 @@ namespace MIVOVEX.ML.BackgroundSysTray
                         // bRetValue is cleared so it ends up true only if the parent's hardware
                         // key is actually opened below.
                         bRetValue = false;
+                        NativeMethods.RegCloseKey(hKeyDeviceDisplay);
+                        hKeyDeviceDisplay = IntPtr.Zero;
                         uint propertyRegDataType;
                         uint requiredSize2 = 0;
                         // The instance ID is written as UTF-16 text into this 260-byte unmanaged
@@ -379,7 +381,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                         // Reads the matching device's instance ID from the original list; the raw
                         // buffer is then handed to SetupDiOpenDeviceInfo as the instance ID
                         // string.
-                        NativeMethods.SetupDiGetDevicePropertyW(pDevInfo
+                        bool bInstanceIdRead = NativeMethods.SetupDiGetDevicePropertyW(pDevInfo
                                                                 , ref diData
                                                                 , ref DEVPKEY_Device_InstanceId
                                                                 , out propertyRegDataType
@@ -388,7 +390,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                                                                 , 0);
                         // A new info list with no class (Guid.Empty) lets the device and its
                         // parent be opened by instance ID, whatever their class.
-                        IntPtr pDevParentInfo = NativeMethods.SetupDiCreateDeviceInfoList(Guid.Empty, IntPtr.Zero);
+                        IntPtr pDevParentInfo = bInstanceIdRead ? NativeMethods.SetupDiCreateDeviceInfoList(Guid.Empty, IntPtr.Zero) : IntPtr.Zero;
                         if (pDevParentInfo != IntPtr.Zero)
                         {
                             SP_DEVINFO_DATA diParentData = new SP_DEVINFO_DATA();
@@ -432,7 +434,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                                                                         , hkrFlag);
                                         // This parent key replaces the earlier value of
                                         // hKeyDeviceDisplay and is what the method returns.
-                                        if (hKeyDeviceDisplay != IntPtr.Zero)
+                                        if (hKeyDeviceDisplay.ToInt64() != NativeMethods.INVALID_HANDLE_VALUE)
                                         {
                                             bRetValue = true;
                                         }
