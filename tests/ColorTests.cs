@@ -39,7 +39,9 @@ namespace Tests
             string b = "{\"lRed\":20,\"lGreen\":20,\"lBlue\":20}";
             string c = "{\"lRed\":50,\"lGreen\":50,\"lBlue\":50}";
 
-            Assert.Equal(0, Send(BridgeCommand.Display_ColorBrightness, "\"Element\":{\"BrightnessDisplayColorElements\":" + b + ",\"ContrastDisplayColorElements\":" + c + "}").Result);
+            var reply = Send(BridgeCommand.Display_ColorBrightness, "\"Element\":{\"BrightnessDisplayColorElements\":" + b + ",\"ContrastDisplayColorElements\":" + c + "}");
+            Assert.Equal(0, reply.Result);
+            Assert.True(reply.Success);
             MIVOVEX_Gamma ramp = EscapeCall.GetEscapeInterface().GetDisplayColorsFeatures(Hdmi).GammaData;
             Assert.Equal(5120u, ramp.Green[0]);
             Assert.Equal(256u, ramp.usValidEntries);   // the 256 entries the tray computes, no tail of an earlier ramp

@@ -203,6 +203,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                             // Result becomes Ok whenever the colour call returns without throwing.
                             // That call gives back no status code to check.
                             result.Result = (int)Result.Ok;
+                            result.Success = true;
                             LoggingServices.Instance.WriteLine<DisplayHandler>("Color. done.", LogLevel.Debug);
                         }
                         catch (Exception msgex)
@@ -220,6 +221,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
 
                             await ApplyColorBrightnessContrast(payload);
                             result.Result = (int)Result.Ok;
+                            result.Success = true;
                             LoggingServices.Instance.WriteLine<DisplayHandler>("Color. done.", LogLevel.Debug);
                         }
                         catch (Exception msgex)
@@ -239,6 +241,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                             // Result is set to Ok only if that call does not throw.
                             DisplayColor.SetHueSaturation(payload.DeviceId, payload.Hue, payload.Saturation);
                             result.Result = (int)Result.Ok;
+                            result.Success = true;
                             LoggingServices.Instance.WriteLine<DisplayHandler>("Color. done.", LogLevel.Debug);
                         }
                         catch (Exception msgex)
@@ -258,6 +261,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                             // throws.
                             DisplayColor.SetYCbCr(payload.DeviceId, payload.YCbCr);
                             result.Result = (int)Result.Ok;
+                            result.Success = true;
                             LoggingServices.Instance.WriteLine<DisplayHandler>("Color. done.", LogLevel.Debug);
                         }
                         catch (Exception msgex)
@@ -275,6 +279,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
 
                             DisplayColor.SetColorAccuracy(payload.DeviceId, payload.ColorAccuracy);
                             result.Result = (int)Result.Ok;
+                            result.Success = true;
                             LoggingServices.Instance.WriteLine<DisplayHandler>("Color. done.", LogLevel.Debug);
                         }
                         catch (Exception msgex)
@@ -294,6 +299,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                             // saturation, so all three change together.
                             DisplayColor.SetHueSaturationColorGamut(payload.DeviceId, payload.Hue, payload.Saturation, payload.GamutExpansionLevel);
                             result.Result = (int)Result.Ok;
+                            result.Success = true;
                             LoggingServices.Instance.WriteLine<DisplayHandler>("Color. done.", LogLevel.Debug);
                         }
                         catch (Exception msgex)
