@@ -37,9 +37,9 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
 					// once the call returns.
 					using (cts.Token.Register(Thread.CurrentThread.Abort))
 					{
-						// The returned task is not awaited, so the using block ends and the worker
-						// returns once the call reaches its first await.
-						GetProductsToDownloadAsync(payload);
+						// The worker blocks until the returned task completes, so the using block
+						// covers the whole scan.
+						GetProductsToDownloadAsync(payload).GetAwaiter().GetResult();
 					}
 				}
 				catch (Exception ex)
