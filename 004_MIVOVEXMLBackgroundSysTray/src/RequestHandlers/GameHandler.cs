@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -30,9 +31,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
 			}
 			foreach (string strFile in strArr)
 			{
-				// Searching all subfolders can throw for folders that cannot be read, and the
-				// exception is not caught here.
-				string[] exePathList = Directory.GetFiles(strDirPath, strFile.Trim(), SearchOption.AllDirectories);
+				// Searching all subfolders skips folders that cannot be read.
+				string[] exePathList = GetFilesInReadableFolders(strDirPath, strFile.Trim());
 				foreach (var item in exePathList)
 				{
 					exePath = item;
@@ -41,6 +41,23 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
 			}
 
 			return await Task.FromResult<string>(exePath);
+		}
+
+		private static string[] GetFilesInReadableFolders(string strDirPath, string strPattern)
+		{
+			List<string> files = new List<string>();
+			try
+			{
+				files.AddRange(Directory.GetFiles(strDirPath, strPattern));
+				foreach (string subDir in Directory.GetDirectories(strDirPath))
+				{
+					files.AddRange(GetFilesInReadableFolders(subDir, strPattern));
+				}
+			}
+			catch (UnauthorizedAccessException)
+			{
+			}
+			return files.ToArray();
 		}
 	}
 }
