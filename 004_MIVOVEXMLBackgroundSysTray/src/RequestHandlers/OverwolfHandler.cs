@@ -55,6 +55,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
             catch (Exception e)
             {
                 LoggingServices.Instance.WriteLine($"{nameof(LaunchOverwolf)}. Exception:" + e.Message + e.InnerException, LogLevel.Error);
+                found = false;
             }
 
             returnPayload.Status = found;
