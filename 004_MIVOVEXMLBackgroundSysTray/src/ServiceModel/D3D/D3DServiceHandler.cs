@@ -91,7 +91,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.ServiceModel.D3D
 
                 #region Track 1
 
-                if (bSvcCall && await ServiceAvailableAsync())
+                if (await ServiceAvailableAsync())
                 {
                     bSvcCall = true;
                     try
