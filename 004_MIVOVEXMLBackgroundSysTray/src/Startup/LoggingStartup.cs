@@ -91,14 +91,14 @@ namespace MIVOVEX.ML.BackgroundSysTray.Startup
 
 		private bool GetGen12Plus()
 		{
-			// Gen12 uses >= while Gen11 uses >, so a GEN11 adapter alone shows neither section.
+			// Both checks use >=, so a GEN11 adapter alone shows only the Gen11+ section.
 			return _graphicsInfo?.Any(x => x.GenCoreFamily >= GenCore.GEN12) == true;
 		}
 
 		private bool GetGen11Plus()
 		{
 			// A null adapter list yields false, so no generation section is written.
-			return _graphicsInfo?.Any(x => x.GenCoreFamily > GenCore.GEN11) == true;
+			return _graphicsInfo?.Any(x => x.GenCoreFamily >= GenCore.GEN11) == true;
 		}
 	}
 }
