@@ -195,6 +195,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Support
 							for (int i = 0; i < key.Length; i++)
 							{
 								SolidBrush brushSegment = null;
+								charFont?.Dispose();
 								if (easterEgg)
 								{
 									brushSegment = brushEasterEgg;
@@ -216,8 +217,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Support
 									switch (_random.Next(3))
 									{
 										case 0:
-											// A new Font is made for every character but only the
-											// last one is disposed in finally.
+											// A new Font is made for every character; the previous
+											// one is disposed first and the last one in finally.
 											charFont = new Font("Georgia", _random.Next(emSizeMin, emSizeMax));
 											break;
 										case 1:
