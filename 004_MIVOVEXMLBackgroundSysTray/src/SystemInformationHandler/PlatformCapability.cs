@@ -82,8 +82,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler
         
         
         /// <summary>
-        /// The first call classifies the product family and caches the result in GenCore; later
-        /// calls return the cache.
+        /// Classifies the product family and, once the information block has been fetched, caches
+        /// the result in GenCore; later calls return the cache.
         /// </summary>
         public static F.CoreFamily GetCoreFamily()
         {
@@ -133,7 +133,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler
 
                 // Traced thresholds: an enum value of 27 gives GEN9LP, values from 28 to 1209 give
                 // GEN11, and 1210 or more gives Gen12. Every path sets a non-Undefined family, so
-                // the result is always cached.
+                // the result is cached once the block has been fetched.
                 default:
                     // If none of the predefined then select based on  value
                     if ((int)_systemInformation.MivovexPlatformInfo.ProductFamily < 28)
@@ -151,7 +151,12 @@ namespace MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler
                     break;
             }
 
-            return GenCore;
+            F.CoreFamily family = GenCore;
+            if (!_bSysInformationCached)
+            {
+                GenCore = F.CoreFamily.Undefined; // Classify again once the block is fetched
+            }
+            return family;
         }
 
         /// <summary>
