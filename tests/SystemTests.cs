@@ -87,7 +87,7 @@ namespace Tests
             var info = Send<PlatformInfo>(BridgeCommand.System_GetPlatformInfo, Localized);
 
             Assert.Equal(new[] { "Microsoft Windows 11 Pro", "10.0.22621", "15.81 GB DDR4" }, new[] { info.OSName, info.OSVersion, info.SysMemory });
-            Assert.Equal(new[] { "4", "2803 MHz", "SIM-PC01" }, new[] { info.SysProcessorCoreCount, info.SysProcessorSpeed, info.SysProcessorMfgr });
+            Assert.Equal(new[] { "4", "2803 MHz", "GenuineVendor" }, new[] { info.SysProcessorCoreCount, info.SysProcessorSpeed, info.SysProcessorMfgr });
             Assert.Equal(new[] { "Contoso Ltd.", "BSN0123456789", "Desktop" }, new[] { info.BoardManufacturer, info.BoardSerialNumber, info.SysType });
             Assert.Equal("1: NVMe SSD 476 GB" + Environment.NewLine + "2: SATA HDD 931 GB", info.SysHardDisk);
 

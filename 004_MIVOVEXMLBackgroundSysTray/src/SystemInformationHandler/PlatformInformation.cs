@@ -420,7 +420,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler
                 {
                     try
                     {
-                        foreach (ManagementObject managementObjects in searcher.Get())
+                        using (ManagementObjectCollection managementObjectCollection = searcher.Get())
+                        foreach (ManagementObject managementObjects in managementObjectCollection)
                         {
                             propertyValue = managementObjects[propName];
                         }
@@ -503,8 +504,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler
                                 // throws, the exception is caught below, and the remaining
                                 // properties of that instance are skipped.
                                 _platformInfo.SysProcessorSpeed = obj["MaxClockSpeed"]?.ToString() + " " + localizedMHz;
-                                _platformInfo.SysProcessorMfgr = obj["Manufacturer"].ToString();
                                 _platformInfo.SysProcessorMfgr = obj["SystemName"].ToString();
+                                _platformInfo.SysProcessorMfgr = obj["Manufacturer"].ToString();
                             }
                         }
                         catch (Exception ex)
@@ -607,7 +608,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler
                 {
                     try
                     {
-                        foreach (ManagementObject obj in searcher.Get())
+                        using (ManagementObjectCollection managementObjectCollection = searcher.Get())
+                        foreach (ManagementObject obj in managementObjectCollection)
                         {
                             ulong hardDiskSize = 0;
 
@@ -717,7 +719,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler
                 {
                     try
                     {
-                        foreach (ManagementObject managementObject in searcher.Get())
+                        using (ManagementObjectCollection managementObjectCollection = searcher.Get())
+                        foreach (ManagementObject managementObject in managementObjectCollection)
                         {
                             RAMType = Convert.ToInt32(managementObject["MemoryType"], CultureInfo.InvariantCulture);
                         }
