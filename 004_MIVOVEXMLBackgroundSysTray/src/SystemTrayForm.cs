@@ -184,7 +184,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
                 // Despite its name, this call runs synchronously and is not awaited.
                 SetHotKeyAsync(payload, result, bDefaultKeys);
-                result.Success = this._success;
+                result.Success = result.Success && this._success;
             }
             catch (Exception e)
             {
@@ -379,6 +379,26 @@ namespace MIVOVEX.ML.BackgroundSysTray
         protected override void Dispose(bool disposing)
         {
             Hide();
+            if (_hotplugNotificationDisplay != IntPtr.Zero)
+            {
+                NativeMethods.UnregisterDeviceNotification(_hotplugNotificationDisplay);
+                _hotplugNotificationDisplay = IntPtr.Zero;
+            }
+            if (_hotplugNotificationMonitor != IntPtr.Zero)
+            {
+                NativeMethods.UnregisterDeviceNotification(_hotplugNotificationMonitor);
+                _hotplugNotificationMonitor = IntPtr.Zero;
+            }
+            if (_hPowerSettingsChangeEvent != IntPtr.Zero)
+            {
+                NativeMethods.UnregisterPowerSettingNotification(_hPowerSettingsChangeEvent);
+                _hPowerSettingsChangeEvent = IntPtr.Zero;
+            }
+            if (disposing)
+            {
+                SystemEvents.DisplaySettingsChanged -= new EventHandler(Display.DisplayHotplug.DisplaySettingsChangeEvent);
+                SystemEvents.PowerModeChanged -= new PowerModeChangedEventHandler(PowerManager.SystemPowerChangeEvent);
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();

@@ -1,6 +1,6 @@
 // Stand-in for the Win32 window, hotkey and notification entry points the tray calls (user32:
-// RegisterHotKey, UnregisterHotKey, SendMessage, RegisterDeviceNotification,
-// RegisterPowerSettingNotification; kernel32: GetLastError; powrprof: PowerGetActiveScheme) and for
+// RegisterHotKey, UnregisterHotKey, SendMessage, (Un)RegisterDeviceNotification,
+// (Un)RegisterPowerSettingNotification; kernel32: GetLastError; powrprof: PowerGetActiveScheme) and for
 // the Win32 declarations they use (device interface GUIDs, POWERBROADCAST_SETTING).
 // A registered hotkey is grabbed on the X display (libX11 XGrabKey on the root window, in a
 // connection of its own served by one thread); a press posts WM_HOTKEY to the window that
@@ -23,6 +23,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
         private static uint _lastError;
         private static int _lastNotificationHandle;
         private static readonly List<HotKeyGrab> _hotKeys = new List<HotKeyGrab>();
+        private static readonly Dictionary<IntPtr, IntPtr> _powerNotifications = new Dictionary<IntPtr, IntPtr>();
         private static X11HotKeys _x11;
 
         public static uint GetLastError() => _lastError;
@@ -107,8 +108,27 @@ namespace MIVOVEX.ML.BackgroundSysTray
         {
             if (Control.FromHandle(hRecipient) == null)
                 return IntPtr.Zero;
+            IntPtr handle = (IntPtr)Interlocked.Increment(ref _lastNotificationHandle);
+            lock (_powerNotifications)
+                _powerNotifications[handle] = hRecipient;
             Simulation.SimulatedPower.Register(hRecipient, powerSettingGuid);
-            return (IntPtr)Interlocked.Increment(ref _lastNotificationHandle);
+            return handle;
+        }
+
+        public static bool UnregisterDeviceNotification(IntPtr handle) => handle != IntPtr.Zero;
+
+        /// <summary>The window of the registration gets no more scheme changes.</summary>
+        public static bool UnregisterPowerSettingNotification(IntPtr handle)
+        {
+            IntPtr window;
+            lock (_powerNotifications)
+            {
+                if (!_powerNotifications.TryGetValue(handle, out window))
+                    return false;
+                _powerNotifications.Remove(handle);
+            }
+            Simulation.SimulatedPower.Unregister(window);
+            return true;
         }
 
         private sealed class HotKeyGrab

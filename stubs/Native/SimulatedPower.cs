@@ -57,6 +57,12 @@ namespace MIVOVEX.ML.BackgroundSysTray.Simulation
 					windows.Add(window);
 		}
 
+		public static void Unregister(IntPtr window)
+		{
+			lock (windows)
+				windows.Remove(window);
+		}
+
 		private static void FileChanged()
 		{
 			System.Threading.Thread.Sleep(200);
