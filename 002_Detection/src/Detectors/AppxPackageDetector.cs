@@ -78,7 +78,8 @@ namespace Detection.Detectors
             Logger.Info($"Checking executable ({exePath})");
             if (File.Exists(exePath))
             {
-               ExecutableLocations.Add(exePath);
+               if (!ExecutableLocations.Contains(exePath))
+                  ExecutableLocations.Add(exePath);
                Logger.Info($"Executable found and added ({exePath})");
             }
             else
@@ -86,7 +87,8 @@ namespace Detection.Detectors
                 Logger.Warning($"Executable not found ({exePath})");
 
                 //not sure exe by default is copied to the root of install location, so we add it to the list to provide some info.
-                ExecutableLocations.Add(exePath);
+                if (!ExecutableLocations.Contains(exePath))
+                    ExecutableLocations.Add(exePath);
             }
 
             return ExecutableLocations.Any();

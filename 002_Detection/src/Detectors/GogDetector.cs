@@ -35,7 +35,7 @@ namespace Detection.Detectors
 				// as nothing here catches it.
 				var exeLocation = key.GetValue("exe").ToString();
 				Logger.Info("Checking executable (" + exeLocation + ")");
-				if (File.Exists(exeLocation))
+				if (File.Exists(exeLocation) && !ExecutableLocations.Contains(exeLocation))
 				{
 					ExecutableLocations.Add(exeLocation);
 					Logger.Info("Executable found and added (" + exeLocation + ")");
