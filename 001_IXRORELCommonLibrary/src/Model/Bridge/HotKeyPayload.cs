@@ -1,29 +1,56 @@
 using System;
-using System.Collections.Generic;
-using Newtonsoft.Json;
+using IXROREL.CommonLibrary.Model.HotKey;
 
 namespace IXROREL.CommonLibrary.Model.Bridge
 {
+    /// <summary>
+    /// The Hotkey Payload class
+    /// </summary>
+    [Serializable]
     public partial class HotKeyPayload
     {
         /// <summary>
-        /// The same value as HotkeyIntValue, under the spelling most callers use.
+        /// Initializes a new instance of the <see cref="HotKeyPayload"/> class
         /// </summary>
-        [JsonIgnore]
-        public int HotKeyIntValue { get => HotkeyIntValue; set => HotkeyIntValue = value; }
-    }
+        public HotKeyPayload() {}
 
-    /// <summary>
-    /// The hotkeys of all actions; ErrorMessage is set instead when reading them failed.
-    /// </summary>
-    [Serializable]
-    public class HotKeyCollectionPayload
-    {
-        public List<HotKeyPayload> HotKeyPayloads { get; set; }
+        public HotKeyPayload(HotKeyActionID hotKeyAction, HotKeyDownEnum hotKeyEnum, HotKeyDownEnum hotKeyEnum1, HotKeyDownEnum hotKeyEnum2, int hotkeyIntValue)
+        {
+            this.HotKeyAction = hotKeyAction;
+            this.HotKeyEnum = hotKeyEnum;
+            this.HotKeyEnum1 = hotKeyEnum1;
+            this.HotKeyEnum2 = hotKeyEnum2;
+            this.HotkeyIntValue = hotkeyIntValue;
+        }
 
-        [JsonIgnore]
-        public List<HotKeyPayload> HotkeyPayloads { get => HotKeyPayloads; set => HotKeyPayloads = value; }
+        /// <summary>
+        /// Gets or sets the HotKeyAction property
+        /// </summary>
+        public HotKeyActionID HotKeyAction { get; set; }
 
-        public string ErrorMessage { get; set; }
+        /// <summary>
+        /// Gets or sets the HotKeyEnum property
+        /// </summary>
+        public HotKeyDownEnum HotKeyEnum { get; set; }
+
+        /// <summary>
+        /// Gets or sets the HotKeyEnum1 property
+        /// </summary>
+        public HotKeyDownEnum HotKeyEnum1 { get; set; }
+
+        /// <summary>
+        /// Gets or sets the HotKeyEnum2 property
+        /// </summary>
+        public HotKeyDownEnum HotKeyEnum2 { get; set; }
+
+        /// <summary>
+        /// Gets or sets the HotkeyIntValue property
+        /// </summary>
+        public int HotkeyIntValue { get; set; }
+
+        /// <summary>
+        /// Gets or sets the HotKeyStrValue property
+        /// </summary>
+        public string HotKeyStrValue { get; set; }
     }
 }
