@@ -253,30 +253,29 @@ namespace Detection
         internal static RegistryKey GetEpicMainKey()
         {
             RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
-            // The variable name is shared across these lookups; here it holds the Epic key.
-            RegistryKey steamKey = baseKey.OpenSubKey(@"SOFTWARE\WOW6432Node\EpicGames\Unreal Engine");
-            if (steamKey != null)
+            RegistryKey mainKey = baseKey.OpenSubKey(@"SOFTWARE\WOW6432Node\EpicGames\Unreal Engine");
+            if (mainKey != null)
             {
-                return steamKey;
+                return mainKey;
             }
 
-            steamKey = baseKey.OpenSubKey(@"SOFTWARE\EpicGames\Unreal Engine");
-            if (steamKey != null)
+            mainKey = baseKey.OpenSubKey(@"SOFTWARE\EpicGames\Unreal Engine");
+            if (mainKey != null)
             {
-                return steamKey;
+                return mainKey;
             }
 
             baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
-            steamKey = baseKey.OpenSubKey(@"SOFTWARE\WOW6432Node\EpicGames\Unreal Engine");
-            if (steamKey != null)
+            mainKey = baseKey.OpenSubKey(@"SOFTWARE\WOW6432Node\EpicGames\Unreal Engine");
+            if (mainKey != null)
             {
-                return steamKey;
+                return mainKey;
             }
 
-            steamKey = baseKey.OpenSubKey(@"SOFTWARE\EpicGames\Unreal Engine");
-            if (steamKey != null)
+            mainKey = baseKey.OpenSubKey(@"SOFTWARE\EpicGames\Unreal Engine");
+            if (mainKey != null)
             {
-                return steamKey;
+                return mainKey;
             }
 
             return null;
@@ -289,29 +288,29 @@ namespace Detection
         internal static RegistryKey GetBattleNetMainKey()
         {
             RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
-            RegistryKey steamKey = baseKey.OpenSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\Battle.net");
-            if (steamKey != null)
+            RegistryKey mainKey = baseKey.OpenSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\Battle.net");
+            if (mainKey != null)
             {
-                return steamKey;
+                return mainKey;
             }
 
-            steamKey = baseKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Battle.net");
-            if (steamKey != null)
+            mainKey = baseKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Battle.net");
+            if (mainKey != null)
             {
-                return steamKey;
+                return mainKey;
             }
 
             baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
-            steamKey = baseKey.OpenSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\Battle.net");
-            if (steamKey != null)
+            mainKey = baseKey.OpenSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\Battle.net");
+            if (mainKey != null)
             {
-                return steamKey;
+                return mainKey;
             }
 
-            steamKey = baseKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Battle.net");
-            if (steamKey != null)
+            mainKey = baseKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Battle.net");
+            if (mainKey != null)
             {
-                return steamKey;
+                return mainKey;
             }
 
             return null;
@@ -351,28 +350,28 @@ namespace Detection
         internal static RegistryKey GetOriginMainKey()
         {
             RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
-            RegistryKey steamKey = baseKey.OpenSubKey(@"SOFTWARE\WOW6432Node\Origin");
-            if (steamKey != null)
+            RegistryKey mainKey = baseKey.OpenSubKey(@"SOFTWARE\WOW6432Node\Origin");
+            if (mainKey != null)
             {
-                return steamKey;
+                return mainKey;
             }
 
-            steamKey = baseKey.OpenSubKey(@"SOFTWARE\Origin");
-            if (steamKey != null)
+            mainKey = baseKey.OpenSubKey(@"SOFTWARE\Origin");
+            if (mainKey != null)
             {
-                return steamKey;
+                return mainKey;
             }
             baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
-            steamKey = baseKey.OpenSubKey(@"SOFTWARE\WOW6432Node\Origin");
-            if (steamKey != null)
+            mainKey = baseKey.OpenSubKey(@"SOFTWARE\WOW6432Node\Origin");
+            if (mainKey != null)
             {
-                return steamKey;
+                return mainKey;
             }
 
-            steamKey = baseKey.OpenSubKey(@"SOFTWARE\Origin");
-            if (steamKey != null)
+            mainKey = baseKey.OpenSubKey(@"SOFTWARE\Origin");
+            if (mainKey != null)
             {
-                return steamKey;
+                return mainKey;
             }
 
             return null;
@@ -381,28 +380,28 @@ namespace Detection
         internal static RegistryKey GetUplayMainKey()
         {
             RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
-            RegistryKey steamKey = baseKey.OpenSubKey(@"SOFTWARE\WOW6432Node\Ubisoft\Launcher");
-            if (steamKey != null)
+            RegistryKey mainKey = baseKey.OpenSubKey(@"SOFTWARE\WOW6432Node\Ubisoft\Launcher");
+            if (mainKey != null)
             {
-                return steamKey;
+                return mainKey;
             }
 
-            steamKey = baseKey.OpenSubKey(@"SOFTWARE\Ubisoft\Launcher");
-            if (steamKey != null)
+            mainKey = baseKey.OpenSubKey(@"SOFTWARE\Ubisoft\Launcher");
+            if (mainKey != null)
             {
-                return steamKey;
+                return mainKey;
             }
             baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
-            steamKey = baseKey.OpenSubKey(@"SOFTWARE\WOW6432Node\Ubisoft\Launcher");
-            if (steamKey != null)
+            mainKey = baseKey.OpenSubKey(@"SOFTWARE\WOW6432Node\Ubisoft\Launcher");
+            if (mainKey != null)
             {
-                return steamKey;
+                return mainKey;
             }
 
-            steamKey = baseKey.OpenSubKey(@"SOFTWARE\Ubisoft\Launcher");
-            if (steamKey != null)
+            mainKey = baseKey.OpenSubKey(@"SOFTWARE\Ubisoft\Launcher");
+            if (mainKey != null)
             {
-                return steamKey;
+                return mainKey;
             }
 
             return null;
