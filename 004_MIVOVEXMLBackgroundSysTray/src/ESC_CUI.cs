@@ -54,7 +54,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
         /// tell the two apart.
         /// </summary>
         ERROR_INVALID_COLLAGE_COMBINATION = 0x00400000,
-        ERROR_COLLAGE_NOT_SUPPPORTED = 0x02000000,       //YANGRA-17249 IGCC should return distinct error code when Collage/ Duplicate/ BestFit is requested
+        ERROR_COLLAGE_NOT_SUPPPORTED = 0x02000000,       //IGCC should return distinct error code when Collage/ Duplicate/ BestFit is requested
     }
 
     public enum MIVOVEXRegAccessType

@@ -135,8 +135,6 @@ namespace IXROREL.CommonLibrary.Constants
         /// <summary>
         /// Native Hotkeys notification name for match the IGE action device dropdown
         /// filter action.
-        /// 
-        /// See ISV case ISVSW-1312 and ISVSW-1313 for reference.
         /// </summary>
         //BST
         public const string BSTActionNotification = "IGENotification";
@@ -144,16 +142,12 @@ namespace IXROREL.CommonLibrary.Constants
         /// <summary>
         /// Native Hotkeys notification data name for parsing broadcasted data
         /// and attempt to match IGE action device filter.
-        /// 
-        /// See ISV case ISVSW-1312 and ISVSW-1313 for reference.
         /// </summary>
         public const string BSTActionData = "IGEData";
 
         /// <summary>
         /// Native Hotkeys notification data result name for parsing broadcasted
         /// data value and attempt to match IGE action device filter.
-        /// 
-        /// See ISV case ISVSW-1312 and ISVSW-1313 for reference.
         /// </summary>
         //Result
         public const string BSTActionValue = "Result";
@@ -161,16 +155,12 @@ namespace IXROREL.CommonLibrary.Constants
         /// <summary>
         /// Native Hotkeys notification data result data name for parsing broadcasted
         /// data message and attempt to match IGE action device filter.
-        /// 
-        /// See ISV case ISVSW-1312 and ISVSW-1313 for reference.
         /// </summary>
         public const string BSTActionMessage_OK = "OK";
 
         /// <summary>
         ///  Native Hotkeys notification data result data name for parsing broadcasted
         /// data message and attempt to match IGE action device filter.
-        /// 
-        /// See ISV case ISVSW-1312 and ISVSW-1313 for reference.
         /// </summary>
         public const string BSTActionMessage_Override = "Override";
 
