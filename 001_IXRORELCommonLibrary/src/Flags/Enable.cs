@@ -37,11 +37,11 @@ namespace IXROREL.CommonLibrary.Flags
         public const bool bIsCustomThemesEnabled = false;
 
         // Bezel Enabling
-        public const bool bBezelEnabled = true; /* Enable Bezel Correction FR4 : BC-DA1 */
+        public const bool bBezelEnabled = true; /* Enable Bezel Correction */
         /// <summary>
         /// The Yangra variant is switched separately from the legacy bezel path.
         /// </summary>
-        public const bool bBezelYangraEnabled = true; /* Enable Bezel Correction FR4 : BC-DA1 */
+        public const bool bBezelYangraEnabled = true; /* Enable Bezel Correction */
         public const bool bColorOverridesEnabled = true; /* Color Overrides on  */
         public const bool bEnableCaptureInSystray = false; /* Capture icon clicking from system tray*/
 

@@ -27,13 +27,11 @@ namespace IXROREL.CommonLibrary.Logging
             // keeps whatever Filters held when the exception was raised.
             Filters = LogFilters.ErrorsAndStartup;
             Instance = Instance ?? new LoggingServices();
-            string path = null;
             var logFileNameError = string.Empty;
             var logFileNameInfo = string.Empty;
             try
             {
                 string folderPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
-                path = Path.Combine(folderPath, "Intel", "GCC", "gcc_log_.txt");
                 logFileNameError = Path.Combine(folderPath, "Intel", "GCC", "gcc_log_error_.txt");
                 logFileNameInfo = Path.Combine(folderPath, "Intel", "GCC", "gcc_log_information_.txt");
                 // Log.Logger is replaced only here. Each file sink is its own sub-logger with its
@@ -41,7 +39,7 @@ namespace IXROREL.CommonLibrary.Logging
                 // debug and information events to another.
                 if (Instance != null && Log.Logger != null)
                 {
-                    var loggerConfiguration = new LoggerConfiguration()
+                    var logger = new LoggerConfiguration()
                         .MinimumLevel.Debug()
 
                         .WriteTo.Logger((x) => x
@@ -55,7 +53,7 @@ namespace IXROREL.CommonLibrary.Logging
 
                     // Verbose events are below the minimum, so they reach no file; Warning goes
                     // with the errors and Debug with the information.
-                    Log.Logger = loggerConfiguration;
+                    Log.Logger = logger;
                 }
                 // Runs after the logger is built, so a failure to read the config leaves logging
                 // working with the startup filters.

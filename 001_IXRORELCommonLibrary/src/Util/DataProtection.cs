@@ -42,20 +42,20 @@ namespace IXROREL.CommonLibrary.Util
                     0, 
                     0x18);
 
-                using (var rijndaelManaged = Aes.Create())
+                using (var aes = Aes.Create())
                 {
-                    if (rijndaelManaged == null)
+                    if (aes == null)
                     {
                         LoggingServices.Instance.WriteLine("Encrypt. Keys are null", LogLevel.Error, null);
 
                         throw new ArgumentException("Parameter must not be null.", "aes");
                     }
 
-                    rijndaelManaged.Key = keyBytes;
+                    aes.Key = keyBytes;
 
-                    rijndaelManaged.Mode = CipherMode.CBC;
+                    aes.Mode = CipherMode.CBC;
 
-                    using (var transform = rijndaelManaged.CreateEncryptor())
+                    using (var transform = aes.CreateEncryptor())
                     {
                         using (var memoryStream = new MemoryStream())
                         {
@@ -69,20 +69,20 @@ namespace IXROREL.CommonLibrary.Util
 
                             var cipherBytes = memoryStream.ToArray();
 
-                            var completeCipher = new byte[rijndaelManaged.IV.Length + cipherBytes.Length];
+                            var completeCipher = new byte[aes.IV.Length + cipherBytes.Length];
 
                             Array.ConstrainedCopy(
-                                rijndaelManaged.IV,
+                                aes.IV,
                                 0,
                                 completeCipher,
                                 0,
-                                rijndaelManaged.IV.Length);
+                                aes.IV.Length);
 
                             Array.ConstrainedCopy(
                                 cipherBytes,
                                 0,
                                 completeCipher,
-                                rijndaelManaged.IV.Length,
+                                aes.IV.Length,
                                 cipherBytes.Length);
 
                             return Convert.ToBase64String(completeCipher);
@@ -125,18 +125,18 @@ namespace IXROREL.CommonLibrary.Util
                     0, 
                     0x18);
 
-                using (var rijndaelManaged = Aes.Create())
+                using (var aes = Aes.Create())
                 {
-                    if (rijndaelManaged == null)
+                    if (aes == null)
                     {
                         LoggingServices.Instance.WriteLine("Decrypt. Keys are null", LogLevel.Error, null);
 
                         throw new ArgumentException("Parameter must not be null.", "aes");
                     }
 
-                    rijndaelManaged.Key = keyBytes;
+                    aes.Key = keyBytes;
 
-                    var iv = new byte[rijndaelManaged.IV.Length];
+                    var iv = new byte[aes.IV.Length];
 
                     var actualBytes = new byte[plainBytes.Length - iv.Length];
 
@@ -144,9 +144,9 @@ namespace IXROREL.CommonLibrary.Util
 
                     Array.ConstrainedCopy(encryptedBytes, iv.Length, actualBytes, 0, actualBytes.Length);
 
-                    rijndaelManaged.IV = iv;
+                    aes.IV = iv;
 
-                    using (var transform = rijndaelManaged.CreateDecryptor())
+                    using (var transform = aes.CreateDecryptor())
                     {
                         using (var memoryStream = new MemoryStream())
                         {

@@ -15,7 +15,7 @@ namespace Detection.Detectors
 		/// <summary>
 		/// Tried under the same view when the plain Uninstall key lacks the entry.
 		/// </summary>
-		String UninstallKey64 { get; } = @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall";
+		String UninstallKeyWow6432Node { get; } = @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall";
 		String Key { get; set; }
 		String ExePath { get; set; }
 
@@ -83,7 +83,7 @@ namespace Detection.Detectors
 				if (subKey == null)
 				{
 					uninstallKey?.Dispose();
-					uninstallKey = foundKey.OpenSubKey(UninstallKey64);
+					uninstallKey = foundKey.OpenSubKey(UninstallKeyWow6432Node);
 					Logger.Verbose($"Key not found, looking in: {uninstallKey}");
 					subKey = uninstallKey?.OpenSubKey(keyToFind);
 					if (subKey == null)

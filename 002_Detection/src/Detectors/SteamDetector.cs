@@ -83,7 +83,7 @@ namespace Detection.Detectors
 
                     var installDirPath = Path.Combine(lib, "steamapps", "common", installFolderName ?? string.Empty);
                     Logger.Verbose("Checking game install path " + installDirPath);
-                    if (!Directory.Exists(Path.Combine(installDirPath)))
+                    if (!Directory.Exists(installDirPath))
                     {
                         Logger.Warning("Unable to find install directory (" + installDirPath + ")");
                         continue;

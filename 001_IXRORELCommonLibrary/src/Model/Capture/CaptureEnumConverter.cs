@@ -114,12 +114,12 @@ namespace IXROREL.CommonLibrary.Model.Capture
             switch (keyType)
             {
                 case FPSEnum.e30:
-                    return 30;
+                    return CaptureConstants.FPS30;
                 case FPSEnum.e60:
-                    return 60;
+                    return CaptureConstants.FPS60;
                 default:
                     // Undefined numeric enum values fall back to 30 frames per second.
-                    return 30;
+                    return CaptureConstants.FPS30;
             }
         }
 
@@ -133,16 +133,16 @@ namespace IXROREL.CommonLibrary.Model.Capture
             switch (resolution)
             {
                 case VideoResolutionEnum.e720:
-                    return new CustomTuple<int, int>(1280, 720);
+                    return new CustomTuple<int, int>(CaptureConstants.DefaultWidth, CaptureConstants.Height720p);
                 case VideoResolutionEnum.e1080:
-                    return new CustomTuple<int, int>(1920, 1080);
+                    return new CustomTuple<int, int>(1920, CaptureConstants.Height1080p);
                 case VideoResolutionEnum.e1440:
-                    return new CustomTuple<int, int>(2560, 1440);
+                    return new CustomTuple<int, int>(2560, CaptureConstants.Height1440p);
                 case VideoResolutionEnum.e2160:
-                    return new CustomTuple<int, int>(3840, 2160);
+                    return new CustomTuple<int, int>(3840, CaptureConstants.Height2160p);
                 default:
                     // Undefined values fall back to 1280 by 720.
-                    return new CustomTuple<int, int>(1280, 720);
+                    return new CustomTuple<int, int>(CaptureConstants.DefaultWidth, CaptureConstants.DefaultHeight);
             }
         }
 
