@@ -24,7 +24,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
     public class SystemTrayForm : Form
     {
         public const string GUID_NO_SUBGROUP = "fea3413e-7e05-4911-9a71-700331f1c294";
-        private const int KEYMOD_HOTKEY = 786;
+        private const int WM_HOTKEY = 786;
         private const int WM_USER = 1024;
         /// <summary>
         /// Private messages sit above WM_USER (1024), so 1025 and 1026 cannot collide with system
@@ -88,7 +88,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 SystemEvents.PowerModeChanged += new PowerModeChangedEventHandler(PowerManager.SystemPowerChangeEvent);
                 // Power messages arrive as WM_POWERBROADCAST with PBT_POWERSETTINGCHANGE and are
                 // handled in WndProc.
-                _hPowerSettingsChangeEvent = NativeMethods.RegisterPowerSettingNotification(_formHandle, ref GUID_POWERSCHEME_PERSONALITY, (uint)0);
+                _hPowerSettingsChangeEvent = NativeMethods.RegisterPowerSettingNotification(_formHandle, ref GUID_POWERSCHEME_PERSONALITY, DEVICE_NOTIFY_WINDOW_HANDLE);
 
                 Startup.Startup startup = new Startup.Startup();
                 startup.Invoke(_formHandle);
@@ -207,14 +207,14 @@ namespace MIVOVEX.ML.BackgroundSysTray
             {
                 if (m.Msg == WM_HOTKEY_CUSTOM_MESSAGE)
                 {
-                    var disableToggle = false;
-                    HotKeyManager.CreateOrUpdateHotKeyManager(Handle, disableToggle, true);
+                    var registerOnInitialize = false;
+                    HotKeyManager.CreateOrUpdateHotKeyManager(Handle, registerOnInitialize, true);
                     this._success = HotKeyManager.Instance.SetHotKey(_hotKeyActionID, GetKeyboardModifier(_hotKeyDownEnum), (Keys)_hotKeyDownIntVal);
                 }
                 else if(m.Msg == WM_HOTKEY_CUSTOM_MESSAGE_TOGGLE)
                 {
-                    var disableToggle = true;
-                    HotKeyManager.CreateOrUpdateHotKeyManager(Handle, disableToggle, _toggleEnable);
+                    var registerOnInitialize = true;
+                    HotKeyManager.CreateOrUpdateHotKeyManager(Handle, registerOnInitialize, _toggleEnable);
                     this._success = HotKeyManager.Instance.IsRegisterSuccess();
 
                     // Fire-and-forget; the task is not awaited, so any failure does not surface
@@ -260,19 +260,18 @@ namespace MIVOVEX.ML.BackgroundSysTray
                         break;
 
                     case WM_DEVICECHANGE:
-                        Int32 devType;
-                        // For WM_DEVICECHANGE, WParam holds the DBT_ event code, not a device
-                        // type.
-                        devType = (Int32)m.WParam;
-                        switch (devType)
+                        Int32 eventCode;
+                        // For WM_DEVICECHANGE, WParam holds the DBT_ event code.
+                        eventCode = (Int32)m.WParam;
+                        switch (eventCode)
                         {
                             case DBT_DEVICEARRIVAL:
                             case DBT_DEVICEREMOVECOMPLETE:
                                 // Offset 4 is the device-type field of the common broadcast
                                 // header, after the 4-byte size. It is read before the structure
                                 // is marshalled so that only the matching layout is used.
-                                int devType2 = Marshal.ReadInt32(m.LParam, 4);
-                                if (devType2 == DBT_DEVTYP_DEVICEINTERFACE)
+                                int deviceType = Marshal.ReadInt32(m.LParam, 4);
+                                if (deviceType == DBT_DEVTYP_DEVICEINTERFACE)
                                 {
                                     DEV_BROADCAST_DEVICEINTERFACE dbi = Marshal.PtrToStructure<DEV_BROADCAST_DEVICEINTERFACE>(m.LParam);
                                     if (dbi.dbcc_classguid == NativeConstants.GUID_DEVINTERFACE_MONITOR || dbi.dbcc_classguid == NativeConstants.GUID_DEVINTERFACE_DISPLAY_ADAPTER)
@@ -283,7 +282,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                                     // monitors or display adapters.
                                     IXROREL.CommonLibrary.Logging.LoggingServices.Instance.WriteLine<SystrayAppContext>("SystrayAppContext. Monitor Hotplug Event", LogLevel.DebugInfo);
                                 }
-                                else if (devType2 == DBT_DEVTYP_VOLUME)
+                                else if (deviceType == DBT_DEVTYP_VOLUME)
                                 {
                                     // Volume arrival or removal, such as a drive being attached,
                                     // refreshes the cached platform information.
@@ -295,7 +294,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                         }
                         break;
 
-                    case KEYMOD_HOTKEY:
+                    case WM_HOTKEY:
                         int mIndex;
                         // For a hotkey message, WParam carries the index that HotKeyManager uses
                         // to identify the registered key.

@@ -8,6 +8,7 @@ using Windows.ApplicationModel.Core;
 using Newtonsoft.Json;
 using MIVOVEX.ML.BackgroundSysTray.RequestHandlers;
 using MIVOVEX.ML.BackgroundSysTray.Properties;
+using IXROREL.CommonLibrary.Constants;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge;
 using Windows.Foundation;
@@ -114,7 +115,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
             try
             {
                 var appList = await Package.Current.GetAppListEntriesAsync();
-                var response = await appList.First().LaunchAsync();
+                await appList.First().LaunchAsync();
             }
             catch (Exception e)
             { nestedException = e; }
@@ -495,7 +496,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                             case BridgeCommand.InitializeHotKeys:                               
                                 HotKeyTogglePayload initPayload = new HotKeyTogglePayload();
                                 bool hotKeyActive = false;
-                                PreferencesTable hotkeys = await Database.GetPreferencesSettingAsync("EnableHotKeys");
+                                PreferencesTable hotkeys = await Database.GetPreferencesSettingAsync(Constants.Database.HotKeys.EnableHotKeys);
                                 if ((hotkeys != null) && (hotkeys.Id > 0))
                                 {
                                     if (!bool.TryParse(hotkeys.Value, out hotKeyActive))
@@ -518,11 +519,11 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
                             case BridgeCommand.GetHotKeysCollection:
                                                                
-                                var collection = HotKeyManager.Instance;
+                                var hotKeyManager = HotKeyManager.Instance;
                                 HotKeyCollectionPayload result = new HotKeyCollectionPayload();
-                                if (collection != null)
+                                if (hotKeyManager != null)
                                 {
-                                    result = await collection.GetHotKeyCollection();
+                                    result = await hotKeyManager.GetHotKeyCollection();
                                 }   
                                  
                                 responseValue = result;
@@ -724,7 +725,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 {
                     // If _connection is null, the null-conditional yields a null task and awaiting
                     // it throws NullReferenceException. The catch below logs that.
-                    AppServiceResponse response = await _connection?.SendMessageAsync(message);
+                    await _connection?.SendMessageAsync(message);
                 }
             }
             catch (Exception e)

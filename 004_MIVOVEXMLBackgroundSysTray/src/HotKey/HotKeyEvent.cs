@@ -146,7 +146,6 @@ namespace MIVOVEX.ML.BackgroundSysTray.HotKey
         /// </summary>
         private KeyboardModifier GetModKey(object modObj)
         {
-            int nn = (int)modObj;
             KeyboardModifier modRet = (KeyboardModifier)((int)modObj & 0xFFFF);
             return modRet;
         }
@@ -157,7 +156,6 @@ namespace MIVOVEX.ML.BackgroundSysTray.HotKey
         /// </summary>
         private Keys GetKeyValue(object keyObj)
         {
-            int nn = (int)keyObj;
             Keys valRet = (Keys)((int)keyObj & 0xFFFF);
             return valRet;
         }

@@ -1,4 +1,5 @@
 using MIVOVEX.DataAccessLibrary.Model;
+using IXROREL.CommonLibrary.Constants;
 using IXROREL.CommonLibrary.Logging;
 using IXROREL.CommonLibrary.Model.Bridge;
 using IXROREL.CommonLibrary.Model.HotKey;
@@ -83,8 +84,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.HotKey
             var registered = isHotKeyActionRegistered((HotKeyActionID)actionId);
             if (registered)
             {
-                var enableFromDb = await GetHotKeysEnabledFromDB();
-                registered = enableFromDb;
+                registered = await GetHotKeysEnabledFromDB();
             }
 
             if (registered)
@@ -213,7 +213,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.HotKey
         private async Task<bool> GetHotKeysEnabledFromDB()
         {
             bool enabled = false;
-            PreferencesTable enbleHotKeySetting = await SystrayAppContext.Database.GetPreferencesSettingAsync("EnableHotKeys");
+            PreferencesTable enbleHotKeySetting = await SystrayAppContext.Database.GetPreferencesSettingAsync(Constants.Database.HotKeys.EnableHotKeys);
             if (enbleHotKeySetting != null && enbleHotKeySetting.Id > 0)
             {
                 bool.TryParse(enbleHotKeySetting.Value, out enabled);

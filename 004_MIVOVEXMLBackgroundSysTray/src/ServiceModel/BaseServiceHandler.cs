@@ -30,7 +30,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.ServiceModel
                 {
 					LoggingServices.Instance.WriteLine<BaseServiceHandler>($"ServiceAvailability. Checking is Svc available");
                     // Only success matters; the returned value is not checked.
-                    int checkSvcAvailability = await igccServiceClient.PingIntAsync(1);
+                    await igccServiceClient.PingIntAsync(1);
                     LoggingServices.Instance.WriteLine<BaseServiceHandler>($"ServiceAvailability. Service is available");
 
 					localSettings.Values["IGCCServiceAvailable"] = "True";

@@ -129,7 +129,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Startup
 
                         // The string identifies which system setting the service applies; the
                         // payload is the serialized path object.
-                        var result = await igccClient.SetSystemSettingsAsync("f8e4600c-443c-43f3-a802-a17a60cc0ec9", JsonConvert.SerializeObject(data));
+                        await igccClient.SetSystemSettingsAsync("f8e4600c-443c-43f3-a802-a17a60cc0ec9", JsonConvert.SerializeObject(data));
 
                         igccClient.Close();
                     }
