@@ -269,8 +269,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                     }
                     else
                     {
-                        bool operationResult = await this.RestoreAGSGameSettingsAsync(payLoad.AppFolder, payLoad.GameID, payLoad.GameEXEPath);
-                        retResult = operationResult;
+                        retResult = await this.RestoreAGSGameSettingsAsync(payLoad.AppFolder, payLoad.GameID, payLoad.GameEXEPath);
                     }
                 }
             }
@@ -308,9 +307,9 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 LoggingServices.Instance.WriteLine<AGSService>($"GetGameArguments. Exe name: {exeName}");
                 var exePath = Path.GetDirectoryName(gameExe);
                 LoggingServices.Instance.WriteLine<AGSService>($"GetGameArguments. Exe Path: {exePath}");
-                string csFullpath = $"exe_name={exeName};exe_path={exePath};cache_path={cachePath};ac_user_prof_path={userProfilePath};ac_user_prof={userProfileName};gpu_id={strGPUID};platform_id={platID};max_display_res={strDisplayRes};graphics_driver_ver={strGraphicsVer}";
-                LoggingServices.Instance.WriteLine<AGSService>($"csFullpath: {csFullpath}");
-                return csFullpath;
+                string agsArguments = $"exe_name={exeName};exe_path={exePath};cache_path={cachePath};ac_user_prof_path={userProfilePath};ac_user_prof={userProfileName};gpu_id={strGPUID};platform_id={platID};max_display_res={strDisplayRes};graphics_driver_ver={strGraphicsVer}";
+                LoggingServices.Instance.WriteLine<AGSService>($"csFullpath: {agsArguments}");
+                return agsArguments;
             }
             catch (Exception ex)
             {

@@ -368,7 +368,6 @@ namespace MIVOVEX.ML.BackgroundSysTray
             try
             {
                 D3DApplicationSettings appSettings;
-                DefaultSettingModel defaultSettingModel = new DefaultSettingModel();
                 object rawData = null;
 
                 // A missing value yields null and falls back to defaults; an existing value is

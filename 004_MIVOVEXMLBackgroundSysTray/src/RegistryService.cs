@@ -168,7 +168,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
                 // SetupDiEnumDeviceInfo returns false once the index passes the last device, which
                 // ends the loop; diData is reused for each device.
-                for (uint devInsTances = 0; (NativeMethods.SetupDiEnumDeviceInfo(pDevInfo, devInsTances, ref diData)); ++devInsTances)
+                for (uint deviceIndex = 0; (NativeMethods.SetupDiEnumDeviceInfo(pDevInfo, deviceIndex, ref diData)); ++deviceIndex)
                 {
                     retValue = NativeMethods.SetupDiOpenDevRegKey(pDevInfo, ref diData
                                                                     , NativeMethods.DICS_FLAG_GLOBAL
@@ -241,7 +241,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 SP_DEVINFO_DATA diData = new SP_DEVINFO_DATA();
                 diData.cbSize = Marshal.SizeOf(diData);
 
-                for (uint devInsTances = 0; (NativeMethods.SetupDiEnumDeviceInfo(pDevInfo, devInsTances, ref diData)); ++devInsTances)
+                for (uint deviceIndex = 0; (NativeMethods.SetupDiEnumDeviceInfo(pDevInfo, deviceIndex, ref diData)); ++deviceIndex)
                 {
                     retValue = NativeMethods.SetupDiOpenDevRegKey(pDevInfo, ref diData
                                                                     , NativeMethods.DICS_FLAG_GLOBAL
@@ -290,18 +290,18 @@ namespace MIVOVEX.ML.BackgroundSysTray
         /// </summary>
         public static IntPtr GetHKRHandleForExtensionINF(string subKey, bool bWrite)
         {
-            Guid classGUIDDisplay;
+            Guid classGuid;
             IntPtr hKeyDeviceDisplay = IntPtr.Zero;
             // When the first display device's driver key carries DriverStorePathForMDF, the
             // display class is searched; otherwise the classGUIDSWC class is searched.
-            bool pValue = KeyUnderPrimaryAdapter();
-            if (pValue)
+            bool keyUnderPrimaryAdapter = KeyUnderPrimaryAdapter();
+            if (keyUnderPrimaryAdapter)
             {
-                classGUIDDisplay = NativeMethods.classGUIDDisplay;
+                classGuid = NativeMethods.classGUIDDisplay;
             }
             else
             {
-                classGUIDDisplay = NativeMethods.classGUIDSWC;
+                classGuid = NativeMethods.classGUIDSWC;
             }
             uint hkrFlag = KEY_QUERY_ACCESS;
             if (bWrite)
@@ -312,7 +312,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
             try
             {
                 // The search list is built only from present devices of the class chosen above.
-                IntPtr pDevInfo = NativeMethods.SetupDiGetClassDevs(ref classGUIDDisplay, 0, IntPtr.Zero
+                IntPtr pDevInfo = NativeMethods.SetupDiGetClassDevs(ref classGuid, 0, IntPtr.Zero
                                                                                 , NativeMethods.DIGCF_PRESENT);
                 if (pDevInfo.ToInt64() != NativeMethods.INVALID_HANDLE_VALUE)
                 {
@@ -323,14 +323,14 @@ namespace MIVOVEX.ML.BackgroundSysTray
                     // The index is advanced by hand at the end of the loop body, so breaking on a
                     // match leaves diData describing the matching device, which the parent lookup
                     // below depends on.
-                    uint devInsTances = 0;
+                    uint deviceIndex = 0;
                     bool bRetValue = false;
                     /*
                      * If Extension INF, code path vice-versa. 1st GetHKRHKey with primary adapter class GUID & Inst.
                      * Then get the parent of Inst (which is WUDF/WDF) and re-trigger GetDeviceProperty with the 
                      * new handle value returned by SetupDiOpenDeviceInfo.
                      */
-                    while (NativeMethods.SetupDiEnumDeviceInfo(pDevInfo, devInsTances, ref diData))
+                    while (NativeMethods.SetupDiEnumDeviceInfo(pDevInfo, deviceIndex, ref diData))
                     {
                         hKeyDeviceDisplay = NativeMethods.SetupDiOpenDevRegKey(pDevInfo, ref diData
                                                                                         , NativeMethods.DICS_FLAG_GLOBAL
@@ -360,7 +360,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                             // on to the parent lookup.
                             bRetValue = false;
                         }
-                        ++devInsTances;
+                        ++deviceIndex;
                     }
 
                     // The parent walk runs only when the loop stopped on a device whose driver key
@@ -995,11 +995,11 @@ namespace MIVOVEX.ML.BackgroundSysTray
             data = default(T);
             // The local registry (OpenBaseKey, as OpenRemoteBaseKey is absent under Mono), here in the
             // default view rather than the forced 64-bit view used by OpenBaseRegistryKey.
-            using (RegistryKey lmKey = RegistryKey.OpenBaseKey(hive, RegistryView.Default))
+            using (RegistryKey baseKey = RegistryKey.OpenBaseKey(hive, RegistryView.Default))
             {
-                if (lmKey != null)
+                if (baseKey != null)
                 {
-                    using (RegistryKey rKey = lmKey.OpenSubKey(subFolder, RegistryKeyPermissionCheck.ReadSubTree))
+                    using (RegistryKey rKey = baseKey.OpenSubKey(subFolder, RegistryKeyPermissionCheck.ReadSubTree))
                     {
                         if (rKey != null)
                         {

@@ -50,8 +50,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.ContextualMenu
                         return false;
                     }
 
-                    var settingsListTask = await Database.GetAllCaptureSettingsAsync(null);
-                    var settings = settingsListTask;
+                    var settings = await Database.GetAllCaptureSettingsAsync(null);
                     // Only the first capture setting marked active is used; if none is active, the
                     // method ends up returning true without starting anything.
                     foreach (var setting in settings)

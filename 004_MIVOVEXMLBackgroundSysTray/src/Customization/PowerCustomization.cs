@@ -42,9 +42,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Customization
                     int dataCount = 4; // Query 4 bytes (the length of DWORD).
                     // The buffer holds exactly one DWORD, which ReadInt32 below reads in full.
                     pData = Marshal.AllocHGlobal(dataCount);
-                    // This local shadows the RegistryService class for the rest of the block.
-                    NativeMethods.WinError RegistryService = NativeMethods.RegQueryValueEx(primaryAdapter, "PSRDisableInAC", 0, ref length, pData, ref dataCount);
-                    if (RegistryService == NativeMethods.WinError.ERROR_SUCCESS && pData != IntPtr.Zero)
+                    NativeMethods.WinError queryResult = NativeMethods.RegQueryValueEx(primaryAdapter, "PSRDisableInAC", 0, ref length, pData, ref dataCount);
+                    if (queryResult == NativeMethods.WinError.ERROR_SUCCESS && pData != IntPtr.Zero)
                     {
                         try
                         {

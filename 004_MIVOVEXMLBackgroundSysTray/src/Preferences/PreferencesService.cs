@@ -36,8 +36,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Preferences
                     // Settings are read through a new PlatformInformation on every call, outside
                     // any try, so its exceptions reach the caller.
                     PlatformInformation platformInformation = new PlatformInformation();
-                    CorporateUserSettingPayload corporateUserSettingPayload = platformInformation.GetCorporateUserSetting();
-                    return corporateUserSettingPayload;
+                    return platformInformation.GetCorporateUserSetting();
 
                 case PreferenceGeneralType.Get_Lock_Display:
                     LockDisplayResultPayload lockDisplayGetResultPayload = new LockDisplayResultPayload();
@@ -80,8 +79,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Preferences
                         // The lock-display input is serialized to JSON before the driver call, so
                         // a serialization error is also logged by the catch below.
                         string data = JsonConvert.SerializeObject(inputPayload.LockDisplayInputPayloadValue);
-                        IEscapeInterface getEscapeInterface = EscapeCall.GetEscapeInterface();
-                        string setLockDisplayConfigData = getEscapeInterface.SetLockDisplayConfigData(data);
+                        IEscapeInterface escapeInterface = EscapeCall.GetEscapeInterface();
+                        string setLockDisplayConfigData = escapeInterface.SetLockDisplayConfigData(data);
                         if (setLockDisplayConfigData != null)
                         {
                             LockDisplayData setLockDisplayData = JsonConvert.DeserializeObject<LockDisplayData>(setLockDisplayConfigData);
@@ -93,9 +92,9 @@ namespace MIVOVEX.ML.BackgroundSysTray.Preferences
                             }
                         }
                     }
-                    catch (Exception getException)
+                    catch (Exception setException)
                     {
-                        LoggingServices.Instance.WriteLine<PreferencesService>("Invoke. Set_Lock_Display" + getException.Message + getException.InnerException, LogLevel.Error);
+                        LoggingServices.Instance.WriteLine<PreferencesService>("Invoke. Set_Lock_Display" + setException.Message + setException.InnerException, LogLevel.Error);
                     }
 
                     // Driver exceptions are logged and swallowed, so callers see a failed set only

@@ -448,25 +448,25 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
         /// both of its sub-objects must be non-null; otherwise the NullReferenceException
         /// propagates to the calling case's catch.
         /// </summary>
-        private async Task ApplyColorBrightnessContrast(DisplaySetColorPayload scalingPayload)
+        private async Task ApplyColorBrightnessContrast(DisplaySetColorPayload colorPayload)
         {
             DisplayColorElements brightnesscolorValue = new DisplayColorElements()
             {
-                lRed = scalingPayload.Element.BrightnessDisplayColorElements.lRed == 0 ? 0 : scalingPayload.Element.BrightnessDisplayColorElements.lRed,
-                lGreen = scalingPayload.Element.BrightnessDisplayColorElements.lGreen == 0 ? 0 : scalingPayload.Element.BrightnessDisplayColorElements.lGreen,
-                lBlue = scalingPayload.Element.BrightnessDisplayColorElements.lBlue == 0 ? 0 : scalingPayload.Element.BrightnessDisplayColorElements.lBlue,
+                lRed = colorPayload.Element.BrightnessDisplayColorElements.lRed == 0 ? 0 : colorPayload.Element.BrightnessDisplayColorElements.lRed,
+                lGreen = colorPayload.Element.BrightnessDisplayColorElements.lGreen == 0 ? 0 : colorPayload.Element.BrightnessDisplayColorElements.lGreen,
+                lBlue = colorPayload.Element.BrightnessDisplayColorElements.lBlue == 0 ? 0 : colorPayload.Element.BrightnessDisplayColorElements.lBlue,
             };
             DisplayColorElements contrastcolorValue = new DisplayColorElements()
             {
-                lRed = scalingPayload.Element.ContrastDisplayColorElements.lRed == 0 ? 0 : scalingPayload.Element.ContrastDisplayColorElements.lRed,
-                lGreen = scalingPayload.Element.ContrastDisplayColorElements.lGreen == 0 ? 0 : scalingPayload.Element.ContrastDisplayColorElements.lGreen,
-                lBlue = scalingPayload.Element.ContrastDisplayColorElements.lBlue == 0 ? 0 : scalingPayload.Element.ContrastDisplayColorElements.lBlue,
+                lRed = colorPayload.Element.ContrastDisplayColorElements.lRed == 0 ? 0 : colorPayload.Element.ContrastDisplayColorElements.lRed,
+                lGreen = colorPayload.Element.ContrastDisplayColorElements.lGreen == 0 ? 0 : colorPayload.Element.ContrastDisplayColorElements.lGreen,
+                lBlue = colorPayload.Element.ContrastDisplayColorElements.lBlue == 0 ? 0 : colorPayload.Element.ContrastDisplayColorElements.lBlue,
             };
 
 
             // The payload Type is passed through only for logging; the same call is made for
             // Brightness and Contrast.
-            await ProcessColorSetting(scalingPayload.Type, scalingPayload.DeviceId, brightnesscolorValue, contrastcolorValue);
+            await ProcessColorSetting(colorPayload.Type, colorPayload.DeviceId, brightnesscolorValue, contrastcolorValue);
             await Task.CompletedTask;
         }
 

@@ -40,7 +40,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                         payload.AGSBridgePayload.MethodStrArguments = new List<string>() { fullFilePath, string.Empty };
 
                         AGSService agsService = new AGSService();
-                        var agsResult = await agsService.Invoke(payload.AGSBridgePayload);
+                        await agsService.Invoke(payload.AGSBridgePayload);
                     }
                     else
                     {

@@ -16,7 +16,6 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
 
         public static async Task<TitanSDKPayload> InvokeAsync(TitanSDKRequestPayload payload)
         {
-            string strFunction = string.Empty;
             TitanSDKPayload sdkPayload = new TitanSDKPayload();
 
             if (payload == null)
@@ -154,11 +153,11 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                 if (sharedParams.EnableAudio == 1)
                 {
                     sharedParams.StrAudioDeviceName = string.Empty;
-                    sharedParams.AudioBitrate = (uint)(payload.AudioBitrate != 0 ? payload.AudioBitrate * 1000 : 128000);
+                    sharedParams.AudioBitrate = payload.AudioBitrate != 0 ? payload.AudioBitrate * 1000 : 128000;
                 }
                 sharedParams.PresetId = 0;
 
-                retValue = (int)startStreaming(ref sharedParams);
+                retValue = startStreaming(ref sharedParams);
                 
                 if (retValue == (int)TitanReturnStatus.ErrorSuccess)
                 {
@@ -223,7 +222,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.RequestHandlers
                     try
                     {
                         StopStreamingFunctionType stopStreaming = (StopStreamingFunctionType)Marshal.GetDelegateForFunctionPointer(pFunction, typeof(StopStreamingFunctionType));
-                        retValue = (int)stopStreaming();
+                        retValue = stopStreaming();
                     }
                     catch (ArgumentException)
                     {

@@ -36,7 +36,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Support
 					return await Task.FromResult(captchaPayload).ConfigureAwait(true);
 				}
 
-				var rng = new StringBuilder();
+				var code = new StringBuilder();
 				using (var rngCryptoServiceProvider = new RNGCryptoServiceProvider())
 				{
 					int randomValueInt;
@@ -53,7 +53,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Support
 					{
 						rngCryptoServiceProvider.GetBytes(randomBytes);
 						randomValueInt = Math.Abs(BitConverter.ToInt32(randomBytes, 0)) % SupportConstants.CaptchaEasterEggs.Count;
-						rng.Append(SupportConstants.CaptchaEasterEggs[randomValueInt]);
+						code.Append(SupportConstants.CaptchaEasterEggs[randomValueInt]);
 						easterEgg = true;
 					}
 					else if (alphabetPayload != null && !string.IsNullOrEmpty(alphabetPayload.Alphabet))
@@ -64,7 +64,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Support
 							// Modulo over the alphabet length picks each character; with a length
 							// of 36, a value of 1000 picks index 28.
 							randomValueInt = Math.Abs(BitConverter.ToInt32(randomBytes, 0)) % alphabetPayload.Alphabet.Length;
-							rng.Append(alphabetPayload.Alphabet[randomValueInt]);
+							code.Append(alphabetPayload.Alphabet[randomValueInt]);
 						}
 					}
 					else
@@ -76,9 +76,9 @@ namespace MIVOVEX.ML.BackgroundSysTray.Support
 				}
 
 				var generateResults = false;
-				captchaPayload.Code = rng.ToString();
+				captchaPayload.Code = code.ToString();
 				// The image is fixed at 275 by 50 pixels whatever the code length.
-				generateResults = await GenerateCaptcha(rng.ToString(), 275, 50, easterEgg).ConfigureAwait(true);
+				generateResults = await GenerateCaptcha(code.ToString(), 275, 50, easterEgg).ConfigureAwait(true);
 
 				if (!generateResults)
 				{
@@ -111,10 +111,10 @@ namespace MIVOVEX.ML.BackgroundSysTray.Support
 
 			try
 			{
-				var tempHelper = new StreamReader();
+				var streamReader = new StreamReader();
 				// Blocks on the synthesis task, so the calling thread waits for speech to be
 				// produced.
-				var voiceAsBytes = tempHelper.GetVoiceStreamFromKey(payload.Code).GetAwaiter().GetResult();
+				var voiceAsBytes = streamReader.GetVoiceStreamFromKey(payload.Code).GetAwaiter().GetResult();
 
 				if (voiceAsBytes != null)
 				{
@@ -159,8 +159,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Support
 			{
 				using (Pen penBackground = new Pen(Color.White))
 				using (Pen penEasterEgg = new Pen(Color.Black))
-				using (SolidBrush brushBlack1 = new SolidBrush(Color.Black))
-				using (SolidBrush brushBlack2 = new SolidBrush(Color.White))
+				using (SolidBrush brushBlack = new SolidBrush(Color.Black))
+				using (SolidBrush brushWhite = new SolidBrush(Color.White))
 				using (SolidBrush brush1 = new SolidBrush(Color.Gray))
 				using (SolidBrush brush2 = new SolidBrush(Color.DimGray))
 				using (SolidBrush brush3 = new SolidBrush(Color.DarkGray))
@@ -184,12 +184,12 @@ namespace MIVOVEX.ML.BackgroundSysTray.Support
 							if (easterEgg)
 							{
 								g.DrawRectangle(penEasterEgg, rect);
-								g.FillRectangle(brushBlack1, rect);
+								g.FillRectangle(brushBlack, rect);
 							}
 							else
 							{
 								g.DrawRectangle(penBackground, rect);
-								g.FillRectangle(brushBlack2, rect);
+								g.FillRectangle(brushWhite, rect);
 							}
 
 							for (int i = 0; i < key.Length; i++)
@@ -207,11 +207,11 @@ namespace MIVOVEX.ML.BackgroundSysTray.Support
 									// taken.
 									switch (_random.Next(4))
 									{
-										case 0: brushSegment = brushBlack1; break;
+										case 0: brushSegment = brushBlack; break;
 										case 1: brushSegment = brush1; break;
 										case 2: brushSegment = brush2; break;
 										case 3: brushSegment = brush3; break;
-										default: brushSegment = brushBlack2; break;
+										default: brushSegment = brushWhite; break;
 									}
 
 									switch (_random.Next(3))

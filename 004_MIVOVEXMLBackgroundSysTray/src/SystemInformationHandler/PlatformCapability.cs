@@ -131,16 +131,16 @@ namespace MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler
                     GenCore = F.CoreFamily.Gen12; // Gen12 and Gen12LP, High end platforms
                     break;
 
-                // Traced thresholds: an enum value of 27 gives GEN9LP, values from 28 to 1209 give
-                // GEN11, and 1210 or more gives Gen12. Every path sets a non-Undefined family, so
-                // the result is cached once the block has been fetched.
+                // Traced thresholds: below IGFX_ICELAKE gives GEN9LP, below IGFX_DG1 gives GEN11,
+                // and the rest Gen12. Every path sets a non-Undefined family, so the result is
+                // cached once the block has been fetched.
                 default:
                     // If none of the predefined then select based on  value
-                    if ((int)_systemInformation.MivovexPlatformInfo.ProductFamily < 28)
+                    if ((int)_systemInformation.MivovexPlatformInfo.ProductFamily < (int)GFX_PRODUCT_FAMILY.IGFX_ICELAKE)
                     {
                         GenCore = F.CoreFamily.GEN9LP;
                     }
-                    else if ((int)_systemInformation.MivovexPlatformInfo.ProductFamily < 1210)
+                    else if ((int)_systemInformation.MivovexPlatformInfo.ProductFamily < (int)GFX_PRODUCT_FAMILY.IGFX_DG1)
                     {
                         GenCore = F.CoreFamily.GEN11;
                     }
