@@ -197,14 +197,10 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display.EDID
                 //Gamma
                 {
                     //Get Gamma (for analog displays only - 0x17)
-                    byte c = ReadByte(24);
-                    byte[] rgb = ReadBytes(72, 0x11);
                     // Byte 23 stores gamma times 100 minus 100, so a stored 120 gives (120 + 100)
                     // / 100 = 2.2.
                     generalInformation.Gamma = (ReadByte(23) + 100) / 100.0;
                 }
-
-                ulong pixelClock = ReadInt(20, 0, 4);
 
                 // Bytes 21 and 22 hold the screen size in centimetres; multiplying by 0.393701
                 // gives inches, so 53 cm becomes 20.87.
@@ -296,7 +292,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display.EDID
                 int uid = DisplayManager.IsDisplayIDValid(displayUID);
                 // IsDisplayIDValid returns -1 for an unknown ID; then no driver call is made, edid
                 // keeps its contents and the status stays Success.
-                if (uid != -1)
+                if (uid != DisplayManager.InvalidDisplayID)
                 {
                     // The driver fills edid in place.
                     stat = escInterface.GetEDID(uid, blockNum, ref edid);
@@ -440,7 +436,6 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display.EDID
             // together.
             try
             {
-                int ModeCount = 0;
                 int i;
                 int Mask;/* Mask used for decoding*/
                 // Only EDID 1.x layouts are decoded; any other major version leaves the list
@@ -483,7 +478,6 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display.EDID
                                     supported_mode.bInterlaced = SCAN_LINE_ORDER.LINE_SCAN_ORDER_NOT_INTERLACED;
                                 }
                                 AddSupportedMode(supported_mode);
-                                ModeCount++;
                             }
                             Mask >>= 1;
                             // For byte 2, setting j to 8 ends the inner loop after its first pass,
@@ -559,7 +553,6 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display.EDID
                                     supported_mode.bInterlaced = SCAN_LINE_ORDER.LINE_SCAN_ORDER_NOT_INTERLACED;
                                 }
                                 AddSupportedMode(supported_mode);
-                                ModeCount++;
                             }
                         }
                         s += NEXTRATEOFFSET;
@@ -582,10 +575,6 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display.EDID
                                 {/* Copy the contents from the DetailedRates to another buffer which is the size of the CEA structure */
                                     DetailedCEARates[l] = oEDID_VERSION1_STRUCTURE_BLOCK1.ucEDID_DetailedRates[(i * 18) + l];
                                 }
-                                byte[] PixelClockChecker = new byte[2];
-                                //Check the pixel clocks
-                                PixelClockChecker[0] = oEDID_VERSION1_STRUCTURE_BLOCK1.ucEDID_DetailedRates[i];
-                                PixelClockChecker[1] = oEDID_VERSION1_STRUCTURE_BLOCK1.ucEDID_DetailedRates[i + 1];
 
                                 // GetModeFromDTDMode turns the mapped descriptor into width,
                                 // height, refresh rate and interlace flag.
@@ -658,7 +647,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display.EDID
                                 // Tag bits equal to 0x40 are tag 2, a video data block.
                                 if ((oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i] & CEA_DATABLOCK_TAG_MASK) == 0x40)
                                 {
-                                    length = oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i] & PIXELOFFSET;
+                                    length = oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i] & CEA_DATABLOCK_LENGTH_MASK;
                                     // The short video descriptors follow the header byte, and the
                                     // call adds their modes directly to SupportedModes.
                                     GetModeFromShortVideoDescriptor(i, length);
@@ -666,7 +655,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display.EDID
                                 }
                                 else
                                 {
-                                    i += oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i] & PIXELOFFSET;
+                                    i += oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i] & CEA_DATABLOCK_LENGTH_MASK;
                                 }
                             }
 
@@ -723,15 +712,15 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display.EDID
                 // low byte 0x80 give (7 << 8) | 0x80 = 1920.
                 int HA = ((dtdMode.ucHAHBL_high >> 4) << 8) | (dtdMode.ucHA_low);
                 int VA = ((dtdMode.ucVAVBL_high >> 4) << 8) | (dtdMode.ucVA_low);
-                // HBlank and VBlank hold the total line and frame lengths: the blanking from the
+                // hTotal and vTotal hold the total line and frame lengths: the blanking from the
                 // lower nibble and its low byte, plus the active size. Example: high byte 0x71
                 // with blank low byte 0x18 gives 0x118 = 280, so the total is 2200; 1080 active
                 // lines with 45 blank give 1125.
-                int HBlank = (((dtdMode.ucHAHBL_high & 0xF) << 8) | (dtdMode.ucHBL_low)) + HA;
-                int VBlank = (((dtdMode.ucVAVBL_high & 0xF) << 8) | (dtdMode.ucVBL_low)) + VA;
+                int hTotal = (((dtdMode.ucHAHBL_high & 0xF) << 8) | (dtdMode.ucHBL_low)) + HA;
+                int vTotal = (((dtdMode.ucVAVBL_high & 0xF) << 8) | (dtdMode.ucVBL_low)) + VA;
                 // wPixelClock is in units of 10 kHz, so multiplying by 10000 gives hertz: 14850 *
                 // 10000 / (2200 * 1125) = 60.0 Hz.
-                double dRefreshRate = ((dtdMode.wPixelClock * 10000) / (double)(HBlank * VBlank));
+                double dRefreshRate = ((dtdMode.wPixelClock * 10000) / (double)(hTotal * vTotal));
                 getMode.Width = (short)HA;
                 getMode.Height = (short)VA;
                 // Bit 7 of the flags byte marks an interlaced timing, whose vertical active count
@@ -744,7 +733,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display.EDID
                 }
                 // A zero total makes the division give infinity or NaN rather than throw, so the
                 // rate is taken only when both totals are nonzero; otherwise RefreshRate stays 0.
-                if (HBlank != 0 && VBlank != 0 && dRefreshRate != 0)
+                if (hTotal != 0 && vTotal != 0 && dRefreshRate != 0)
                 {
                     // The fraction decides the rounding: above 0.5 rounds up, 0.5 or below
                     // truncates, so 59.94 becomes 60 and 50.5 becomes 50.
@@ -820,12 +809,9 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display.EDID
                 int dCount;
                 int dLength = 0;
                 int i = 0;
-                int newdesclength = 0;
-                long oui_length = 0;
-                long offsetsize = 0;
+                int ieeeRegId = 0;
+                long hdmiVicCount = 0;
                 byte offset;
-                EDID_VERSION1_STRUCTURE_BLOCK2 oExt_block = new EDID_VERSION1_STRUCTURE_BLOCK2();
-                oExt_block = oEDID_VERSION1_BLOCK2;
                 // Byte 2 of the extension bounds the data block collection; with 4 or less there
                 // are no blocks to scan.
                 int dTotalCount = oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[2];
@@ -838,51 +824,51 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display.EDID
                     while (dCount > 0)
                     {
                         // The low five bits of the header are the payload length.
-                        dLength = oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i] & PIXELOFFSET;
+                        dLength = oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i] & CEA_DATABLOCK_LENGTH_MASK;
                         // Tag 3, shifted down from the top three bits, is a vendor-specific block.
                         if (((oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i] & CEA_DATABLOCK_TAG_MASK) >> 5) == CEA_VENDOR_DATABLOCK)
                         {
                             i += 1;
                             // The three bytes after the header form the IEEE identifier, least
                             // significant byte first; i now points at its first byte.
-                            newdesclength = (oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i + 2] << 16);
-                            newdesclength |= (oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i + 1] << 8);
-                            newdesclength |= oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i];
-                            if (CEA_HDMI_IEEE_REG_ID == newdesclength)
+                            ieeeRegId = (oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i + 2] << 16);
+                            ieeeRegId |= (oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i + 1] << 8);
+                            ieeeRegId |= oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i];
+                            if (CEA_HDMI_IEEE_REG_ID == ieeeRegId)
                             {
                                 // The flags byte checked next is payload byte i + 7, and it counts
                                 // only when the payload is longer than 7 bytes.
                                 bool bChkLen = dLength > 7;
-                                byte Temp3Byte = oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i + 7];
+                                byte hdmiFlags = oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i + 7];
                                 // Bit 5 of that byte says extended HDMI video data follows; bits 7
                                 // and 6 say whether two optional latency byte pairs come first,
                                 // which moves the length byte from i + 9 to i + 11 or i + 13.
-                                if (bChkLen && ((Temp3Byte & (1 << 5)) != 0))
+                                if (bChkLen && ((hdmiFlags & (1 << 5)) != 0))
                                 {
-                                    if ((Temp3Byte & (1 << 7)) != 0)
+                                    if ((hdmiFlags & (1 << 7)) != 0)
                                     {
-                                        if ((Temp3Byte & (1 << 6)) != 0)
+                                        if ((hdmiFlags & (1 << 6)) != 0)
                                         {
                                             // The count of HDMI video codes is the top three bits
                                             // of the length byte, so 0 to 7, and the codes start
                                             // on the byte after it.
-                                            oui_length = (oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i + 13] & 0xE0) >> 5;
-                                            offsetsize = offset = 14;
+                                            hdmiVicCount = (oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i + 13] & 0xE0) >> 5;
+                                            offset = 14;
                                         }
                                         else
                                         {
-                                            oui_length = (oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i + 11] & 0xE0) >> 5;
-                                            offsetsize = offset = 12;
+                                            hdmiVicCount = (oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i + 11] & 0xE0) >> 5;
+                                            offset = 12;
                                         }
                                     }
                                     else
                                     {
-                                        oui_length = (oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i + 9] & 0xE0) >> 5;
-                                        offsetsize = offset = 10;
+                                        hdmiVicCount = (oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i + 9] & 0xE0) >> 5;
+                                        offset = 10;
                                     }
                                     // Each code byte is matched against the 4K table; unknown
                                     // codes give a zero width and are skipped.
-                                    for (int c4kModes = 0; c4kModes < oui_length; c4kModes++)
+                                    for (int c4kModes = 0; c4kModes < hdmiVicCount; c4kModes++)
                                     {
                                         f4kx2KModes = Get_4Kx2KModes((oEDID_VERSION1_BLOCK2.ucEDID_Extendedblock[i + offset + c4kModes]));
 
@@ -1078,7 +1064,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display.EDID
                 uint edidIndex;
                 // edidIndex takes 0, 16 and so on up to 112: eight rows of sixteen bytes covering
                 // all 128 bytes of block 0.
-                for (edidIndex = 0; edidIndex < 126; edidIndex = (uint)(edidIndex + 16))
+                for (edidIndex = 0; edidIndex < 126; edidIndex += 16)
                 {
                     // Each byte is written as two upper-case hex digits followed by a space; the
                     // fixed culture keeps the digits the same in every locale.
@@ -1107,7 +1093,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display.EDID
                     // Each pass prints the sixteen-byte rows of Data2.
                     for (int j = 1; j <= oEDID_VERSION1_STRUCTURE_BLOCK1.ucEDID_ExtensionFlag; ++j)
                     {
-                        for (edidIndex = 0; edidIndex < 126; edidIndex = (uint)(edidIndex + 16))
+                        for (edidIndex = 0; edidIndex < 126; edidIndex += 16)
                         {
                             sb.Append(Data2[edidIndex + 0x0].ToString("X2", CultureInfo.CreateSpecificCulture("en-US")) + " " +
                                         Data2[edidIndex + 0x1].ToString("X2", CultureInfo.CreateSpecificCulture("en-US")) + " " +
