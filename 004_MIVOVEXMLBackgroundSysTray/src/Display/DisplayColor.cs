@@ -50,7 +50,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
         public static void GenerateDefaultGammaRamp(ref MIVOVEX_Gamma gammaBuffer)
         {
             Int32 n;
-            double gammaModifier, gammaCorrection, rGamma, rGammaModifier, rContrast;
+            double gammaModifier, gammaCorrection, rGamma, rGammaModifier, rBrightness;
             double currentGammaInput;
             UInt32 gammaBaseInput, gammaTargetValue;
             Int32 val = 0;
@@ -63,7 +63,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
             try
             {
                 double r;
-                int o;
+                int contrastOffset;
 
                 rGamma = gamma;
                 // A gamma of 0 would make the exponent 100 / rGamma divide by zero, so it is
@@ -76,23 +76,22 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                 // 200 gives 0.5, which lifts the midtones.
                 rGammaModifier = (100 / rGamma);
 
-                // rContrast holds the brightness value here and is added as a flat offset to every
-                // input step.
-                rContrast = brightness;
+                // rBrightness is added as a flat offset to every input step.
+                rBrightness = brightness;
                 r = contrast;
 
                 // For now, handling only linear calculations. logarithmic don't provide noticeable difference
-                o = (int)r - 50;
+                contrastOffset = (int)r - 50;
                 // Contrast scales the input linearly. At 50 the slope is 1. Below 50 it falls to 0
                 // at contrast 0 (25 gives 0.5). Above 50 it rises to 5 at contrast 100 (75 gives
                 // 3).
-                if (o == 0)
+                if (contrastOffset == 0)
                 {
                     gammaModifier = 1;
                 }
-                else if(o < 0)
+                else if(contrastOffset < 0)
                 {
-                    gammaModifier = 1 - (Math.Abs(o) / 50f);
+                    gammaModifier = 1 - (Math.Abs(contrastOffset) / 50f);
                 }
                 else
                 {
@@ -103,7 +102,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                 for (n = 0; n < 256; n++)
                 {
                     // Modify input with added Brightness & Contrast
-                    gammaBaseInput = (UInt32)(n * gammaModifier + rContrast);
+                    gammaBaseInput = (UInt32)(n * gammaModifier + rBrightness);
 
                     // Normalises the adjusted input to the 0..1 range so that the power function
                     // keeps 0 at 0 and 1 at 1.
@@ -120,7 +119,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                     }
                     // base * x^e / x with x = base / 255 reduces to 255 * x^e. With the fixed
                     // inputs e is 1, so the target equals n.
-                    gammaCorrection = (double)gammaCorrection / (double)currentGammaInput;
+                    gammaCorrection = gammaCorrection / currentGammaInput;
 
                     gammaTargetValue = (UInt32)((double)gammaBaseInput * gammaCorrection);
 
@@ -142,17 +141,17 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                             // The shift by 8 moves the 0..255 value into the 16-bit ramp range.
                             // With the neutral inputs n = 128 becomes 32768 and n = 255 becomes
                             // 65280, the same value as the high byte shifted.
-                            gammaBuffer.Red[n] = (UInt32)gammaTargetValue;
+                            gammaBuffer.Red[n] = gammaTargetValue;
                             gammaBuffer.Red[n] = gammaBuffer.Red[n] << 8;
                         }
                         else if (val == 1)
                         {
-                            gammaBuffer.Green[n] = (UInt32)gammaTargetValue;
+                            gammaBuffer.Green[n] = gammaTargetValue;
                             gammaBuffer.Green[n] = gammaBuffer.Green[n] << 8;
                         }
                         else
                         {
-                            gammaBuffer.Blue[n] = (UInt32)gammaTargetValue;
+                            gammaBuffer.Blue[n] = gammaTargetValue;
                             gammaBuffer.Blue[n] = gammaBuffer.Blue[n] << 8;
                         }
                     }
@@ -236,7 +235,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                     if (Temp <= 0)
                     {
                         //Corrected according to msdn(for display driver actual implementation)
-                        gammaModifier = 1 - ((double)Math.Abs(Temp) / (double)50);
+                        gammaModifier = 1 - (Math.Abs(Temp) / (double)50);
                     }
                     else
                     {
@@ -253,7 +252,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                         curGammaInput = i * gammaModifier + rBrightness;
 
                         //Divide by 255 as per msdn
-                        curGammaInput = (double)(255.0 * Math.Pow((double)curGammaInput / 255, rGammaModifier));
+                        curGammaInput = 255.0 * Math.Pow(curGammaInput / 255, rGammaModifier);
 
                         //multiply by 256 as per msdn
                         curGammaInput *= 256.0;
@@ -261,12 +260,12 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                         curGammaInput += 0.5;
 
                         //Cap values between 0 & 65535 as per msdn
-                        if (curGammaInput > 65535.0)
+                        if (curGammaInput > MAX_GAMMA_RAMP_VALUE)
                         {
                             // Large contrast or brightness can push the value past the 16-bit
                             // range, so it is capped. Negative brightness can push it below 0, so
                             // that is clamped too.
-                            curGammaInput = 65535.0;
+                            curGammaInput = MAX_GAMMA_RAMP_VALUE;
                         }
                         if (curGammaInput < 0)
                         {
@@ -456,7 +455,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
             {
                 // A result of -1 marks an unknown display id, and the call then does nothing.
                 int id = DisplayManager.IsDisplayIDValid(displayUID);
-                if (id != -1)
+                if (id != DisplayManager.InvalidDisplayID)
                 {
                     // Make a duplicate so we can remove and modify the desired value without breaking the Enumerator
                     DisplayColorData[] colorData = _colorData.ToArray();
@@ -482,7 +481,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                                     ref colorData[curDisplay].ColorFeatures.GammaData,
                                     colorData[curDisplay]);
                                 EscapeCall m_escInterface = EscapeCall.GetEscapeInterface();
-                                NativeMethods.NTStatus status = m_escInterface.SetBrightnessContrast(colorData[curDisplay]);
+                                m_escInterface.SetBrightnessContrast(colorData[curDisplay]);
                                 // Clearing the flag means later calls for this display skip the
                                 // default step and only recompute the ramp.
                                 colorData[curDisplay].ColorFeatures.GammaData.LoadDefault = false;
@@ -495,7 +494,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                                     colorData[curDisplay]);
 
                                 EscapeCall m_escInterface = EscapeCall.GetEscapeInterface();
-                                NativeMethods.NTStatus status = m_escInterface.SetBrightnessContrast(colorData[curDisplay]);
+                                m_escInterface.SetBrightnessContrast(colorData[curDisplay]);
                             }
 
                             break;
@@ -524,7 +523,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
             try
             {
                 int id = DisplayManager.IsDisplayIDValid(displayUID);
-                if(id != -1)
+                if(id != DisplayManager.InvalidDisplayID)
                 {
                     // Make a duplicate so we can remove and modify the desired value without breaking the Enumerator
                     DisplayColorData[] colorData = _colorData.ToArray();
@@ -538,7 +537,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                             colorData[curDisplay].Saturation = saturation;
 
                             EscapeCall m_escInterface = EscapeCall.GetEscapeInterface();
-                            NativeMethods.NTStatus status = m_escInterface.SetHueSaturation(colorData[curDisplay]);
+                            m_escInterface.SetHueSaturation(colorData[curDisplay]);
                             break;
                         }
                     }
@@ -563,7 +562,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
             {
                 int id = DisplayManager.IsDisplayIDValid(displayUID);
                 DisplayColorData[] colorData = _colorData.ToArray();
-                for (int curDisplay = 0; id != -1 && curDisplay < colorData.Length; curDisplay++)
+                for (int curDisplay = 0; id != DisplayManager.InvalidDisplayID && curDisplay < colorData.Length; curDisplay++)
                 {
                     if (colorData[curDisplay].DisplayID == id)
                     {
@@ -593,7 +592,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                 // Unlike the setters, this needs no cached record; it queries the driver directly
                 // by id and returns false for an unknown id or an error.
                 int id = DisplayManager.IsDisplayIDValid(displayUID);
-                if (id != -1)
+                if (id != DisplayManager.InvalidDisplayID)
                 {
                     EscapeCall m_escInterface = EscapeCall.GetEscapeInterface();
                     return m_escInterface.GetYCbCr(id);
@@ -616,7 +615,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
             try
             {
                 int id = DisplayManager.IsDisplayIDValid(displayUID);
-                if (id != -1)
+                if (id != DisplayManager.InvalidDisplayID)
                 {
                     // Make a duplicate so we can remove and modify the desired value without breaking the Enumerator
                     DisplayColorData[] colorData = _colorData.ToArray();
@@ -656,7 +655,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                 // Reads the live driver value by id without touching the cache, and returns false
                 // for an unknown id or on an exception.
                 int id = DisplayManager.IsDisplayIDValid(displayUID);
-                if (id != -1)
+                if (id != DisplayManager.InvalidDisplayID)
                 {
                     EscapeCall m_escInterface = EscapeCall.GetEscapeInterface();
                     return m_escInterface.GetColorAccuracyValue(id);
@@ -679,7 +678,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
             try
             {
                 int id = DisplayManager.IsDisplayIDValid(displayUID);
-                if (id != -1)
+                if (id != DisplayManager.InvalidDisplayID)
                 {
                     // Make a duplicate so we can remove and modify the desired value without breaking the Enumerator
                     DisplayColorData[] colorData = _colorData.ToArray();

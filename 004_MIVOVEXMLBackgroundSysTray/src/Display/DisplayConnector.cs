@@ -33,7 +33,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                 // the defaults left them.
                 GetAdaptiveSyncInfo(displayID, ref connectorFeatures.adaptiveSync);
 
-                bool colorManagement = false;
+                bool isHdmi = false;
                 EscapeCall m_escInterface = EscapeCall.GetEscapeInterface();
 
                 HDMIData result = HDMIData.False;
@@ -42,10 +42,10 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                 m_escInterface.GetDisplayHDMIInfo((uint)displayID, ref result);
                 if (result == HDMIData.True)
                 {
-                    colorManagement = true;
+                    isHdmi = true;
                 }
 
-                if (colorManagement)
+                if (isHdmi)
                 {
                     // On a failed status the record keeps whatever GetHDMIInfo wrote, with no
                     // aspect ratio check applied.

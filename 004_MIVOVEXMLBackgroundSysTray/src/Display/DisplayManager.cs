@@ -258,7 +258,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 						}
 						// Entries are kept only when the UID is not -1. After the fallback above,
 						// that happens only when the target id itself casts to -1.
-						if (displayAdapter.displayUID != -1)
+						if (displayAdapter.displayUID != InvalidDisplayID)
 						{
 							_displayAdapters.Add(displayAdapter);
 						}
@@ -360,7 +360,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 					{
 						refreshRate = CalculateInterlacedRR(refreshRate);
 					}
-					if (ValidResolution(displayUID, (Int32)mode.dmPelsWidth, (Int32)mode.dmPelsHeight, mode.dmDisplayOrientation,
+					if (ValidResolution(displayUID, mode.dmPelsWidth, mode.dmPelsHeight, mode.dmDisplayOrientation,
 						refreshRate, driverModes, modeValidation, ref bCustom) == true)
 					{
 						modes.Add(CreateDisplayMode(deviceName, displayUID, mode, bCustom, driverModes));
@@ -430,11 +430,11 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 			string dispMode = string.Empty;
 			try
 			{
-				foreach (DisplayAdapter adapters in _displayAdapters)
+				foreach (DisplayAdapter adapter in _displayAdapters)
 				{
-					if (adapters.Primary)
+					if (adapter.Primary)
 					{
-						DisplayMode currentMode = adapters.CurrentMode;
+						DisplayMode currentMode = adapter.CurrentMode;
 						dispMode = currentMode.ToString();
 						break;
 					}
@@ -457,11 +457,11 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 			DisplayMode displayMode = new DisplayMode();
 			try
 			{
-				foreach (DisplayAdapter adapters in _displayAdapters)
+				foreach (DisplayAdapter adapter in _displayAdapters)
 				{
-					if (adapters.targetID == targetID)
+					if (adapter.targetID == targetID)
 					{
-						displayMode = adapters.CurrentMode;
+						displayMode = adapter.CurrentMode;
 						break;
 					}
 				}
@@ -482,11 +482,11 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 			DisplayAdapter displayAdapter = new DisplayAdapter();
 			try
 			{
-				foreach (DisplayAdapter adapters in _displayAdapters)
+				foreach (DisplayAdapter adapter in _displayAdapters)
 				{
-					if (targetID == adapters.displayUID)
+					if (targetID == adapter.displayUID)
 					{
-						displayAdapter = adapters;
+						displayAdapter = adapter;
 						break;
 					}
 				}
@@ -508,9 +508,9 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 			try
 			{
 				Int32 i32DisplayIndex = Int32.Parse(displayUID, CultureInfo.InvariantCulture);
-				foreach (DisplayAdapter adapters in _displayAdapters)
+				foreach (DisplayAdapter adapter in _displayAdapters)
 				{
-					if (i32DisplayIndex == adapters.displayUID)
+					if (i32DisplayIndex == adapter.displayUID)
 					{
 						return i32DisplayIndex;
 					}
@@ -520,7 +520,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 			{
 				LoggingServices.Instance.WriteLine<SystrayAppContext>("IsDisplayIDValid. Exception:" + ex.Message + ex.InnerException, LogLevel.Error);
 			}
-			return -1;
+			return InvalidDisplayID;
 		}
 
 		/// <summary>
@@ -532,11 +532,11 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 			try
 			{
 				Int32 i32DisplayIndex = Int32.Parse(displayUID, CultureInfo.InvariantCulture);
-				foreach (DisplayAdapter adapters in _displayAdapters)
+				foreach (DisplayAdapter adapter in _displayAdapters)
 				{
-					if (i32DisplayIndex == adapters.displayUID)
+					if (i32DisplayIndex == adapter.displayUID)
 					{
-						return adapters.OSDeviceName;
+						return adapter.OSDeviceName;
 					}
 				}
 			}
@@ -665,11 +665,11 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 			// Returns the first adapter marked primary in list order, or -1 when none is.
 			try
 			{
-				foreach (DisplayAdapter adapters in _displayAdapters)
+				foreach (DisplayAdapter adapter in _displayAdapters)
 				{
-					if (adapters.Primary)
+					if (adapter.Primary)
 					{
-						return adapters.displayUID;
+						return adapter.displayUID;
 					}
 				}
 			}
@@ -677,7 +677,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 			{
 				LoggingServices.Instance.WriteLine<SystrayAppContext>("GetPrimaryDisplayID. Exception:" + ex.Message + ex.InnerException, LogLevel.Error);
 			}
-			return -1;
+			return InvalidDisplayID;
 		}
 
 		public static String GetPrimaryDisplay()
@@ -903,11 +903,11 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 				Int32 displayID = IsDisplayIDValid(displayUID);
 				if (displayID != InvalidDisplayID)
 				{
-					foreach (DisplayAdapter adapters in _displayAdapters)
+					foreach (DisplayAdapter adapter in _displayAdapters)
 					{
-						if (adapters.displayUID == displayID)
+						if (adapter.displayUID == displayID)
 						{
-							if (adapters.Active)
+							if (adapter.Active)
 							{
 								ret = DeActivateDisplay(displayID);
 							}
@@ -1220,7 +1220,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 			// nominal rate. Only nominal rates of 24, 30, 60 and 100 are recognised; any other
 			// whole-hertz value from GetHz returns NotSupported. An interlaced signal has its
 			// clock doubled first.
-			UInt64 currentClock = (UInt64)videoSignalInfo.pixelRate;
+			UInt64 currentClock = videoSignalInfo.pixelRate;
 			UInt32 htotal = videoSignalInfo.totalSize.cx;
 			UInt32 vtotal = videoSignalInfo.totalSize.cy;
 			Boolean bInterlaced = videoSignalInfo.ScanLineOrdering == DCScanLineOrdering.Interlaced ? true : false;
@@ -1270,7 +1270,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 				// 148,351,648 scales to 1,483,516,480,000, below the window, but becomes
 				// 1,484,999,996,480 after the raise, giving PatternMatch. Callers then look up and
 				// report the rate one lower, 59 instead of 60.
-				UInt64 calcVal = ((UInt64)requiredClock * 1001 / 1000);
+				UInt64 calcVal = (requiredClock * 1001 / 1000);
 
 				if ((calcVal >= MinClock) && (calcVal <= MaxClock))
 				{
@@ -3780,8 +3780,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 			{
 				displayMode.DeviceName = deviceName;
 				displayMode.DisplayUID = displayUID;
-				displayMode.Width = (Int32)mode.dmPelsWidth;
-				displayMode.Height = (Int32)mode.dmPelsHeight;
+				displayMode.Width = mode.dmPelsWidth;
+				displayMode.Height = mode.dmPelsHeight;
 				displayMode.RefreshRate = (Int32)mode.dmDisplayFrequency;
 				displayMode.BitsPerPixel = mode.dmBitsPerPel;
 				displayMode.xPosition = mode.dmPosition.x;

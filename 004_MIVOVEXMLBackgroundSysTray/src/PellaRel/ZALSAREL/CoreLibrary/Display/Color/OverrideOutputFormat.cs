@@ -84,7 +84,7 @@ namespace PellaRel.ZALSAREL.CoreLibrary.Display.Color
         {
             NativeMethods.NTStatus ntStatus = NativeMethods.NTStatus.InvalidParameters;
             int displayIndex = DisplayManager.IsDisplayIDValid(displayUID);
-            if (displayIndex != -1)
+            if (displayIndex != DisplayManager.InvalidDisplayID)
             {
                 IEscapeInterface EscapeInterface = new EscapeCall().GetEscapeInterface(displayIndex);
                 OverrideOutputFormatPayload currentColorValuePayload = new OverrideOutputFormatPayload();
