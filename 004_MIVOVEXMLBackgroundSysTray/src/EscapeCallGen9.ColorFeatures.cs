@@ -32,20 +32,20 @@ namespace MIVOVEX.ML.BackgroundSysTray
             float[,] Mt3 = new float[num1 + 1, num1 + 1];
             float[,] Mt4 = new float[num1 + 1, num1 + 1];
             float[,] Mt5 = new float[num1 + 1, num1 + 1];
-            EscapeCallGen9.COORDINATE coordinate1 = new EscapeCallGen9.COORDINATE();
-            EscapeCallGen9.COORDINATE coordinate2 = new EscapeCallGen9.COORDINATE();
-            EscapeCallGen9.COORDINATE coordinate3 = new EscapeCallGen9.COORDINATE();
-            EscapeCallGen9.COORDINATE coordinate4 = new EscapeCallGen9.COORDINATE();
+            EscapeCallGen9.COORDINATE red = new EscapeCallGen9.COORDINATE();
+            EscapeCallGen9.COORDINATE green = new EscapeCallGen9.COORDINATE();
+            EscapeCallGen9.COORDINATE blue = new EscapeCallGen9.COORDINATE();
+            EscapeCallGen9.COORDINATE white = new EscapeCallGen9.COORDINATE();
 
             // Each primary and the white point is taken from its x and y fields scaled by 1024,
             // with the stored value divided by 1024.
-            this.Fill_coordinate(ref coordinate1, CSCArgs.stCustomWGParams.stChromaticityDetails.Red.usXScaledBy1024 / 1024f, CSCArgs.stCustomWGParams.stChromaticityDetails.Red.usYScaledBy1024 / 1024f);
-            this.Fill_coordinate(ref coordinate2, CSCArgs.stCustomWGParams.stChromaticityDetails.Green.usXScaledBy1024 / 1024f, CSCArgs.stCustomWGParams.stChromaticityDetails.Green.usYScaledBy1024 / 1024f);
-            this.Fill_coordinate(ref coordinate3, CSCArgs.stCustomWGParams.stChromaticityDetails.Blue.usXScaledBy1024 / 1024f, CSCArgs.stCustomWGParams.stChromaticityDetails.Blue.usYScaledBy1024 / 1024f);
-            this.Fill_coordinate(ref coordinate4, CSCArgs.stCustomWGParams.stChromaticityDetails.White.usXScaledBy1024 / 1024f, CSCArgs.stCustomWGParams.stChromaticityDetails.White.usYScaledBy1024 / 1024f);
+            this.Fill_coordinate(ref red, CSCArgs.stCustomWGParams.stChromaticityDetails.Red.usXScaledBy1024 / 1024f, CSCArgs.stCustomWGParams.stChromaticityDetails.Red.usYScaledBy1024 / 1024f);
+            this.Fill_coordinate(ref green, CSCArgs.stCustomWGParams.stChromaticityDetails.Green.usXScaledBy1024 / 1024f, CSCArgs.stCustomWGParams.stChromaticityDetails.Green.usYScaledBy1024 / 1024f);
+            this.Fill_coordinate(ref blue, CSCArgs.stCustomWGParams.stChromaticityDetails.Blue.usXScaledBy1024 / 1024f, CSCArgs.stCustomWGParams.stChromaticityDetails.Blue.usYScaledBy1024 / 1024f);
+            this.Fill_coordinate(ref white, CSCArgs.stCustomWGParams.stChromaticityDetails.White.usXScaledBy1024 / 1024f, CSCArgs.stCustomWGParams.stChromaticityDetails.White.usYScaledBy1024 / 1024f);
             // Only the three primaries are checked. The white point is passed on unchecked, so an
             // all-zero white point still reaches the transformation step.
-            if (coordinate1.x <= 0.0 || coordinate1.y <= 0.0 || (coordinate2.x <= 0.0 || coordinate2.y <= 0.0) || (coordinate3.x <= 0.0 || coordinate3.y <= 0.0))
+            if (red.x <= 0.0 || red.y <= 0.0 || (green.x <= 0.0 || green.y <= 0.0) || (blue.x <= 0.0 || blue.y <= 0.0))
             {
 
                 LoggingServices.Instance.WriteLine<SystrayAppContext>("CalculateCSCCoeffs. Color is all 0.", LogLevel.Error);
@@ -53,7 +53,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
             }
             // Mt2 holds the panel's RGB-to-XYZ result used below. Mt1 is filled by the call but
             // not read again in this method.
-            this.ComputeRGB_XYZTransformation(coordinate1, coordinate2, coordinate3, coordinate4, Mt1, Mt2);
+            this.ComputeRGB_XYZTransformation(red, green, blue, white, Mt1, Mt2);
             this.matrixmult_3x3(Mt2, this.XYZ_709SOURCEGAMUT, ref Mt3);
 
             // The same gamut matrix goes into the slots at offsets 9 and 0. The later slots hold
@@ -87,20 +87,20 @@ namespace MIVOVEX.ML.BackgroundSysTray
             float[,] Mt4 = new float[num1 + 1U, num1 + 1U];
             float[,] Mt5 = new float[num1 + 1U, num1 + 1U];
             float[,] Mt6 = new float[num1 + 1U, num1 + 1U];
-            EscapeCallGen9.COORDINATE coordinate1 = new EscapeCallGen9.COORDINATE();
-            EscapeCallGen9.COORDINATE coordinate2 = new EscapeCallGen9.COORDINATE();
-            EscapeCallGen9.COORDINATE coordinate3 = new EscapeCallGen9.COORDINATE();
-            EscapeCallGen9.COORDINATE coordinate4 = new EscapeCallGen9.COORDINATE();
+            EscapeCallGen9.COORDINATE red = new EscapeCallGen9.COORDINATE();
+            EscapeCallGen9.COORDINATE green = new EscapeCallGen9.COORDINATE();
+            EscapeCallGen9.COORDINATE blue = new EscapeCallGen9.COORDINATE();
+            EscapeCallGen9.COORDINATE white = new EscapeCallGen9.COORDINATE();
 
-            this.Fill_coordinate(ref coordinate1, WGArgs.stCustomWGParams.stChromaticityDetails.Red.usXScaledBy1024 / 1024f, WGArgs.stCustomWGParams.stChromaticityDetails.Red.usYScaledBy1024 / 1024f);
-            this.Fill_coordinate(ref coordinate2, WGArgs.stCustomWGParams.stChromaticityDetails.Green.usXScaledBy1024 / 1024f, WGArgs.stCustomWGParams.stChromaticityDetails.Green.usYScaledBy1024 / 1024f);
-            this.Fill_coordinate(ref coordinate3, WGArgs.stCustomWGParams.stChromaticityDetails.Blue.usXScaledBy1024 / 1024f, WGArgs.stCustomWGParams.stChromaticityDetails.Blue.usYScaledBy1024 / 1024f);
-            this.Fill_coordinate(ref coordinate4, WGArgs.stCustomWGParams.stChromaticityDetails.White.usXScaledBy1024 / 1024f, WGArgs.stCustomWGParams.stChromaticityDetails.White.usYScaledBy1024 / 1024f);
-            if (coordinate1.x <= 0.0 || coordinate1.y <= 0.0 || (coordinate2.x <= 0.0 || coordinate2.y <= 0.0) || (coordinate3.x <= 0.0 || coordinate3.y <= 0)) {
+            this.Fill_coordinate(ref red, WGArgs.stCustomWGParams.stChromaticityDetails.Red.usXScaledBy1024 / 1024f, WGArgs.stCustomWGParams.stChromaticityDetails.Red.usYScaledBy1024 / 1024f);
+            this.Fill_coordinate(ref green, WGArgs.stCustomWGParams.stChromaticityDetails.Green.usXScaledBy1024 / 1024f, WGArgs.stCustomWGParams.stChromaticityDetails.Green.usYScaledBy1024 / 1024f);
+            this.Fill_coordinate(ref blue, WGArgs.stCustomWGParams.stChromaticityDetails.Blue.usXScaledBy1024 / 1024f, WGArgs.stCustomWGParams.stChromaticityDetails.Blue.usYScaledBy1024 / 1024f);
+            this.Fill_coordinate(ref white, WGArgs.stCustomWGParams.stChromaticityDetails.White.usXScaledBy1024 / 1024f, WGArgs.stCustomWGParams.stChromaticityDetails.White.usYScaledBy1024 / 1024f);
+            if (red.x <= 0.0 || red.y <= 0.0 || (green.x <= 0.0 || green.y <= 0.0) || (blue.x <= 0.0 || blue.y <= 0)) {
                 LoggingServices.Instance.WriteLine<SystrayAppContext>("CalculateCSCCoeffsEx. Color is all 0.", LogLevel.Error);
                 return;
             }
-            this.ComputeRGB_XYZTransformation(coordinate1, coordinate2, coordinate3, coordinate4, Mt1, Mt2);
+            this.ComputeRGB_XYZTransformation(red, green, blue, white, Mt1, Mt2);
             this.matrixmult_3x3(Mt2, this.XYZ_709SOURCEGAMUT, ref Mt3);
             float[,] Mt1_1 = new float[3, 3];
             // Mt1_1 takes the hue and saturation coefficients held in HueSaturationArgs. In
@@ -149,30 +149,30 @@ namespace MIVOVEX.ML.BackgroundSysTray
         /// </summary>
         private void ChangeWeights(EscapeCallGen9.CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG CSCArgs, float fHue, float fSaturation)
         {
-            double num1 = Convert.ToDouble(fHue);
+            double foldedHue = Convert.ToDouble(fHue);
             // Folding at 180 measures hue as its distance from 0 in either direction. For example,
             // 350 and 10 both become 10.
             if ((double)fHue >= 180.0)
-                num1 = 360.0 - num1;
-            double num2 = num1 / 180.0;
-            double num3 = Math.Abs(Convert.ToDouble(fSaturation)) / 100.0;
-            double num4 = Math.Max(num2, num3);
+                foldedHue = 360.0 - foldedHue;
+            double hueWeight = foldedHue / 180.0;
+            double satWeight = Math.Abs(Convert.ToDouble(fSaturation)) / 100.0;
+            double maxWeight = Math.Max(hueWeight, satWeight);
 
             // 32 is the largest value FillLUTCoeffs writes. A hue of 180 or a saturation of ±100
             // therefore brings every filled entry to 0.
-            double num5 = num4 * 32.0;
+            double reduction = maxWeight * 32.0;
             for (int i = 0; i < 17; ++i)
             {
-                float num7 = CSCArgs.stCustomWGParams.flGELUTCoefficients[i] - (float)num5;
+                float reducedEntry = CSCArgs.stCustomWGParams.flGELUTCoefficients[i] - (float)reduction;
                 // The clamp keeps entries non-negative when the reduction is larger than the
                 // entry.
-                if ((double)num7 < 0.0)
+                if ((double)reducedEntry < 0.0)
                 {
                     CSCArgs.stCustomWGParams.flGELUTCoefficients[i] = 0.0f;
                 }
                 else
                 {
-                    CSCArgs.stCustomWGParams.flGELUTCoefficients[i] = num7;
+                    CSCArgs.stCustomWGParams.flGELUTCoefficients[i] = reducedEntry;
                 }
             }
 
@@ -284,12 +284,11 @@ namespace MIVOVEX.ML.BackgroundSysTray
         /// </summary>
         public override void SetHueSaturationWG(DisplayColorData colorData, float hue, float saturation, int gamutExpansionLevel)
         {
-            NativeMethods.NTStatus ntStatus = NativeMethods.NTStatus.Success;
             float[] fArray = new float[9];
             if (colorData.ColorFeatures.WideGamutSuported)
             {
                 CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG wGamutMatrix = new CUI_ESC_GET_SET_CSC_COEFFICIENTS_ARGS_WG();
-                ntStatus = GetWideGamut(colorData.DisplayID, ref wGamutMatrix);
+                GetWideGamut(colorData.DisplayID, ref wGamutMatrix);
                 // Clearing comes before the CSC and lookup steps, so a display without gamut
                 // expansion is sent a zeroed table.
                 ClearLUTCoeffs(wGamutMatrix);
@@ -307,7 +306,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 {
                     this.DisableGEunit(colorData.DisplayID, ref wGamutMatrix);
                 }
-                ntStatus = SetWideGamutMatrix(ref wGamutMatrix);
+                SetWideGamutMatrix(ref wGamutMatrix);
             }
             else
             {
@@ -320,14 +319,14 @@ namespace MIVOVEX.ML.BackgroundSysTray
                     ulDisplayID = (uint)colorData.DisplayID,
                     bCSCFeatureSupport = 0
                 };
-                ntStatus = GetHueSaturationMatrix(ref HSMatrix);
+                GetHueSaturationMatrix(ref HSMatrix);
                 if (HSMatrix.stConfigParams.eCSCMode != EscapeCallGen9.CUI_ESC_CSC_COLOR_FORMAT_TYPE_EN.CUI_ESC_eCSC_Rgb_Yuv)
                 {
                     bRGB = true;
                 }
                 ValidateAndCorrect(hue, saturation, bRGB, ref fArray);
                 EnableHueSatCSC(colorData.DisplayID, ref HSMatrix, fArray);
-                ntStatus = SetHueSaturationMatrix(ref HSMatrix);
+                SetHueSaturationMatrix(ref HSMatrix);
             }
         }
     

@@ -394,9 +394,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
             // OpType flips only after the GET, so the rest of the block the driver filled is sent
             // back unchanged.
             pwrParams.OpType = PWRCONS_OPERATION_TYPE.PWRCONS_OPTYPE_SET;
-            var retCode = SetPowerConservationData(ref pwrParams);
-
-            return retCode;
+            return SetPowerConservationData(ref pwrParams);
         }
 
         /// <summary>
@@ -405,8 +403,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
         /// </summary>
         public override NativeMethods.NTStatus SetLace(bool enable)
         {
-            NativeMethods.NTStatus retCode = NativeMethods.NTStatus.Unsuccessful;
-            return retCode;
+            return NativeMethods.NTStatus.Unsuccessful;
         }
 
         public override bool IsLaceSupported()
@@ -439,9 +436,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
             }
             pwrParams.OpParameters.FeatureSettingsParam.DpsParams.BaseLowRefreshRate = value;
             pwrParams.OpType = PWRCONS_OPERATION_TYPE.PWRCONS_OPTYPE_SET;
-            var retCode = SetPowerConservationData(ref pwrParams );
-           
-            return retCode;
+            return SetPowerConservationData(ref pwrParams );
         }
 
         public override bool GetConnectedStandbyStatus()

@@ -130,7 +130,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
                 // The buffer holds the header followed by one record per mode; for 3 modes its
                 // size is the header size plus three record sizes.
-                rawData.dwSize = (getCustomModeStructSize + (customModeStructSize * (Convert.ToUInt32(getCustomModes.ulNumberOfCustomModes))));
+                rawData.dwSize = (getCustomModeStructSize + (customModeStructSize * getCustomModes.ulNumberOfCustomModes));
                 rawData.rawData = new byte[rawData.dwSize];
                 // The header, still holding the display ID and the count from the first call, is
                 // placed at the start of the buffer so the driver sees which display is meant and
@@ -468,13 +468,13 @@ namespace MIVOVEX.ML.BackgroundSysTray
         {
             // A one-element array is enough here, because the query replaces it when modes exist.
             EscapeCallGen9.CUI_ESC_CUSTOM_MODE[] newCustomModes = new CUI_ESC_CUSTOM_MODE[1];
-            uint data = QueryCustomModesFromDriver(displayID, ref newCustomModes);
+            uint modeCount = QueryCustomModesFromDriver(displayID, ref newCustomModes);
 
             // The output array is sized to the returned count and replaces whatever array the
             // caller passed in.
-            customModes = new MIVOVEX.ML.BackgroundSysTray.Display.EscapeCustomMode[data];
+            customModes = new MIVOVEX.ML.BackgroundSysTray.Display.EscapeCustomMode[modeCount];
 
-            for (int i = 0; i < data; i++)
+            for (int i = 0; i < modeCount; i++)
             {
                 // Every entry gets the display ID; an entry whose record has an unknown type tag
                 // gets no other field set.
@@ -484,19 +484,19 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 // filled.
                 if (newCustomModes[i].eCustomModeType == CUI_ESC_CUSTOM_MODE_TYPE.CUI_ESC_STANDARD_CUSTOM_MODE_TYPE)
                 {
-                    EscapeCallGen9.CUI_ESC_STANDARD_CUSTOM_MODE data1 = newCustomModes[i].GetStandardMode();
+                    EscapeCallGen9.CUI_ESC_STANDARD_CUSTOM_MODE standardMode = newCustomModes[i].GetStandardMode();
                     customModes[i].modeType = CustomModeType.Gen9_BasicCustomMode;
-                    customModes[i].gen9BasicMode = data1.Get();
+                    customModes[i].gen9BasicMode = standardMode.Get();
                 } //// if
                 else if (newCustomModes[i].eCustomModeType == CUI_ESC_CUSTOM_MODE_TYPE.CUI_ESC_DETAILED_CUSTOM_MODE_TYPE)
                 {
-                    EscapeCallGen9.CUI_ESC_DETAILED_CUSTOM_MODE data1 = newCustomModes[i].GetDetailedMode();
+                    EscapeCallGen9.CUI_ESC_DETAILED_CUSTOM_MODE detailedMode = newCustomModes[i].GetDetailedMode();
                     customModes[i].modeType = CustomModeType.Gen9_AdvanceCustomMode;
-                    customModes[i].gen9AdvancedMode = data1.Get();
+                    customModes[i].gen9AdvancedMode = detailedMode.Get();
                 } //// else if
             } //// for
 
-            return data;
+            return modeCount;
         }
 
         //// Get D3Dglobal settings from Registry

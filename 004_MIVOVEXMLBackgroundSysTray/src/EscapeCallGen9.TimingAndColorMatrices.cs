@@ -84,9 +84,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
         public override bool AdaptiveSyncDisplayPresent(int uDisplayID = -1)
         {
             // Always returns false; the display ID is ignored.
-            bool presence = false;
-
-            return presence;
+            return false;
         }
 
         /// <summary>
@@ -196,11 +194,9 @@ namespace MIVOVEX.ML.BackgroundSysTray
             // rotates by fHue degrees and scales by 1 + fSaturation/100. The nine results go row
             // by row into CoEff, which must hold at least 9 entries. For example, hue 0 with
             // saturation 50 gives diag(1, 1.5, 1.5).
-            float hue = fHue;
-            float saturation = fSaturation;
             // Degrees are converted to radians because Math.Cos and Math.Sin take radians; 90°
             // becomes π/2, giving cos 0 and sin 1.
-            float angle = hue * (float)(Math.PI / 180.0);
+            float angle = fHue * (float)(Math.PI / 180.0);
             float[,] ROTATION_MATRIX = new float[3, 3];
             float[,] tempMatrix = new float[3, 3];
             float[,] tempMatrix2 = new float[3, 3];
@@ -217,7 +213,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
             ROTATION_MATRIX[2, 2] = (float)Math.Cos(angle);
 
             // Saturation adjustment To Adjust Saturation once hue is adjusted.
-            float satFactor = 1.0f + (saturation / 100.0f);
+            float satFactor = 1.0f + (fSaturation / 100.0f);
 
             // Saturation adjusment matrix
             float[,] SAT_ADJ_MATRIX = new float[3, 3];
@@ -690,7 +686,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
                 det = 0.000000001f;
             }
 
-            det = 1.0f / (float)det;
+            det = 1.0f / det;
             d[0, 0] = det * (a[2, 2] * a[1, 1] - a[2, 1] * a[1, 2]);
             d[0, 1] = det * -(a[2, 2] * a[0, 1] - a[2, 1] * a[0, 2]);
             d[0, 2] = det * (a[1, 2] * a[0, 1] - a[1, 1] * a[0, 2]);

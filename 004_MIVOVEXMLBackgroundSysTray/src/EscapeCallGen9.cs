@@ -361,7 +361,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
             // 2048 or value.Length, or Array.Copy throws ArgumentException, and a null value
             // throws ArgumentNullException; nothing here catches either. E.g. Size 16 copies the
             // first 16 bytes and leaves the other 2032 at zero.
-            driverArgs.buffer = new byte[2048];
+            driverArgs.buffer = new byte[(int)EscapeConst.MAX_REG_BUFFER_SIZE];
             Array.Copy(value, driverArgs.buffer, (int)regBinary.Size);
 
             GFX_ESCAPE_HEADER escHeader = GetDisplayHeader(CUI_COM_FUNCTIONS.COM_ESC_CUI_REGISTRY_BINARY);
@@ -602,12 +602,11 @@ namespace MIVOVEX.ML.BackgroundSysTray
         public override bool IsCollageSupported()
         {
             bool bEnable = false;
-            NativeMethods.NTStatus ntStatus = NativeMethods.NTStatus.InvalidDisplayAdapter;
             CUI_ESC_ENABLE_DISABLE_COLLAGE_ARGS args = new CUI_ESC_ENABLE_DISABLE_COLLAGE_ARGS();
             args.eOperation = CUI_ESC_ENABLE_DISABLE_COLLAGE_OP.CUI_ESC_COLLAGE_GET;
             args.bCollage = 0;  // Initialize to 0 (Disabled)
             GFX_ESCAPE_HEADER escHeader = GetDisplayHeader(CUI_COM_FUNCTIONS.COM_ESC_ENABLE_DISABLE_COLLAGE);
-            ntStatus = DriverInterface<CUI_ESC_ENABLE_DISABLE_COLLAGE_ARGS>.InvokeDriverEscape(escHeader, ref args);
+            DriverInterface<CUI_ESC_ENABLE_DISABLE_COLLAGE_ARGS>.InvokeDriverEscape(escHeader, ref args);
             // The escape status is not consulted; support is denied only when the driver reports
             // the not-supported collage error, so a call that fails with any other ulErr still
             // returns true.
