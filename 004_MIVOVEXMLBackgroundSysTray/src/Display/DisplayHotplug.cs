@@ -62,13 +62,12 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
                     if (DisplayChangeEventTimer.Enabled)
                     {
                         DisplayChangeEventTimer.Enabled = false;
-                        // Remove the handler before adding it again below; otherwise repeated
-                        // events would attach it several times and one tick would run the update
-                        // several times.
-                        DisplayChangeEventTimer.Elapsed -= DisplayChangeTimerEvent;
                         DisplayChangeEventTimer.Stop();
                     }
                     DisplayChangeEventTimer.Interval = DisplayEventTimerInterval;
+                    // Remove the handler before adding it again, whether or not the timer is
+                    // running; otherwise repeated events would attach it several times and one
+                    // tick would run the update several times.
                     DisplayChangeEventTimer.Elapsed -= DisplayChangeTimerEvent;
                     DisplayChangeEventTimer.Elapsed += DisplayChangeTimerEvent;
                     // One shot only: after firing once, the timer waits for the next event before
