@@ -3911,8 +3911,8 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 
 		private static Boolean IsRotatedClone(Int32 displayID)
 		{
-			// True when QueryCloneGroup lists the display, which it does for every active path,
-			// and the display's cached orientation is 90 or 270 degrees.
+			// True when another active path shares the display's clone group and the display's
+			// cached orientation is 90 or 270 degrees.
 			try
 			{
 				Dictionary<UInt32, UInt16> cloneGroups = QueryCloneGroup();
@@ -3921,7 +3921,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 					return false;
 				}
 				UInt16 groupId = cloneGroups[(UInt32)displayID];
-				Int32 cloneCount = 1;
+				Int32 cloneCount = 0;
 				foreach (KeyValuePair<UInt32, UInt16> cloneGroup in cloneGroups)
 				{
 					if (cloneGroup.Value == groupId)
