@@ -2331,6 +2331,9 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 							timingInfo = GetTimingData(displayID, width, height, refreshRate);
 							if (timingInfo.HasValue)
 							{
+								pathInfo[pathIndex].targetInfo.scanLineOrdering = scanLineOrdering;
+								pathInfo[pathIndex].targetInfo.refreshRate.numerator = timingInfo.Value.vSyncFreq.numerator;
+								pathInfo[pathIndex].targetInfo.refreshRate.denominator = timingInfo.Value.vSyncFreq.denominator;
 								modeInfo[targetIndex].targetMode.targetVideoSignalInfo = timingInfo.Value;
 								modeInfo[targetIndex].targetMode.targetVideoSignalInfo.ScanLineOrdering = scanLineOrdering;
 								flags |= SdcFlags.NoOptimization;
