@@ -2605,9 +2605,9 @@ namespace MIVOVEX.ML.BackgroundSysTray.Display
 								targetIndex = temp;
 							}
 							UInt16 sourceGroup = 0;
-							cloneGroups.TryGetValue(pathInfo[sourceIndex].targetInfo.id, out sourceGroup);
+							cloneGroups.TryGetValue(pathInfo[sourceIndex].targetInfo.id & 0xFFFFFF, out sourceGroup);
 							UInt16 targetGroup = 0;
-							cloneGroups.TryGetValue(pathInfo[targetIndex].targetInfo.id, out targetGroup);
+							cloneGroups.TryGetValue(pathInfo[targetIndex].targetInfo.id & 0xFFFFFF, out targetGroup);
 							pathInfo[targetIndex].sourceInfo.sourceModeIdx = DCInvalidSourceModeIndex;
 							pathInfo[targetIndex].targetInfo.targetModeIdx = DCInvalidTargetModeIndex;
 							pathInfo[targetIndex].targetInfo.desktopModeIdx = DCInvalidDesktopImageIndex;
