@@ -576,6 +576,7 @@ namespace MIVOVEX.ML.BackgroundSysTray
 
                 PowerManager.InitPowerManager();
                 GetDisplayLACE(displayID, ref LaceInfo);
+                colorFeatures.DisplayLACESupported = LaceInfo.LACESupported;
 
 
                 if (PlatformCapability.ALSSensorAvailable())
