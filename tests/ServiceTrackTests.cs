@@ -1,8 +1,11 @@
 extern alias svc;
+using System.IO;
+using System.Linq;
 using System.ServiceModel;
 using IXROREL.CommonLibrary.Model.Bridge;
 using MIVOVEX.DataAccessLibrary.Model;
 using MIVOVEX.ML.BackgroundSysTray.ServiceModel;
+using MIVOVEX.ML.BackgroundSysTray.Simulation;
 using PellaRel.ZALSAREL.Proxies;
 using Xunit;
 
@@ -14,15 +17,21 @@ namespace Tests
     /// </summary>
     public class ServiceTrackTests
     {
-        [Fact]
-        public void GameProfileIsSavedThroughTheServiceThePingFound()
+        private static ServiceHost OpenService()
         {
             var host = new ServiceHost(new svc::IGCCService.IGCCService(), new IGCCClient().Endpoint.Address.Uri);
             host.AddServiceEndpoint(typeof(IIGCC), new BasicHttpBinding(), "");
             host.Open();
+            BaseServiceHandler.CheckServiceAvailabilityAsync().Wait();
+            return host;
+        }
+
+        [Fact]
+        public void GameProfileIsSavedThroughTheServiceThePingFound()
+        {
+            var host = OpenService();
             try
             {
-                BaseServiceHandler.CheckServiceAvailabilityAsync().Wait();
                 var saved = (D3DDriverPayload)TrayRequest.Send(BridgeCommand.D3D_SetGameProfile, new ProgramProfileTable { GameName = "Foo", ExecutableLocation = @"C:\Games\foo.exe" }).Result;
 
                 Assert.True(saved.Status);
@@ -35,6 +44,22 @@ namespace Tests
             }
             BaseServiceHandler.CheckServiceAvailabilityAsync().Wait();
             Assert.False(BaseServiceHandler.ServiceAvailableAsync().Result);
+        }
+
+        [Fact]
+        public void TigerLakeAdapterIsNamedFromTheServicesSysmanData()
+        {
+            string tigerLake = Path.Combine(Path.GetTempPath(), "machine-tgl.json");
+            File.WriteAllText(tigerLake, File.ReadAllText(TrayRequest.MachineJson).Replace("IGFX_JASPERLAKE", "IGFX_TIGERLAKE_LP"));
+            SimulatedMachine.Load(tigerLake);
+            PlatformInfo info;
+            using (var host = OpenService())
+                info = (PlatformInfo)TrayRequest.Send(BridgeCommand.System_GetPlatformInfo, new PlatformPayload { LocalizedDualChannel = "Dual channel" }).Result;
+            TrayRequest.ResetMachine();
+            BaseServiceHandler.CheckServiceAvailabilityAsync().Wait();
+
+            // 96 EUs on a 128-bit memory bus (stubs/IGCCService/settings.json) give the dual-channel name.
+            Assert.Equal("Dual channel", info.GraphicsInfo.Keys.Single());
         }
     }
 }

@@ -127,7 +127,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler
                         if (adaptorData.ProductFamily == GFX_PRODUCT_FAMILY.IGFX_DG1 ||
                             adaptorData.ProductFamily == GFX_PRODUCT_FAMILY.IGFX_XE_HP ||
                             adaptorData.ProductFamily == GFX_PRODUCT_FAMILY.IGFX_JASPERLAKE ||
-                            adaptorData.ProductFamily == GFX_PRODUCT_FAMILY.IGFX_ELKHARTLAKE)
+                            adaptorData.ProductFamily == GFX_PRODUCT_FAMILY.IGFX_TIGERLAKE_LP)
                         {
                             // A blocking wait on the async Sysman call. The call repeats for each
                             // matching adapter, and only the last result is kept. It runs only
@@ -149,7 +149,7 @@ namespace MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler
                     var dicModifiedName = 1;
                     foreach (GraphicsAdapterInfoPayload adapter in graphicsAdapters)
                     {
-                        if(adapter.ProductFamily == GFX_PRODUCT_FAMILY.IGFX_ELKHARTLAKE || adapter.ProductFamily == GFX_PRODUCT_FAMILY.IGFX_JASPERLAKE)
+                        if(adapter.ProductFamily == GFX_PRODUCT_FAMILY.IGFX_TIGERLAKE_LP || adapter.ProductFamily == GFX_PRODUCT_FAMILY.IGFX_JASPERLAKE)
                         {
                             if(_tglDeviceIDs.Contains(adapter.DeviceID))
                             {
