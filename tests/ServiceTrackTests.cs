@@ -1,11 +1,9 @@
 extern alias svc;
-using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using IXROREL.CommonLibrary.Model.Bridge;
 using MIVOVEX.DataAccessLibrary.Model;
 using MIVOVEX.ML.BackgroundSysTray.ServiceModel;
-using MIVOVEX.ML.BackgroundSysTray.Simulation;
 using PellaRel.ZALSAREL.Proxies;
 using Xunit;
 
@@ -49,9 +47,7 @@ namespace Tests
         [Fact]
         public void TigerLakeAdapterIsNamedFromTheServicesSysmanData()
         {
-            string tigerLake = Path.Combine(Path.GetTempPath(), "machine-tgl.json");
-            File.WriteAllText(tigerLake, File.ReadAllText(TrayRequest.MachineJson).Replace("IGFX_JASPERLAKE", "IGFX_TIGERLAKE_LP"));
-            SimulatedMachine.Load(tigerLake);
+            TrayRequest.LoadTigerLakeMachine();
             PlatformInfo info;
             using (var host = OpenService())
                 info = (PlatformInfo)TrayRequest.Send(BridgeCommand.System_GetPlatformInfo, new PlatformPayload { LocalizedDualChannel = "Dual channel" }).Result;

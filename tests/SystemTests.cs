@@ -9,7 +9,6 @@ using IXROREL.CommonLibrary.Model.Support;
 using IXROREL.CommonLibrary.Model.System;
 using Microsoft.Win32;
 using MIVOVEX.ML.BackgroundSysTray;
-using MIVOVEX.ML.BackgroundSysTray.Simulation;
 using Windows.Storage;
 using Xunit;
 
@@ -71,10 +70,7 @@ namespace Tests
         [Fact]
         public void PlatformIdIsTheMachinesProductFamily()
         {
-            string tigerLake = Path.Combine(Path.GetTempPath(), "machine-tgl.json");
-            File.WriteAllText(tigerLake, File.ReadAllText(TrayRequest.MachineJson).Replace("IGFX_JASPERLAKE", "IGFX_TIGERLAKE_LP"));
-
-            SimulatedMachine.Load(tigerLake);
+            TrayRequest.LoadTigerLakeMachine();
             string id = Send<string>(BridgeCommand.System_GetPlatformId);
             TrayRequest.ResetMachine();
 

@@ -44,6 +44,14 @@ namespace Tests
             Send(BridgeCommand.Display_Info).Wait();
         }
 
+        /// <summary>Loads machine.json with its adapter of the Tiger Lake LP family instead; ResetMachine puts it back.</summary>
+        public static void LoadTigerLakeMachine()
+        {
+            string tigerLake = Path.Combine(Path.GetTempPath(), "machine-tgl.json");
+            File.WriteAllText(tigerLake, File.ReadAllText(MachineJson).Replace("IGFX_JASPERLAKE", "IGFX_TIGERLAKE_LP"));
+            SimulatedMachine.Load(tigerLake);
+        }
+
         /// <summary>Writes an executable shell script that records its arguments in started.txt beside it.</summary>
         public static string Script(string path)
         {
