@@ -12,6 +12,7 @@ using IXROREL.CommonLibrary.Model.Bridge;
 using MIVOVEX.ML.BackgroundSysTray;
 using MIVOVEX.ML.BackgroundSysTray.RequestHandlers;
 using MIVOVEX.ML.BackgroundSysTray.Simulation;
+using MIVOVEX.ML.BackgroundSysTray.SystemInformationHandler;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Windows.Foundation.Collections;
@@ -44,9 +45,14 @@ namespace Tests
             Send(BridgeCommand.Display_Info).Wait();
         }
 
-        /// <summary>Loads machine.json with its adapter of the Tiger Lake LP family instead; ResetMachine puts it back.</summary>
+        /// <summary>
+        /// Loads machine.json with its adapter of the Tiger Lake LP family instead; ResetMachine puts it back. The tray
+        /// classifies the generation once per process, as a real machine's does not change, so it is classified on
+        /// machine.json first: a test that runs before the tray's own start would otherwise leave Gen12 for the rest.
+        /// </summary>
         public static void LoadTigerLakeMachine()
         {
+            PlatformCapability.GetCoreFamily();
             string tigerLake = Path.Combine(Path.GetTempPath(), "machine-tgl.json");
             File.WriteAllText(tigerLake, File.ReadAllText(MachineJson).Replace("IGFX_JASPERLAKE", "IGFX_TIGERLAKE_LP"));
             SimulatedMachine.Load(tigerLake);
