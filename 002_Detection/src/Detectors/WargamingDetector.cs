@@ -81,8 +81,9 @@ namespace Detection.Detectors
                 {
                     // The full path is stored so that a relative path in the cache file is
                     // resolved against the current directory.
-                    if (!ExecutableLocations.Contains(Path.GetFullPath(fullExePath)))
-                        ExecutableLocations.Add(Path.GetFullPath(fullExePath));
+                    var fullPath = Path.GetFullPath(fullExePath);
+                    if (!ExecutableLocations.Contains(fullPath))
+                        ExecutableLocations.Add(fullPath);
                     Logger.Info("Executable found and added (" + fullExePath + ")");
                 }
                 else
